@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MissileController : ProjectileController
+{
+	public virtual void AssignTarget(GameObject target)
+	{
+	}
+}

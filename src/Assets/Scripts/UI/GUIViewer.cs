@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class GUIViewer : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public abstract class HCWeapon : MonoBehaviour
+{
+    public abstract bool CanAttack();
+    public abstract void Fire();
+}

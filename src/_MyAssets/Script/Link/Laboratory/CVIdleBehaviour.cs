@@ -1,0 +1,13 @@
+using UnityEngine;
+
+
+public class CVIdleBehaviour : StateMachineBehaviour
+{
+    override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        if (animator != null)
+        {
+            animator.SetInteger("Idle Index", Random.Range(0, 3));
+        }
+    }
+}
