@@ -400,7 +400,7 @@ public partial class UIManager : MonoBehaviour
 	//인게임 UI 를 보여 준다.
 	void ShowInGameGUI(Common.InGameGUIType gui_type)
 	{
-		Common.InGameGUIInfo cinfo = null;
+		Common.InGameGUIInfo cinfo = new Common.InGameGUIInfo();
 
 		if (!_ingameGUI.TryGetValue(gui_type, out cinfo))
 		{
@@ -2154,7 +2154,7 @@ public partial class UIManager : MonoBehaviour
 	//플레이어 후진 여부
 	private void OnEvent(EvntVehicleReversing e)
 	{
-		if (e.Phase == EvntVehicleReversing.PhaseType.Enter)
+		if (e.Phase == EvntVehicleReversing.PhaseType.Start)
 		{
 			_reversingIcon.SetActive(true);
 		}

@@ -3,6 +3,7 @@ using I2.Loc;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
+using Common;
 
 public class InGameSubtitle : InGameBase
 {

@@ -5,7 +5,7 @@ public class FloorEnvironments : ObjectPoolEntry
 {
     public Common.ETargetType TargetType;
     public float LifeSpan = 0f;
-    public Common.VehicleModInfo Modifier = null;
+    public Common.VehicleModInfo Modifier = new Common.VehicleModInfo();
     public string TriggerSound;
 
     private Collider _collider = null;

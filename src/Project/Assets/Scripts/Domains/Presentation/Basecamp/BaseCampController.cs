@@ -2037,7 +2037,7 @@ public class BaseCampController : MonoBehaviour
         {
             yield break;
         }
-        DeliveryRewardInfo rinfo = null;
+        DeliveryRewardInfo rinfo = new DeliveryRewardInfo();
         if( !CoreManager.Instance.GetDeliveryRewardInfo( slot_index, out rinfo ) )
         {
             yield break;
@@ -2155,7 +2155,7 @@ public class BaseCampController : MonoBehaviour
             yield break;
         }
 
-        DeliveryRewardInfo reward_info = null;
+        DeliveryRewardInfo reward_info = new DeliveryRewardInfo();
         if( !CoreManager.Instance.GetDeliveryRewardInfo( slot_index, out reward_info ) )
         {
             yield break;
@@ -2566,7 +2566,7 @@ public class BaseCampController : MonoBehaviour
 
         DeliverySlotInfo slot_info = _deliverySlots[e.BoxSlotIndex];
 
-        DeliveryRewardInfo reward_info = null;
+        DeliveryRewardInfo reward_info = new DeliveryRewardInfo();
         if( !CoreManager.Instance.GetDeliveryRewardInfo( e.BoxSlotIndex, out reward_info ) )
         {
             return;

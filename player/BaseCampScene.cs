@@ -1,0 +1,73 @@
+using UnityEngine;
+
+namespace Player
+{
+    /// <summary>
+    /// The base camp as the scene holds it: the directional light, the rooms BaseCampController looks up in its Awake
+    /// (garage, studio, delivery with three box slots, vehicle shop), its flag, and the lobby canvas's broadcasting screen
+    /// (LobbyBroadcasting with its equipment set, equipment and information lists). Built before UIManager.
+    /// </summary>
+    public static class BaseCampScene
+    {
+        private static readonly string[] kRarities = { "Common", "Rare", "Epic", "Legendary", "Myth" };
+        private static readonly string[] kEquipments = { "Cabinet", "Camera", "Chair", "Desk", "Light", "MIC", "Monitor", "PC", "Speaker/L", "Speaker/R" };
+
+        public static void Build(GameObject baseCamp, Transform canvas)
+        {
+            new GameObject("Directional Light", typeof(Light));
+
+            Transform rooms = LobbyPlatformScene.Make(baseCamp.transform, "Rooms");
+            LobbyPlatformScene.Make(rooms, "Garage:A", "Garage/Brand Booth", "Garage/Spawn Spot");
+
+            LobbyPlatformScene.Make(rooms, "Studio:A", "Studio/Effects/Equip", "Studio/Effects/Equip Speaker", "Studio/Effects/Equip Material");
+            foreach (string equipment in kEquipments)
+            {
+                LobbyPlatformScene.Make(rooms, "Studio/Equipments/" + equipment);
+            }
+            LobbyPlatformScene.Make(rooms, "Studio/Room").gameObject.AddComponent<MeshRenderer>().materials = new Material[1];
+
+            LobbyPlatformScene.Make(rooms, "Vehicle Shop:A", "Vehicle Shop/Pick Machine:A", "Vehicle Shop/Locations/Box",
+                "Vehicle Shop/Locations/Vehicle", "Vehicle Shop/Locations/Booth", "Vehicle Shop/Effects/Box Open",
+                "Vehicle Shop/Effects/Vehicle Show", "Vehicle Shop/Effects/Fireworks");
+
+            LobbyPlatformScene.Make(rooms, "Delivery:A", "Delivery/Shop Man:A", "Delivery/Moving Mart/Base:A", "Delivery/Moving Mart/Number Pad:A",
+                "Delivery/Box Indicator", "Delivery/Effects/Spot Light:A", "Delivery/Effects/Fireworks", "Delivery/Effects/Basic Light",
+                "Delivery/Effects/Smoke", "Delivery/Effects/Number Pad");
+            for (int i = 1; i <= 3; i++)
+            {
+                string slot = "Delivery/Slots/" + i;
+                LobbyPlatformScene.Make(rooms, slot + "/Reward Box:A");
+                foreach (string rarity in kRarities)
+                {
+                    LobbyPlatformScene.Make(rooms, slot + "/Rarity Effects/" + rarity, slot + "/Rarity Effects Open/" + rarity,
+                        slot + "/Rarity Effects Closed/" + rarity);
+                }
+            }
+            foreach (string effect in new[] { "Studio/Effects", "Vehicle Shop/Effects", "Delivery/Effects" })
+            {
+                foreach (Transform child in rooms.Find(effect))
+                {
+                    child.gameObject.SetActive(false);
+                }
+            }
+
+            LobbyPlatformScene.Make(baseCamp.transform, "Flag:A").gameObject.AddComponent<BCFlagController>();
+
+            baseCamp.AddComponent<EventController>();
+            BaseCampController controller = baseCamp.AddComponent<BaseCampController>();
+            controller.LightOffSpeed = 2.0f;
+            controller.LightOnSpeed = 2.0f;
+
+            Transform broadcasting = LobbyPlatformScene.Make(canvas, "Lobby/Broadcasting");
+            LobbyPlatformScene.Make(broadcasting, "Ability Bubble/Ability 1:T", "Ability Bubble/Ability 2:T",
+                "Ability Bubble Speaker/Ability 1:T", "Ability Bubble Speaker/Ability 2:T", "Selection/SEQ Set:G", "Selection/SEQ:G",
+                "Selection/SEQ Information:G", "Selection/SEQ Information/Ability 1:T", "Selection/SEQ Information/Ability 2:T",
+                "Selection/SEQ Information/Equip", "Selection/SEQ Information/Equipped");
+            broadcasting.Find("Selection").gameObject.SetActive(false);
+            broadcasting.Find("Selection/SEQ Set").gameObject.AddComponent<SEQSetSelection>();
+            broadcasting.Find("Selection/SEQ").gameObject.AddComponent<SEQSelection>();
+            broadcasting.Find("Selection/SEQ Information").gameObject.AddComponent<SEQInformation>();
+            broadcasting.gameObject.AddComponent<LobbyBroadcasting>();
+        }
+    }
+}

@@ -1,0 +1,84 @@
+using UnityEngine;
+using TMPro;
+
+namespace Player
+{
+    /// <summary>
+    /// The lobby canvas's profile, vehicle and dialogue screens as the scene holds them: the user name, status, daily
+    /// mission, money and vehicle information panels, the garage's game-ready button, the shop's pages, the modal
+    /// dialogue and the lobby tutorial. Built before UIManager, which looks them up.
+    /// </summary>
+    public static class LobbyScene
+    {
+        private static readonly string[] kStatusCounts =
+        {
+            "Commission/Decrement", "Viewer/Initial Count", "Viewer/Max Count", "Viewer/Initial Increment",
+            "Viewer/Base Increment", "Action Progress/Positive Increment", "Action Progress/Level Up Reward Increment",
+            "Action Progress/Condition Increment", "Like/Income Increment", "Like/Result Bonus",
+            "Vehicle/Damage Increment", "Vehicle/Damage Decrement", "Vehicle/HP Max", "Vehicle/HP Regeneration",
+            "Vehicle/Skill Max", "Vehicle/Skill Duration", "Vehicle/Skill Regeneration"
+        };
+
+        public static void Build(Transform canvas)
+        {
+            Transform lobby = LobbyPlatformScene.Make(canvas, "Lobby");
+
+            Transform userName = LobbyPlatformScene.Make(lobby, "User Name");
+            LobbyPlatformScene.Make(userName, "Panel/Input", "Background/Waiting Circle");
+            userName.Find("Panel/Input").gameObject.AddComponent<TMP_InputField>();
+            Hide(userName, "Panel", "Background");
+            userName.gameObject.AddComponent<LobbyUserName>();
+
+            Transform status = LobbyPlatformScene.Make(lobby, "User Status");
+            foreach (string count in kStatusCounts)
+            {
+                LobbyPlatformScene.Make(status, "Panel/Status/" + count + "/Count:T");
+            }
+            LobbyPlatformScene.Make(status, "Panel/Current Selections/Platform:I", "Panel/Current Selections/Vehicle:I", "Background");
+            Hide(status, "Panel", "Background");
+            status.gameObject.AddComponent<LobbyStatus>();
+
+            Transform mission = LobbyPlatformScene.Make(lobby, "Viewer Mission");
+            LobbyPlatformScene.Make(mission, "Background:I", "Panel/Body/Mission Title:T", "Panel/Body/Progress/Icon:I",
+                "Panel/Body/Progress/Title:T", "Panel/Body/Progress/Gauge:I", "Panel/Body/Progress/Checkbox/Check",
+                "Panel/Body/Progress/Reward Button:B", "Panel/Body/Progress/Reward Button/Count:T",
+                "Panel/Body/Progress/Cancel Button", "Panel/Body/Viewer/Text:T", "Panel/Body/Viewer/Thumbnail/Icon:I",
+                "Panel/Body/Cancel Message:T", "Panel/Body/Change Mark/Mission Change", "Panel/Body/Change Mark/Mission Clear",
+                "Panel/Body/Close Button:B");
+            Hide(mission, "Panel", "Background");
+            mission.gameObject.AddComponent<LobbyDailyMission>();
+
+            Transform money = LobbyPlatformScene.Make(lobby, "Money Panel");
+            LobbyPlatformScene.Make(money, "Like/Count:T", "Star/Count:T");
+            money.gameObject.AddComponent<LobbyMoneyPanel>();
+
+            Transform info = LobbyPlatformScene.Make(lobby, "Vehicle Information");
+            LobbyPlatformScene.Make(info, "Panel/Speed/Gauge", "Panel/Handling/Gauge", "Panel/Acceleration/Gauge",
+                "Panel/Health/Gauge", "Panel/Ability/Ability 1:T", "Name Panel/Name:T", "Name Panel/Rarity:T");
+            info.gameObject.AddComponent<LobbyVehicleInformation>();
+
+            LobbyPlatformScene.Make(lobby, "Garage/Panel/Game Ready:B").gameObject.AddComponent<LobbyGameReadyButton>();
+            LobbyPlatformScene.Make(lobby, "Shop/Panel/Pages/0", "Shop/Panel/Pages/1", "Shop/Panel/Pages/2");
+            Hide(lobby, "Shop/Panel");
+
+            Transform modal = LobbyPlatformScene.Make(canvas, "Modal Panel");
+            LobbyPlatformScene.Make(modal, "Background:I", "Dialogue/YesNo Panel/YES:B", "Dialogue/YesNo Panel/NO:B",
+                "Dialogue/OK Panel/OK:B", "Dialogue/Question:T");
+            Hide(modal, "Background", "Dialogue");
+            modal.gameObject.AddComponent<GUIModalDialogue>();
+
+            Transform tutorial = LobbyPlatformScene.Make(canvas, "Tutorial");
+            LobbyPlatformScene.Make(tutorial, "Background:I", "Lobby Ready/Sequences/1", "Lobby Ready/Sequences/2");
+            Hide(tutorial, "Lobby Ready");
+            tutorial.gameObject.AddComponent<GUITutorial>();
+        }
+
+        private static void Hide(Transform root, params string[] paths)
+        {
+            foreach (string path in paths)
+            {
+                root.Find(path).gameObject.SetActive(false);
+            }
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Threading;
+using UnityEngine;
+
+namespace Player
+{
+    /// <summary>
+    /// Starts the game: builds the first scene and runs the frame loop at 60 frames a second until standard input ends.
+    /// Each line typed is a UI click: "<object path>: <handler> [argument]" calls that public handler on the named object.
+    /// </summary>
+    public static class Program
+    {
+        private const float kFrameTime = 1.0f / 60.0f;
+
+        public static int Main(string[] args)
+        {
+            BlockingCollection<string> lines = new BlockingCollection<string>();
+            Thread reader = new Thread(() =>
+            {
+                string line;
+                while ((line = Console.In.ReadLine()) != null)
+                {
+                    lines.Add(line);
+                }
+                lines.CompleteAdding();
+            });
+            reader.IsBackground = true;
+
+            // The game's server (ranking, user names) is the stand-in on this machine unless the setting names one.
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
+            {
+                Environment.SetEnvironmentVariable("GAME_SERVER_URL", new GameServer(GameServer.FreePort()).Url);
+            }
+
+            GameScene.Build();
+            reader.Start();
+
+            Stopwatch clock = Stopwatch.StartNew();
+            long frame = 0;
+            while (!lines.IsCompleted)
+            {
+                string line;
+                while (lines.TryTake(out line))
+                {
+                    Deliver(line);
+                }
+
+                EngineLoop.Tick(kFrameTime);
+                ++frame;
+
+                int wait = (int)(frame * kFrameTime * 1000 - clock.ElapsedMilliseconds);
+                if (wait > 0)
+                {
+                    Thread.Sleep(wait);
+                }
+            }
+
+            Application.Quit();
+            return 0;
+        }
+
+        public static void Deliver(string line)
+        {
+            int colon = line.IndexOf(':');
+            if (colon < 0)
+            {
+                return;
+            }
+
+            GameObject target = GameObject.Find(line.Substring(0, colon).Trim());
+            string[] call = line.Substring(colon + 1).Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (target == null || call.Length == 0)
+            {
+                UnityEngine.Debug.LogWarningFormat("Nothing to click: {0}", line);
+                return;
+            }
+
+            if (call.Length > 1)
+            {
+                target.SendMessage(call[0], call[1]);
+            }
+            else
+            {
+                target.SendMessage(call[0]);
+            }
+        }
+    }
+}

@@ -1,0 +1,4 @@
+public class EvntPlayerInvincible : GameEvent
+{
+    public bool Invincible = false;
+}

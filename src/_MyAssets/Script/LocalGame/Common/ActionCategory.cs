@@ -1,0 +1,9 @@
+namespace Common
+{
+    public enum ActionCategory
+    {
+        Attention,
+        Devastator,
+        Criminal
+    }
+}

@@ -1,0 +1,10 @@
+namespace Common
+{
+    public enum DeliveryRewardType
+    {
+        Vehicle,
+        StudioEquipment,
+        Star,
+        Like
+    }
+}

@@ -1,0 +1,10 @@
+namespace Common
+{
+    public enum ECitizenType
+    {
+        Player,
+        PeacefulCitizen,
+        HostileCitizen,
+        Police
+    }
+}

@@ -1,0 +1,10 @@
+namespace Common
+{
+    public enum FloorType
+    {
+        None,
+        Road,
+        Desert,
+        Grassland
+    }
+}

@@ -1,0 +1,9 @@
+namespace Common
+{
+    public enum GamePhaseType
+    {
+        None,
+        Lobby,
+        InGame
+    }
+}

@@ -1,0 +1,10 @@
+namespace Common
+{
+    public enum InGamePhaseType
+    {
+        None,
+        Ready,
+        InProgress,
+        GameOver
+    }
+}

@@ -1,0 +1,9 @@
+namespace Common
+{
+    public enum ItemType
+    {
+        Like,
+        Star,
+        Viewer
+    }
+}

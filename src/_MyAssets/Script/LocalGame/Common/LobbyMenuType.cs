@@ -1,0 +1,11 @@
+namespace Common
+{
+    public enum LobbyMenuType
+    {
+        None,
+        Garage,
+        Studio,
+        Delivery,
+        VehicleShop
+    }
+}

@@ -1,0 +1,11 @@
+namespace Common
+{
+    public enum MoneySourceType
+    {
+        None,
+        ActionProgress,
+        MapItem,
+        Viewer,
+        Skill
+    }
+}

@@ -1,0 +1,8 @@
+namespace Common.ObjectModel
+{
+    public enum CitizenAreaType
+    {
+        Circle,
+        Box
+    }
+}

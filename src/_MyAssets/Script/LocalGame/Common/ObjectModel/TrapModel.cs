@@ -1,0 +1,6 @@
+namespace Common.ObjectModel
+{
+    public class TrapModel : WorldObjectModel
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Common
+{
+    public enum SEQSortMode
+    {
+        Set,
+        Category
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// Starts the game as player/ does, in a save folder of its own, and counts what the engine logs as errors.
+    /// </summary>
+    public class GameRun : IDisposable
+    {
+        public readonly string SaveFolder;
+        public readonly List<string> Errors = new List<string>();
+
+        public GameRun() : this(Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N")))
+        {
+        }
+
+        public GameRun(string saveFolder)
+        {
+            SaveFolder = saveFolder;
+            Directory.CreateDirectory(SaveFolder);
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", SaveFolder);
+            EngineLoop.Reset();
+            Application.logMessageReceived += OnLog;
+        }
+
+        public void Start()
+        {
+            Player.GameScene.Build();
+            Run(10);
+        }
+
+        public void Run(int frames)
+        {
+            EngineLoop.Run(frames, 1.0f / 60.0f);
+        }
+
+        public void Seconds(float seconds)
+        {
+            Run((int)(seconds * 60.0f) + 1);
+        }
+
+        private void OnLog(string condition, string stackTrace, LogType type)
+        {
+            if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert)
+            {
+                Errors.Add(condition + "\n" + stackTrace);
+            }
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            EngineLoop.Reset();
+        }
+    }
+}

@@ -1,0 +1,456 @@
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class RunTests
+    {
+        static void Deliver(GameRun run, string line)
+        {
+            Player.Program.Deliver(line);
+            run.Run(1);
+        }
+
+        static void RunUntil(GameRun run, System.Func<bool> done, float max_seconds)
+        {
+            for (int i = 0; i < max_seconds * 60 && !done(); ++i)
+            {
+                run.Run(1);
+            }
+            Assert.True(done());
+        }
+
+        // The money particle reaching the top bar: what GameManager counts as earned.
+        static void ObtainMoney(Common.MoneyType type, Common.MoneySourceType source, int amount)
+        {
+            EvntGameObtainMoneyParticle e = EventManager.Instance.GetEvent<EvntGameObtainMoneyParticle>();
+            e.Type = type;
+            e.SourceType = source;
+            e.Amount = amount;
+            EventManager.Instance.QueueEvent(e);
+        }
+
+        [Fact]
+        public void ARunGoesFromTheLobbyStartOnAirToGameOverAndBackWithTheEarningsSaved()
+        {
+            string folder;
+            int kept_star;
+            int kept_like;
+
+            using (GameRun run = new GameRun())
+            {
+                folder = run.SaveFolder;
+                run.Start();
+                VehicleTests.RegisterPlayerVehicle(null);
+
+                List<string> flow = new List<string>();
+                List<EvntGameInGameReadyProcess> ready = new List<EvntGameInGameReadyProcess>();
+                List<EvntGameStarChat> chats = new List<EvntGameStarChat>();
+                List<EvntGameObtainMoney> money = new List<EvntGameObtainMoney>();
+                List<int> crime_levels = new List<int>();
+                List<EvntGameUpdateViewerIncrement> increments = new List<EvntGameUpdateViewerIncrement>();
+                EventManager.Instance.AddListener<EvntGameStartProcess>(e => flow.Add("start " + e.Phase));
+                EventManager.Instance.AddListener<EvntGameOver>(e => flow.Add("game over " + e.ViewerCount));
+                EventManager.Instance.AddListener<EvntGameEndRedeemProcess>(e => flow.Add("redeemed"));
+                EventManager.Instance.AddListener<EvntGameReturnToLobbyProcess>(e => flow.Add("lobby " + e.Phase));
+                EventManager.Instance.AddListener<EvntGameInGameReadyProcess>(e => ready.Add(e));
+                EventManager.Instance.AddListener<EvntGameStarChat>(e => chats.Add(e));
+                EventManager.Instance.AddListener<EvntGameObtainMoney>(e => money.Add(e));
+                EventManager.Instance.AddListener<EvntGameCrimeLevel>(e => crime_levels.Add(e.Level));
+                EventManager.Instance.AddListener<EvntGameUpdateViewerIncrement>(e => increments.Add(e));
+
+                GameObject lobby = GameObject.Find("/Canvas/Lobby");
+                Transform ingame = GameObject.Find("/Canvas").transform.Find("InGame");
+                Assert.True(lobby.activeSelf);
+                Assert.False(ingame.gameObject.activeSelf);
+
+                // The platform panel's start button: fade in, the vehicle and world are set up, then the run begins.
+                Deliver(run, "/UIManager: StartGame");
+                RunUntil(run, () => flow.Contains("start Done"), 3f);
+                Assert.Equal(new[] { "start Start", "start Done" }, flow);
+                Assert.Equal(Common.GamePhaseType.InGame, CoreManager.Instance.Phase);
+                run.Run(2);
+                Assert.Equal(Common.InGamePhaseType.Ready, GameManager.Instance.Phase);
+                Assert.False(lobby.activeSelf);
+                Assert.True(ingame.gameObject.activeSelf);
+                GameObject vehicle = GameManager.Instance.PlayerVehicle;
+                Assert.NotNull(vehicle);
+                Assert.Equal(GameObject.Find("/BaseCamp/Start Location").transform.position, vehicle.transform.position);
+
+                // Ready countdown of 7 seconds, then on air.
+                Rigidbody body = vehicle.GetComponent<Rigidbody>();
+                body.velocity = vehicle.transform.forward * 20f;
+                RunUntil(run, () => GameManager.Instance.Phase == Common.InGamePhaseType.InProgress, 8f);
+                run.Run(1);
+                Assert.Equal(EvntGameInGameReadyProcess.PhaseType.Start, ready[0].Phase);
+                Assert.Contains(ready, e => e.Phase == EvntGameInGameReadyProcess.PhaseType.InProgress && e.InProgressTime > 6f);
+                Assert.Contains(ready, e => e.Phase == EvntGameInGameReadyProcess.PhaseType.InProgress && e.InProgressTime < 1f);
+                Assert.Equal(EvntGameInGameReadyProcess.PhaseType.End, ready[ready.Count - 1].Phase);
+                Assert.InRange(GameManager.Instance.GameTime, 0f, 0.05f);
+
+                // On air: game time, mileage, the crime score rising with time, viewers growing by the platform's increment.
+                vehicle.transform.position += new Vector3(50f, 0f, 0f);
+                run.Seconds(21f);
+                Assert.InRange(GameManager.Instance.GameTime, 20.5f, 21.5f);
+                Assert.InRange(GameManager.Instance.Mileage, 49.9f, 50.1f);
+                Assert.Equal(new[] { 1, 2 }, crime_levels);
+                Assert.Equal(2, GameManager.Instance.CrimeLevel);
+                Assert.Equal(2, increments.Count);
+                Assert.Equal(1f, increments[0].Variation);
+                Assert.Equal(2f, GameManager.Instance.ViewerIncrement);
+                Assert.InRange(GameManager.Instance.CurrentViewerCount, 9, 12);
+
+                // A star chat: once shown, its stars fly to the top bar and count as the viewers' income.
+                GameManager.Instance.AddStaDebug();
+                run.Run(2);
+                EvntGameStarChat chat = Assert.Single(chats);
+                EvntGameStarChatDisplayed shown = EventManager.Instance.GetEvent<EvntGameStarChatDisplayed>();
+                shown.Identifier = chat.Identifier;
+                EventManager.Instance.QueueEvent(shown);
+                run.Run(2);
+                EvntGameObtainMoney star = Assert.Single(money, e => e.Type == Common.MoneyType.Star);
+                Assert.Equal(Common.MoneySourceType.Viewer, star.MoneySource);
+                Assert.Equal(chat.Count, star.Amount);
+                ObtainMoney(Common.MoneyType.Star, Common.MoneySourceType.Viewer, star.Amount);
+
+                // Wrecking a tree is a crime and earns likes.
+                EvntGameDestroyCityObject tree = EventManager.Instance.GetEvent<EvntGameDestroyCityObject>();
+                tree.Type = Common.CityObjectType.Common_Tree;
+                tree.Killer = vehicle;
+                EventManager.Instance.QueueEvent(tree);
+                run.Run(2);
+                EvntGameObtainMoney like = Assert.Single(money, e => e.Type == Common.MoneyType.Like);
+                Assert.True(like.Amount > 0);
+                ObtainMoney(Common.MoneyType.Like, Common.MoneySourceType.None, like.Amount);
+                run.Run(2);
+                Assert.Equal(chat.Count, GameManager.Instance.CurrentStarCount);
+                Assert.Equal(chat.Count, GameManager.Instance.StarIncomeViewer);
+                Assert.Equal(like.Amount, GameManager.Instance.CurrentLikeCount);
+
+                // Pause stops the clock, resume restarts it.
+                Deliver(run, "/UIManager: PauseGame");
+                float paused_at = GameManager.Instance.GameTime;
+                run.Seconds(2f);
+                Assert.False(GameManager.Instance.IsPlaying);
+                Assert.Equal(paused_at, GameManager.Instance.GameTime);
+                Assert.True(GameObject.Find("/Canvas/InGame/Pause Screen").activeSelf);
+                Deliver(run, "/UIManager: ResumeGame");
+                run.Seconds(1f);
+                Assert.True(GameManager.Instance.IsPlaying);
+                Assert.True(GameManager.Instance.GameTime > paused_at);
+
+                // Wrecked: the vehicle's health runs out, the run ends and the result shows what it keeps.
+                GameObject result = ingame.Find("Result").gameObject;
+                TextMeshProUGUI star_text = VehicleTests.Child(result, "Panel/Star/Count").AddComponent<TextMeshProUGUI>();
+                TextMeshProUGUI like_text = VehicleTests.Child(result, "Panel/Like/Count").AddComponent<TextMeshProUGUI>();
+                EvntGameTrapDamage damage = EventManager.Instance.GetEvent<EvntGameTrapDamage>();
+                damage.Damage = 10000;
+                EventManager.Instance.QueueEvent(damage);
+                RunUntil(run, () => flow.Contains("redeemed"), 5f);
+                Assert.Equal(Common.InGamePhaseType.GameOver, GameManager.Instance.Phase);
+                Assert.Contains("game over " + GameManager.Instance.CurrentViewerCount, flow);
+                Assert.True(result.activeSelf);
+
+                // The platform takes its commission (Desert Local TV: 30%) from the stars.
+                kept_star = chat.Count - Mathf.FloorToInt(chat.Count * 0.3f);
+                kept_like = like.Amount;
+                Assert.Equal(kept_star.ToString("N0"), star_text.text);
+                Assert.Equal(kept_like.ToString("N0"), like_text.text);
+                Assert.Equal(kept_star, CoreManager.Instance.CurrentStar);
+                Assert.Equal(kept_like, CoreManager.Instance.CurrentLike);
+                Assert.False(CoreManager.Instance.IsRedeemProgress);
+
+                // The result's button returns to the lobby.
+                Deliver(run, "/UIManager: ReturnToLobby");
+                RunUntil(run, () => flow.Contains("lobby Done"), 3f);
+                run.Run(2);
+                Assert.Equal(Common.GamePhaseType.Lobby, CoreManager.Instance.Phase);
+                Assert.Equal(Common.InGamePhaseType.None, GameManager.Instance.Phase);
+                Assert.Null(GameManager.Instance.PlayerVehicle);
+                Assert.True(lobby.activeSelf);
+                Assert.False(ingame.gameObject.activeSelf);
+                Assert.False(result.activeSelf);
+                Assert.Empty(run.Errors);
+            }
+
+            using (GameRun run = new GameRun(folder))
+            {
+                run.Start();
+                Assert.Equal(kept_star, CoreManager.Instance.CurrentStar);
+                Assert.Equal(kept_like, CoreManager.Instance.CurrentLike);
+            }
+        }
+
+        static T Add<T>(GameObject root, string path) where T : Component
+        {
+            return VehicleTests.Child(root, path).AddComponent<T>();
+        }
+
+        static string Text(GameObject root, string path)
+        {
+            return root.transform.Find(path).GetComponent<TextMeshProUGUI>().text;
+        }
+
+        [Fact]
+        public void TheInRunScreensFollowTheRunAndShowWhatItsEventsCarry()
+        {
+            using (GameRun run = new GameRun())
+            {
+                // The money particle the pool pre-loads when the scene starts.
+                GameObject particle = new GameObject("Money_Particle_01", typeof(RectTransform));
+                particle.SetActive(false);
+                particle.AddComponent<EventController>();
+                particle.AddComponent<InGameMoneyParticle>();
+                Add<UnityEngine.UI.Image>(particle, "Icon");
+                EngineLoop.RegisterAsset("Prefabs/UI/Money_Particle_01", particle);
+
+                // The screens the scene holds under /Canvas/InGame, with the children they look up.
+                Player.GameScene.Build();
+                GameObject ingame = GameObject.Find("/Canvas/InGame");
+                GameObject top_bar = VehicleTests.Child(ingame, "Top Bar");
+                foreach (string path in new[] { "Left/Logo/Name", "Right/Star/Count", "Right/Like/Count", "Game Time" })
+                {
+                    Add<TextMeshProUGUI>(top_bar, path);
+                }
+                Add<RectTransform>(top_bar, "Right/Star/Icon");
+                Add<RectTransform>(top_bar, "Right/Like/Icon");
+                top_bar.AddComponent<InGameTopBar>();
+
+                GameObject viewer = VehicleTests.Child(top_bar, "Left/Viewer Count");
+                Add<TextMeshProUGUI>(viewer, "Count");
+                Add<TextMeshProUGUI>(viewer, "Increment");
+                viewer.AddComponent<InGameViewerCount>();
+
+                GameObject crime = VehicleTests.Child(ingame, "Crime Meter");
+                Sprite on = new Sprite();
+                Sprite off = new Sprite();
+                for (int i = 1; i <= 6; ++i)
+                {
+                    Add<UnityEngine.UI.Image>(crime, i.ToString());
+                }
+                crime.AddComponent<InGameCrimeMeter>().StarIcons = new[] { on, off };
+
+                GameObject health = VehicleTests.Child(ingame, "Health Bar");
+                UnityEngine.UI.Image health_gauge = Add<UnityEngine.UI.Image>(health, "Current");
+                Add<TextMeshProUGUI>(health, "Text");
+                health.AddComponent<InGameHealthBar>();
+
+                GameObject start_message = VehicleTests.Child(ingame, "Start Message");
+                GameObject countdown = Add<TextMeshProUGUI>(start_message, "Countdown").gameObject;
+                GameObject live = VehicleTests.Child(start_message, "Live");
+                start_message.AddComponent<InGameStartMessage>();
+
+                GameObject arrest = VehicleTests.Child(GameObject.Find("/Canvas 3D"), "Arrest Indicator");
+                GameObject indicator = Add<TextMeshProUGUI>(arrest, "Indicator/Counter").transform.parent.gameObject;
+                arrest.AddComponent<GUIArrestIndicator>();
+
+                run.Run(10);
+                VehicleTests.RegisterPlayerVehicle(null);
+                CoreManager.Instance.RegisterInitialUserName("Streamer", null);
+
+                // The run starts: every screen is shown and reset.
+                Deliver(run, "/UIManager: StartGame");
+                RunUntil(run, () => GameManager.Instance.Phase == Common.InGamePhaseType.Ready, 3f);
+                run.Run(2);
+                foreach (GameObject screen in new[] { top_bar, viewer, crime, health, start_message })
+                {
+                    Assert.True(screen.activeInHierarchy, screen.name);
+                }
+                Assert.Equal("Streamer", Text(top_bar, "Left/Logo/Name"));
+                Assert.Equal("0", Text(top_bar, "Right/Like/Count"));
+                Assert.Equal("+0.0/s", Text(viewer, "Increment"));
+                int max_hp = GameLogicUtility.CalculateMaxHP();
+                Assert.Equal(max_hp + " / " + max_hp, Text(health, "Text"));
+                Assert.False(indicator.activeSelf);
+
+                // The countdown shows the last five seconds, then the broadcast is live.
+                GameObject vehicle = GameManager.Instance.PlayerVehicle;
+                vehicle.GetComponent<Rigidbody>().velocity = vehicle.transform.forward * 20f;
+                RunUntil(run, () => countdown.activeSelf, 8f);
+                Assert.InRange(7f - GameManager.Instance.GameTime, 0f, 7f);
+                Assert.False(live.activeSelf);
+                RunUntil(run, () => live.activeSelf, 9f);
+                Assert.False(countdown.activeSelf);
+
+                // Viewers, their increment, the crime level and the game time as the run goes on.
+                run.Seconds(12f);
+                Assert.Equal("+1.0/s", Text(viewer, "Increment"));
+                Assert.Equal(GameManager.Instance.CurrentViewerCount.ToString("N0"), Text(viewer, "Count"));
+                run.Seconds(7f);
+                Assert.Equal(2, GameManager.Instance.CrimeLevel);
+                Assert.Same(on, crime.transform.Find("2").GetComponent<UnityEngine.UI.Image>().sprite);
+                Assert.Same(off, crime.transform.Find("3").GetComponent<UnityEngine.UI.Image>().sprite);
+                Deliver(run, "/UIManager: PauseGame");
+                run.Run(2);
+                System.TimeSpan time = System.TimeSpan.FromSeconds(GameManager.Instance.GameTime);
+                Assert.Equal(string.Format("{0:D2}:{1:D2}", time.Minutes, time.Seconds), Text(top_bar, "Game Time"));
+                Deliver(run, "/UIManager: ResumeGame");
+
+                // Likes fly from the wrecked tree to the top bar and are counted there.
+                EvntGameDestroyCityObject tree = EventManager.Instance.GetEvent<EvntGameDestroyCityObject>();
+                tree.Type = Common.CityObjectType.Common_Tree;
+                tree.Killer = vehicle;
+                EventManager.Instance.QueueEvent(tree);
+                RunUntil(run, () => GameManager.Instance.CurrentLikeCount > 0, 5f);
+                run.Seconds(1f);
+                Assert.Equal(GameManager.Instance.CurrentLikeCount.ToString("N0"), Text(top_bar, "Right/Like/Count"));
+
+                // Damage shows on the health bar.
+                EvntGameTrapDamage damage = EventManager.Instance.GetEvent<EvntGameTrapDamage>();
+                damage.Damage = 20;
+                EventManager.Instance.QueueEvent(damage);
+                run.Run(3);
+                Assert.Equal((max_hp - 20) + " / " + max_hp, Text(health, "Text"));
+                Assert.Equal((max_hp - 20) / (float)max_hp, health_gauge.fillAmount, 3);
+
+                // Stopping the car starts the arrest countdown; driving away cancels it.
+                vehicle.GetComponent<Rigidbody>().velocity = Vector3.zero;
+                RunUntil(run, () => indicator.activeSelf, 3f);
+                run.Run(2);
+                Assert.Contains(Text(arrest, "Indicator/Counter"), new[] { "3", "2" });
+                vehicle.GetComponent<Rigidbody>().velocity = vehicle.transform.forward * 20f;
+                vehicle.transform.position += new Vector3(0f, 0f, 30f);
+                RunUntil(run, () => !indicator.activeSelf, 3f);
+
+                // Game over hides the run's screens.
+                damage = EventManager.Instance.GetEvent<EvntGameTrapDamage>();
+                damage.Damage = 10000;
+                EventManager.Instance.QueueEvent(damage);
+                RunUntil(run, () => GameObject.Find("/Canvas/InGame/Result") != null, 5f);
+                foreach (GameObject screen in new[] { top_bar, viewer, crime, health, start_message })
+                {
+                    Assert.False(screen.activeSelf, screen.name);
+                }
+                Assert.Empty(run.Errors);
+            }
+        }
+
+        [Fact]
+        public void AStoppedVehicleIsArrestedAndTheRunEnds()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Start();
+                VehicleTests.RegisterPlayerVehicle(null);
+                List<EvntGameArresting.PhaseType> arresting = new List<EvntGameArresting.PhaseType>();
+                EventManager.Instance.AddListener<EvntGameArresting>(e => arresting.Add(e.Phase));
+                VehicleTests.StartRunToOnAir(run);
+                GameManager.Instance.PlayerVehicle.GetComponent<Rigidbody>().velocity = Vector3.zero;
+
+                // Slower than 20 km/h for a second: the police close in; three more seconds without getting away: arrested.
+                run.Seconds(1.5f);
+                Assert.Equal(new[] { EvntGameArresting.PhaseType.Start }, arresting);
+                run.Seconds(3f);
+                Assert.Equal(new[] { EvntGameArresting.PhaseType.Start, EvntGameArresting.PhaseType.Arrested }, arresting);
+                Assert.Equal(Common.InGamePhaseType.GameOver, GameManager.Instance.Phase);
+                Assert.Empty(run.Errors);
+            }
+        }
+
+        [Fact]
+        public void TheStartAndReturnHandlersOnlyActWhereTheRunAllows()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Start();
+                VehicleTests.RegisterPlayerVehicle(null);
+                int starts = 0;
+                int returns = 0;
+                EventManager.Instance.AddListener<EvntGameStartProcess>(e => starts++);
+                EventManager.Instance.AddListener<EvntGameReturnToLobbyProcess>(e => returns++);
+
+                // Nothing to return from in the lobby.
+                CoreManager.Instance.ReturnToLobby();
+                run.Run(2);
+                Assert.Equal(0, returns);
+
+                // A second press while the run is starting, or once it is on, starts nothing more.
+                CoreManager.Instance.StartGame();
+                CoreManager.Instance.StartGame();
+                VehicleTests.StartRunToOnAir(run);
+                CoreManager.Instance.StartGame();
+                run.Run(5);
+                Assert.Equal(2, starts);
+
+                // No return to the lobby before the game is over.
+                CoreManager.Instance.ReturnToLobby();
+                run.Run(5);
+                Assert.Equal(0, returns);
+                Assert.Equal(Common.GamePhaseType.InGame, CoreManager.Instance.Phase);
+                Assert.Empty(run.Errors);
+            }
+        }
+
+        [Fact]
+        public void TheDailyMissionCountsDuringTheRunAndKeepsItsProgress()
+        {
+            string folder;
+            using (GameRun run = new GameRun())
+            {
+                folder = run.SaveFolder;
+                run.Start();
+                CoreManager.Instance.MarkDoneUserBehaviour(Common.UserBehaviourCheckType.Tutorial_Ingame_Steering);
+
+                // A returning user whose mission of the day is ten near misses.
+                Newtonsoft.Json.Linq.JObject save = Newtonsoft.Json.Linq.JObject.Parse(PlayerPrefs.GetString("user_data"));
+                save["DailyMission"] = Newtonsoft.Json.Linq.JObject.FromObject(new Common.DailyMissionInfo { Category = 42, SubCategory = 1, Level = 1, RewardType = 1 });
+                PlayerPrefs.SetString("user_data", save.ToString());
+                PlayerPrefs.Save();
+            }
+
+            using (GameRun run = new GameRun(folder))
+            {
+                Player.GameScene.Build();
+                GameObject mission = VehicleTests.Child(GameObject.Find("/Canvas/InGame"), "Daily Mission");
+                Add<RectTransform>(mission, "Notification");
+                Add<TextMeshProUGUI>(mission, "Normal/Count");
+                UnityEngine.UI.Image gauge = Add<UnityEngine.UI.Image>(mission, "Normal/Gauge");
+                mission.AddComponent<InGameDailyMission>();
+                run.Run(10);
+                VehicleTests.RegisterPlayerVehicle(null);
+
+                List<Common.DailyMissionInfo> updates = new List<Common.DailyMissionInfo>();
+                EventManager.Instance.AddListener<EvntGameDailyMissionUpdate>(e => updates.Add(e.DailyMission));
+                VehicleTests.StartRunToOnAir(run);
+                run.Seconds(3f);
+                Assert.Equal("0/10", Text(mission, "Normal/Count"));
+
+                for (int i = 0; i < 4; ++i)
+                {
+                    EventManager.Instance.QueueEvent(EventManager.Instance.GetEvent<EvntVehicleNearMiss>());
+                }
+                run.Run(3);
+                Assert.Equal(new[] { 1, 2, 3, 4 }, updates.ConvertAll(e => e.CurrentCount));
+                Assert.Equal("4/10", Text(mission, "Normal/Count"));
+                Assert.Equal(0.4f, gauge.fillAmount, 3);
+
+                for (int i = 0; i < 7; ++i)
+                {
+                    EventManager.Instance.QueueEvent(EventManager.Instance.GetEvent<EvntVehicleNearMiss>());
+                }
+                run.Run(3);
+                Common.DailyMissionInfo info = CoreManager.Instance.GetDailyMissionInfo();
+                Assert.Equal(10, info.CurrentCount);
+                Assert.True(info.Complete);
+                Assert.Equal("10/10", Text(mission, "Normal/Count"));
+
+                // The run ends: the progress is saved with it.
+                EvntGameTrapDamage damage = EventManager.Instance.GetEvent<EvntGameTrapDamage>();
+                damage.Damage = 10000;
+                EventManager.Instance.QueueEvent(damage);
+                RunUntil(run, () => GameManager.Instance.GameOver, 5f);
+                run.Seconds(4f);
+                Assert.Empty(run.Errors);
+            }
+
+            using (GameRun run = new GameRun(folder))
+            {
+                run.Start();
+                Assert.True(CoreManager.Instance.GetDailyMissionInfo().Complete);
+                Assert.Equal(10, CoreManager.Instance.GetDailyMissionInfo().CurrentCount);
+            }
+        }
+    }
+}
