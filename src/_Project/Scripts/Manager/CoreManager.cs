@@ -79,7 +79,16 @@ public partial class CoreManager : MonoBehaviour
         SendInitialLoadingEvent(EvntGameInitialLoading.PhaseType.Start);
         yield return null;
 
-        LoadData();
+        bool new_user = LoadData();
+
+        // 처음 온 유저에게는 인트로를 보여 준다.
+        GUIIntro intro = FindObjectOfType<GUIIntro>();
+        if (new_user && intro != null)
+        {
+            yield return StartCoroutine(intro.IntroProcess());
+            intro.gameObject.SetActive(false);
+        }
+
         _phase = Common.GamePhaseType.Lobby;
 
         SendInitialLoadingEvent(EvntGameInitialLoading.PhaseType.End);
@@ -92,7 +101,8 @@ public partial class CoreManager : MonoBehaviour
         EventManager.Instance.QueueEvent(evt);
     }
 
-    private void LoadData()
+    // 새 유저면 true
+    private bool LoadData()
     {
         string json = PlayerPrefs.GetString(kUserDataKey, string.Empty);
         if (!string.IsNullOrEmpty(json))
@@ -105,7 +115,9 @@ public partial class CoreManager : MonoBehaviour
             _user = new UserData();
             _user.UUID = Guid.NewGuid().ToString();
             SaveData();
+            return true;
         }
+        return false;
     }
 
     public void SaveData()
