@@ -158,7 +158,7 @@ namespace Tests
             }
         }
 
-        [Fact(Skip = "The physics stand-in's raycasts hit nothing: GameManager.CheckFloor never finds a floor to spawn on.")]
+        [Fact]
         public void HostileCitizensSpawnAsTheCrimeLevelRises()
         {
             using (GameRun run = new GameRun())

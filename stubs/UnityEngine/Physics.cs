@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics (not the engine): bodies, colliders and joints hold values; queries find nothing (no simulation).
+// Stand-in for Unity's physics (not the engine): bodies, colliders and joints hold values; queries test against box and sphere colliders, nothing is simulated.
 using System;
 using System.Collections.Generic;
 
@@ -94,20 +94,112 @@ namespace UnityEngine
         public bool enabled { get { return _enabled; } set { _enabled = value; } }
         public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
         public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
+
+        internal virtual bool Cast(Vector3 origin, Vector3 direction, float maxDistance, Vector3 grow, out RaycastHit hit)
+        {
+            hit = new RaycastHit();
+            return false;
+        }
     }
 
     public class BoxCollider : Collider
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
+
+        public override Bounds bounds
+        {
+            get
+            {
+                Bounds b = new Bounds(transform.TransformPoint(center), Vector3.zero);
+                for (int i = 0; i < 8; i++)
+                {
+                    Vector3 corner = new Vector3((i & 1) == 0 ? -0.5f : 0.5f, (i & 2) == 0 ? -0.5f : 0.5f, (i & 4) == 0 ? -0.5f : 0.5f);
+                    b.Encapsulate(transform.TransformPoint(center + Vector3.Scale(size, corner)));
+                }
+                return b;
+            }
+        }
+
+        internal override bool Cast(Vector3 origin, Vector3 direction, float maxDistance, Vector3 grow, out RaycastHit hit)
+        {
+            hit = new RaycastHit();
+            Matrix4x4 toLocal = transform.LocalToWorld.inverse;
+            Vector3 o = toLocal.MultiplyPoint3x4(origin) - center;
+            Vector3 d = toLocal.MultiplyVector(direction);
+            Vector3 half = size * 0.5f + grow;
+            float near = float.MinValue;
+            float far = float.MaxValue;
+            int axis = 0;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Mathf.Abs(d[i]) < 1E-08f)
+                {
+                    if (Mathf.Abs(o[i]) > half[i])
+                    {
+                        return false;
+                    }
+                    continue;
+                }
+                float t1 = (-half[i] - o[i]) / d[i];
+                float t2 = (half[i] - o[i]) / d[i];
+                if (t1 > t2)
+                {
+                    float t = t1; t1 = t2; t2 = t;
+                }
+                if (t1 > near)
+                {
+                    near = t1;
+                    axis = i;
+                }
+                far = Mathf.Min(far, t2);
+            }
+            if (near > far || near <= 0f || near > maxDistance)
+            {
+                return false;
+            }
+            Vector3 normal = Vector3.zero;
+            normal[axis] = d[axis] > 0f ? -1f : 1f;
+            hit = new RaycastHit { collider = this, distance = near, point = origin + direction * near, normal = transform.rotation * normal };
+            return true;
+        }
     }
 
     public class SphereCollider : Collider
     {
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
+
+        private float WorldRadius
+        {
+            get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z))); }
+        }
+
+        public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.one * WorldRadius * 2f); } }
+
+        internal override bool Cast(Vector3 origin, Vector3 direction, float maxDistance, Vector3 grow, out RaycastHit hit)
+        {
+            hit = new RaycastHit();
+            Vector3 c = transform.TransformPoint(center);
+            float r = WorldRadius + Mathf.Max(grow.x, Mathf.Max(grow.y, grow.z));
+            Vector3 m = origin - c;
+            float b = Vector3.Dot(m, direction);
+            float disc = b * b - (m.sqrMagnitude - r * r);
+            if (disc < 0f)
+            {
+                return false;
+            }
+            float t = -b - Mathf.Sqrt(disc);
+            if (t <= 0f || t > maxDistance)
+            {
+                return false;
+            }
+            Vector3 point = origin + direction * t;
+            hit = new RaycastHit { collider = this, distance = t, point = point, normal = (point - c).normalized };
+            return true;
+        }
     }
 
     public class CapsuleCollider : Collider
@@ -301,53 +393,73 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = -5;
 
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+        private static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, Vector3 grow)
+        {
+            List<RaycastHit> hits = new List<RaycastHit>();
+            direction = direction.normalized;
+            foreach (Object o in EngineLoop.FindObjects(typeof(Collider)))
+            {
+                Collider c = (Collider)o;
+                RaycastHit hit;
+                if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && c.Cast(origin, direction, maxDistance, grow, out hit))
+                {
+                    hits.Add(hit);
+                }
+            }
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return hits;
+        }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction) { return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Raycast(origin, direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
+        private static int Fill(List<RaycastHit> hits, RaycastHit[] results)
+        {
+            int count = Mathf.Min(hits.Count, results.Length);
+            hits.CopyTo(0, results, 0, count);
+            return count;
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            List<RaycastHit> hits = Cast(origin, direction, maxDistance, layerMask, Vector3.zero);
+            hitInfo = hits.Count > 0 ? hits[0] : new RaycastHit();
+            return hits.Count > 0;
+        }
+
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
         {
             return Raycast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers);
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
-        {
-            hitInfo = new RaycastHit();
-            return false;
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
-        {
-            return Raycast(origin, direction, out hitInfo, maxDistance, layerMask);
-        }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
-        {
-            return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
-        }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
 
-        public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance, int layerMask) { return 0; }
-        public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance) { return 0; }
-        public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance, int layerMask) { return 0; }
-        public static int RaycastNonAlloc(Ray ray, RaycastHit[] results) { return 0; }
+        public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance, int layerMask)
+        {
+            return Fill(Cast(origin, direction, maxDistance, layerMask, Vector3.zero), results);
+        }
+
+        public static int RaycastNonAlloc(Ray ray, RaycastHit[] results)
+        {
+            return RaycastNonAlloc(ray.origin, ray.direction, results, Mathf.Infinity, DefaultRaycastLayers);
+        }
 
         public static int BoxCastNonAlloc(Vector3 center, Vector3 halfExtents, Vector3 direction, RaycastHit[] results, Quaternion orientation, float maxDistance, int layerMask)
         {
-            return 0;
+            return Fill(Cast(center, direction, maxDistance, layerMask, halfExtents), results);
         }
-        public static int BoxCastNonAlloc(Vector3 center, Vector3 halfExtents, Vector3 direction, RaycastHit[] results, Quaternion orientation, float maxDistance)
+
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
         {
-            return 0;
+            List<Collider> found = new List<Collider>();
+            foreach (Object o in EngineLoop.FindObjects(typeof(Collider)))
+            {
+                Collider c = (Collider)o;
+                if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius)
+                {
+                    found.Add(c);
+                }
+            }
+            return found.ToArray();
         }
 
-        public static bool CheckSphere(Vector3 position, float radius) { return false; }
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask) { return false; }
+        public static bool CheckSphere(Vector3 position, float radius, int layerMask) { return OverlapSphere(position, radius, layerMask).Length > 0; }
 
-        public static Collider[] OverlapSphere(Vector3 position, float radius) { return new Collider[0]; }
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) { return new Collider[0]; }
-
-        public static void IgnoreCollision(Collider collider1, Collider collider2) { }
         public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore) { }
     }
 }

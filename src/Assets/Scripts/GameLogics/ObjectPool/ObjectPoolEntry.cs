@@ -22,7 +22,7 @@ public class ObjectPoolEntry : MonoBehaviour
     {
         if (parent != null)
         {
-            transform.SetParent(parent, false);
+            transform.SetParent(parent);
         }
 
         if (_ec != null)
