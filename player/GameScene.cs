@@ -18,6 +18,7 @@ namespace Player
             new GameObject("ObjectPoolManager").AddComponent<ObjectPoolManager>();
             new GameObject("WorldManager").AddComponent<WorldManager>();
             new GameObject("IAPManager").AddComponent<IAPManager>();
+            VehiclePrefabs.RegisterAll();
 
             // Roots looked up by path.
             GameObject gameObjects = new GameObject("Game Objects");

@@ -229,8 +229,9 @@ public class ItemSpawnSpotController : ObjectPoolEntry
 
         FloatingItemController ctrl = _item.GetComponent<FloatingItemController>();
         if (ctrl != null && ctrl.Identifier == e.Identifier)
+        {
             _item = null;
-
-        _comsumed = true;
+            _comsumed = true;
+        }
     }
 }

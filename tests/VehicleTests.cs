@@ -14,34 +14,7 @@ namespace Tests
         // (built inactive so that only its instances wake).
         internal static void RegisterPlayerVehicle(string weapon_key)
         {
-            GDEVehicleData data = CoreManager.Instance.CurrentVehicleData;
-            GameObject root = new GameObject(data.prefab_id);
-            root.SetActive(false);
-            root.tag = "Player";
-            root.layer = LayerMask.NameToLayer("Player");
-            root.AddComponent<Rigidbody>();
-            root.AddComponent<EventController>();
-            root.AddComponent<PlayerVehicleController>().DataKey = data.Key;
-            root.AddComponent<PlayerVehicleWeapon>().DataKey = weapon_key;
-
-            Child(root, "Mesh/Body").AddComponent<MeshRenderer>();
-            foreach (string wheel in new[] { "WheelFL", "WheelFR", "WheelRL", "WheelRR" })
-            {
-                Child(root, "Mesh/" + wheel);
-                Child(root, "Colliders/" + wheel).AddComponent<WheelCollider>();
-            }
-            GameObject body = Child(root, "Colliders/Body");
-            body.tag = "Player";
-            body.layer = LayerMask.NameToLayer("Player");
-            body.AddComponent<BoxCollider>();
-            Child(root, "Weapon").transform.localPosition = new Vector3(0f, 1f, 2f);
-            Child(root, "CoM");
-            Child(root, "Effects/Damage Smoke");
-            Child(root, "Effects/Destroy Smoke");
-            Child(root, "Effects/Destroy Explosion");
-
-            EngineLoop.RegisterAsset("Prefabs/Vehicles/" + data.prefab_id + "/" + data.prefab_id, root);
-            root.SetActive(true);
+            Player.VehiclePrefabs.Register(CoreManager.Instance.CurrentVehicleData, weapon_key);
         }
 
         internal static GameObject Child(GameObject root, string path)
