@@ -19,16 +19,6 @@ namespace DarkTonic.MasterAudio
             return true;
         }
 
-        public static bool IsSoundGroupPlaying(string sType)
-        {
-            return _playing.Exists(sound => sound.Key == sType);
-        }
-
-        public static bool IsBusMuted(string busName)
-        {
-            return _mutedBuses.Contains(busName);
-        }
-
         public static bool PlaySound(string sType, float volumePercentage = 1f, float? pitch = null, float delaySoundTime = 0f, string variationName = null)
         {
             return Play(sType, null);
