@@ -15,6 +15,8 @@ namespace Player
             new GameObject("EventManager").AddComponent<EventManager>();
             new GameObject("CoreManager").AddComponent<CoreManager>();
             new GameObject("ResourceManager").AddComponent<ResourceManager>();
+            LobbyPrefabs.RegisterAll();
+            InGameScene.RegisterPrefabs();
             new GameObject("ObjectPoolManager").AddComponent<ObjectPoolManager>();
             new GameObject("WorldManager").AddComponent<WorldManager>();
             new GameObject("IAPManager").AddComponent<IAPManager>();
@@ -60,6 +62,7 @@ namespace Player
             Child(ingame, "Particles", typeof(RectTransform));
             Child(canvas, "Input");
             Child(canvas, "Black Screen", typeof(Image));
+            InGameScene.Build(ingame);
 
             new GameObject("UIManager").AddComponent<UIManager>();
             new GameObject("GameManager").AddComponent<GameManager>();

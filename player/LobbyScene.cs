@@ -1,12 +1,13 @@
 using UnityEngine;
+using UnityEngine.UI;
 using TMPro;
 
 namespace Player
 {
     /// <summary>
     /// The lobby canvas's profile, vehicle and dialogue screens as the scene holds them: the user name, status, daily
-    /// mission, money and vehicle information panels, the garage's game-ready button, the shop's pages, the modal
-    /// dialogue and the lobby tutorial. Built before UIManager, which looks them up.
+    /// mission, money and vehicle information panels, the garage's vehicle list and game-ready button, the shop's pages,
+    /// the modal dialogue and the lobby tutorial. Built before UIManager, which looks them up.
     /// </summary>
     public static class LobbyScene
     {
@@ -58,6 +59,9 @@ namespace Player
             info.gameObject.AddComponent<LobbyVehicleInformation>();
 
             LobbyPlatformScene.Make(lobby, "Garage/Panel/Game Ready:B").gameObject.AddComponent<LobbyGameReadyButton>();
+            Transform vehicles = LobbyPlatformScene.Make(lobby, "Garage/Panel/Vehicle Selection/Selection:S");
+            vehicles.GetComponent<ScrollRect>().content = (RectTransform)LobbyPlatformScene.Make(vehicles, "Contents");
+            vehicles.parent.gameObject.AddComponent<LobbyVehicleSelection>();
             LobbyPlatformScene.Make(lobby, "Shop/Panel/Pages/0", "Shop/Panel/Pages/1", "Shop/Panel/Pages/2");
             Hide(lobby, "Shop/Panel");
 

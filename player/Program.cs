@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace Player
 {
@@ -80,6 +81,11 @@ namespace Player
             if (call.Length > 1)
             {
                 target.SendMessage(call[0], call[1]);
+            }
+            else if (call[0] == "OnPointerClick")
+            {
+                // A tap on a button or list entry: the event system hands the handler the pointer's data.
+                target.SendMessage(call[0], new PointerEventData(EventSystem.current));
             }
             else
             {

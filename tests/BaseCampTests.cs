@@ -11,8 +11,7 @@ namespace Tests
 {
     /// <summary>
     /// The base camp: its rooms follow the lobby menu, the studio's equipment, the deliveries, the vehicle shop and the
-    /// rental shop. The pooled prefabs (booths, models, equipment, boxes, list entries) are handed in as the game ships them;
-    /// the rooms' animation events are raised on the base camp's EventController as its animators would.
+    /// rental shop. The rooms' animation events are raised on the base camp's EventController as its animators would.
     /// </summary>
     public class BaseCampTests : IDisposable
     {
@@ -26,9 +25,7 @@ namespace Tests
         [Fact]
         public void TheLobbyMenuMovesTheBaseCampToTheMatchingRoom()
         {
-            RegisterPrefab("Prefabs/Lobby/Brand_Booth_Devils", typeof(ObjectPoolEntry));
             Player.GameScene.Build();
-            RegisterVehicleModels();
             _run.Seconds(2f);
 
             // The lobby opens on the garage with the current vehicle's brand booth.
@@ -65,9 +62,6 @@ namespace Tests
                 { "UUID", "camp" },
                 { "OwnedSEQs", new JArray(SEQ("seq_chair_classic_b_01", true), SEQ("seq_cabinet_classic_b_01", false), SEQ("seq_chair_nature_01", false)) }
             });
-            RegisterEntryPrefabs();
-            RegisterPrefab("Prefabs/Studio Equipments/Chair_ClassicB_01", typeof(StudioEquipment));
-            RegisterPrefab("Prefabs/Studio Equipments/Cabinet_ClassicB_01", typeof(StudioEquipment));
             Player.GameScene.Build();
             _run.Seconds(2f);
             Player.Program.Deliver("/UIManager: MoveToBroadcasting");
@@ -131,7 +125,6 @@ namespace Tests
             _run.Dispose();
             using (GameRun again = new GameRun(folder))
             {
-                RegisterPrefab("Prefabs/Studio Equipments/Chair_ClassicB_01", typeof(StudioEquipment));
                 again.Start();
                 Assert.Equal(new[] { "seq_chair_classic_b_01" }, CoreManager.Instance.ActivatedSingleSEQs);
                 Assert.Equal(1, ActiveChildren(Room("Studio/Equipments/Chair")));
@@ -151,10 +144,7 @@ namespace Tests
                     Reward(Common.DeliveryRewardType.Vehicle, Common.Rarity.Epic, "vhc_Tracer_01", 0),
                     Reward(Common.DeliveryRewardType.Like, Common.Rarity.Common, "", 500)) }
             });
-            RegisterPrefab("Prefabs/Lobby/Delivery_Money_Star_01", typeof(DeliveryRewardMoney));
-            RegisterPrefab("Prefabs/Lobby/Delivery_Money_Like_01", typeof(DeliveryRewardMoney));
             Player.GameScene.Build();
-            RegisterVehicleModels();
             _run.Seconds(2f);
             EventController animations = GameObject.Find("/BaseCamp").GetComponent<EventController>();
 
@@ -232,16 +222,7 @@ namespace Tests
         public void TheVehicleShopsGachaBoxOpensToAnOwnedVehicleAndTheRentalShopRentsOne()
         {
             Save(new JObject { { "UUID", "camp" }, { "Star", 500 } });
-            foreach (string rarity in new[] { "Common", "Rare", "Epic", "Legendary", "Myth" })
-            {
-                RegisterPrefab("Prefabs/Lobby/Gacha_Box_" + rarity, typeof(GachaBox));
-            }
-            foreach (string brand in new[] { "Devils", "Angels", "Retro", "Yummys", "Bigfoot", "Beyonds", "Rental_Shop" })
-            {
-                RegisterPrefab("Prefabs/Lobby/Brand_Booth_" + brand, typeof(ObjectPoolEntry));
-            }
             Player.GameScene.Build();
-            RegisterVehicleModels();
             _run.Seconds(2f);
             EventController animations = GameObject.Find("/BaseCamp").GetComponent<EventController>();
             Player.Program.Deliver("/UIManager: MoveToVehicleShop");
@@ -361,7 +342,7 @@ namespace Tests
             Assert.Empty(_run.Errors);
         }
 
-        // ---- the save a previous session left, the prefabs the pool loads, and the base camp's rooms ----
+        // ---- the save a previous session left, and the base camp's rooms ----
 
         private static void Save(JObject user)
         {
@@ -376,46 +357,6 @@ namespace Tests
         private static JObject Reward(Common.DeliveryRewardType type, Common.Rarity rarity, string key, int count)
         {
             return new JObject { { "RewardType", (int)type }, { "Rarity", (int)rarity }, { "RewardDataKey", key }, { "Count", count }, { "Picked", false } };
-        }
-
-        private static void RegisterPrefab(string path, Type component)
-        {
-            GameObject prefab = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
-            new GameObject("Mesh").transform.SetParent(prefab.transform, false);
-            prefab.AddComponent(component);
-            EngineLoop.RegisterAsset(path, prefab);
-        }
-
-        // Every vehicle model the pool knows, as a lobby model.
-        private static void RegisterVehicleModels()
-        {
-            List<string> keys;
-            GDEDataManager.GetAllDataKeysBySchema("ObjectPool", out keys);
-            foreach (string key in keys)
-            {
-                GDEObjectPoolData data = new GDEObjectPoolData(key);
-                if (data.prefab_path != null && data.prefab_path.StartsWith("Prefabs/Vehicles/"))
-                {
-                    RegisterPrefab(data.prefab_path, typeof(LobbyModel));
-                }
-            }
-        }
-
-        private static void RegisterEntryPrefabs()
-        {
-            foreach (string name in new[] { "SEQ_Set_Selection_Entry", "SEQ_Category_Selection_Entry", "SEQ_Selection_Entry" })
-            {
-                GameObject prefab = new GameObject(name, typeof(RectTransform), typeof(Button));
-                foreach (string child in new[] { "Icon", "Rarity" })
-                {
-                    new GameObject(child, typeof(RectTransform), typeof(Image)).transform.SetParent(prefab.transform, false);
-                }
-                foreach (string child in new[] { "New", "Locked", "Equipped" })
-                {
-                    new GameObject(child, typeof(RectTransform)).transform.SetParent(prefab.transform, false);
-                }
-                EngineLoop.RegisterAsset("Prefabs/UI/" + name, prefab);
-            }
         }
 
         private static Transform Room(string path)

@@ -59,6 +59,16 @@ namespace Tests
             return car;
         }
 
+        // A pooled prefab as Resources would load it: inactive, with its events and the given component.
+        static T Prefab<T>(string path) where T : Component
+        {
+            GameObject prefab = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+            prefab.SetActive(false);
+            prefab.AddComponent<EventController>();
+            EngineLoop.RegisterAsset(path, prefab);
+            return prefab.AddComponent<T>();
+        }
+
         static Collider PlayerBody()
         {
             return GameManager.Instance.VehicleTransform.Find("Colliders/Body").GetComponent<Collider>();
@@ -81,10 +91,20 @@ namespace Tests
                     EngineLoop.RegisterAsset("Prefabs/Projectiles/" + shell, prefab);
                 }
 
+                Prefab<BulletController>("Prefabs/Projectiles/HC_Sniper_Bullet_01").CitizenProjectile = true;
+                HCMissile missile_prefab = Prefab<HCMissile>("Prefabs/Projectiles/HC_Missile_01");
+                missile_prefab.DataKey = "prj_HC_Missile_01";
+                missile_prefab.CitizenProjectile = true;
+                SniperRedDotController red_dot_prefab = Prefab<SniperRedDotController>("Prefabs/Effects/Sniper_Red_Dot_01");
+                red_dot_prefab.gameObject.AddComponent<RectTransform>();
+                VehicleTests.Child(red_dot_prefab.gameObject, "Red Dot").AddComponent<UnityEngine.UI.Image>();
+
                 run.Start();
                 // The run keeps the player moving (or it is arrested), so the shells land ahead of it: a wide blast.
                 new GDEProjectileData("prj_HC_BouncingBomb_01").float_2 = 50f;
+                CoreManager.Instance.CurrentVehicleData.max_health = 500;
                 VehicleTests.RegisterPlayerVehicle(null);
+                VehicleTests.Floor();
 
                 List<EvntPlayerUpdateHealth> health = new List<EvntPlayerUpdateHealth>();
                 List<EvntCitizenDead> dead = new List<EvntCitizenDead>();
@@ -121,7 +141,66 @@ namespace Tests
                 Assert.True((heli.transform.position - target).magnitude < heli_distance - 20f);
                 Assert.Contains(health, e => e.HealthType == Common.HealthType.Damage_Explosion && e.Variation < 0);
                 tower.SetActive(false);
+                vehicle.GetComponent<Rigidbody>().velocity = vehicle.forward * 10f;
                 run.Seconds(2f);
+
+                // A sniper behind the player locks on (red dot), loses it when the player turns away, locks on again and shoots.
+                GameObject sniper = Hostile("Police_Helicopter_02", target + new Vector3(0f, 10f, -30f));
+                HCSniperController aim = sniper.AddComponent<HCSniperController>();
+                aim.RotateLimitPitch = 60f;
+                aim.RotateLimitYaw = 60f;
+                aim.ShootTime = 1f;
+                aim.CoolDownTime = 0.5f;
+                aim.AngularSpeed = 720f;
+                VehicleTests.Child(sniper, "Mesh/Helicopter/Gun/Fire Hole");
+                List<EvntHCSniperAimInformation.PhaseType> aims = new List<EvntHCSniperAimInformation.PhaseType>();
+                EventManager.Instance.AddListener<EvntHCSniperAimInformation>(e => { if (e.Owner == sniper) aims.Add(e.Phase); });
+                Spawn(sniper, "hsl_Police_Helicopter_02");
+                Behaviour red_dot = Object.FindObjectOfType<SniperRedDotController>().transform.Find("Red Dot").GetComponent<UnityEngine.UI.Image>();
+
+                run.Run(3);
+                Assert.Equal(EvntHCSniperAimInformation.PhaseType.Start, aims[0]);
+                Assert.True(red_dot.enabled);
+                vehicle.rotation = Quaternion.Euler(0f, 90f, 0f);
+                run.Run(2);
+                vehicle.rotation = Quaternion.identity;
+                Assert.Equal(EvntHCSniperAimInformation.PhaseType.Cancel, aims[aims.Count - 1]);
+                Assert.False(red_dot.enabled);
+                aims.Clear();
+                run.Seconds(aim.CoolDownTime + 0.2f);
+                Assert.Equal(EvntHCSniperAimInformation.PhaseType.Start, aims[0]);
+                Assert.Contains(EvntHCSniperAimInformation.PhaseType.InProgress, aims);
+                Assert.True(red_dot.enabled);
+                run.Seconds(aim.ShootTime);
+                BulletController shot = System.Array.Find(Object.FindObjectsOfType<BulletController>(), b => b.Owner == sniper);
+                Assert.True(Vector3.Angle(shot.Velocity, vehicle.position - sniper.transform.position) < 10f);
+                shot.SendMessage("OnTriggerEnter", PlayerBody());
+                sniper.SetActive(false);
+                run.Run(2);
+                Assert.Contains(health, e => e.HealthType == Common.HealthType.Damage_Bullet && e.Variation < 0);
+
+                // A missile launcher fires at where the player is heading, on the ground; the player drives there and is hit.
+                GameObject launcher = Hostile("Police_Attack_Tower_02", target + new Vector3(0f, 10f, -30f));
+                HCMissileController launch = launcher.AddComponent<HCMissileController>();
+                launch.MissilesPerShot = 1;
+                launch.RateOfFire = 0.5f;
+                launch.CooldownTime = 5f;
+                launch.MinAttackRange = 10f;
+                launch.MaxAttackRange = 60f;
+                VehicleTests.Child(launcher, "Fire Hole");
+                Spawn(launcher, "hsl_Police_Attack_Tower_02");
+                run.Seconds(1.1f);
+                HCMissile missile = Object.FindObjectOfType<HCMissile>();
+                Assert.Equal(launcher, missile.Owner);
+                Assert.InRange(missile.Destination.z - target.z, 10f, 25f);
+                Assert.Equal(-0.05f, missile.Destination.y, 3);
+                int before_missile = player.Health;
+                vehicle.position = missile.Destination;
+                run.Seconds(1.5f);
+                Assert.False(missile.gameObject.activeSelf);
+                Assert.InRange(before_missile - player.Health, 15, 20);
+                launcher.SetActive(false);
+                vehicle.position = target;
 
                 // A police car with a crane: its tasks see the player in reach and swing.
                 GameObject car = PoliceCar(target + new Vector3(0f, 0f, -6f));
@@ -240,32 +319,167 @@ namespace Tests
             }
         }
 
+        // A hostile citizen with a body that triggers and blasts reach.
+        static HostileCitizen Victim(Vector3 position)
+        {
+            GameObject obj = Hostile("Police_Attack_Tower_01", position);
+            obj.AddComponent<Rigidbody>();
+            obj.AddComponent<BoxCollider>();
+            return Spawn(obj, "hsl_Police_Attack_Tower_01");
+        }
+
+        // A trap as its prefab holds it, before it wakes (its data is read on Awake): children are added, then Use.
+        static T Trap<T>(string data_key, Vector3 position) where T : TrapController
+        {
+            GameObject obj = new GameObject(typeof(T).Name);
+            obj.SetActive(false);
+            obj.transform.position = position;
+            obj.AddComponent<EventController>();
+            T trap = obj.AddComponent<T>();
+            trap.DataKey = data_key;
+            return trap;
+        }
+
+        static void Use(ObjectPoolEntry entry)
+        {
+            entry.gameObject.SetActive(true);
+            entry.OnUsed(null);
+        }
+
+        [Fact]
+        public void EachTrapActsOnThePlayerAndCitizensAsItsDataSays()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Start();
+                CoreManager.Instance.CurrentVehicleData.max_health = 500;
+                VehicleTests.RegisterPlayerVehicle(null);
+
+                List<EvntGameExplosion> explosions = new List<EvntGameExplosion>();
+                List<EvntGameDestroyCityObject> destroyed = new List<EvntGameDestroyCityObject>();
+                List<EvntPlayerPassTrap> passes = new List<EvntPlayerPassTrap>();
+                EventManager.Instance.AddListener<EvntGameExplosion>(e => explosions.Add(e));
+                EventManager.Instance.AddListener<EvntGameDestroyCityObject>(e => destroyed.Add(e));
+                EventManager.Instance.AddListener<EvntPlayerPassTrap>(e => passes.Add(e));
+
+                VehicleTests.StartRunDriving(run);
+                PlayerController player = GameObject.Find("/Game Objects/Player").GetComponent<PlayerController>();
+                VehicleController pvc = GameManager.Instance.VehicleController;
+                GameObject vehicle = GameManager.Instance.PlayerVehicle;
+                Collider body = PlayerBody();
+                Vector3 position = vehicle.transform.position;
+                float max_speed = pvc.MaxSpeed;
+                HostileCitizen victim = Victim(position + new Vector3(3f, 0f, 0f));
+                List<int> victim_health = new List<int>();
+                victim.GetComponent<EventController>().AddListener<EvntInternalUpdateHealth>(e => victim_health.Add(e.Health));
+
+                // A mine blows up under the player: a destroyed prop, a blast that hurts the player and the citizen beside it, and a stuck vehicle.
+                TrapExplosiveController mine = Trap<TrapExplosiveController>("trap_Mine_01", position);
+                Use(mine);
+                int health = player.Health;
+                mine.SendMessage("OnTriggerEnter", body);
+                run.Run(3);
+                Assert.Equal(vehicle, destroyed[0].Killer);
+                Assert.Equal(6f, explosions[0].Radius);
+                Assert.Equal(health - 50, player.Health);
+                Assert.Equal(new[] { 150 - 50 }, victim_health);
+                Assert.Equal(max_speed * 0.5f, pvc.MaxSpeed, 2);
+                Assert.True(mine == null);
+                run.Seconds(2f);
+                Assert.Equal(max_speed, pvc.MaxSpeed, 2);
+
+                // A grinder sweeps between its edges; whoever it catches takes its damage once a second and slows down.
+                TrapGrinderController grinder = Trap<TrapGrinderController>("trap_Grinder_01", position);
+                VehicleTests.Child(grinder.gameObject, "Left Edge").transform.localPosition = new Vector3(-5f, 0f, 0f);
+                VehicleTests.Child(grinder.gameObject, "Right Edge").transform.localPosition = new Vector3(5f, 0f, 0f);
+                Transform blade = VehicleTests.Child(grinder.gameObject, "Grinder").transform;
+                Use(grinder);
+                Vector3 blade_start = blade.position;
+                health = player.Health;
+                grinder.SendMessage("OnTriggerEnter", body);
+                grinder.SendMessage("OnTriggerEnter", victim.GetComponent<Collider>());
+                run.Run(3);
+                grinder.SendMessage("OnTriggerEnter", body);
+                run.Run(3);
+                Assert.Equal(health - 15, player.Health);
+                Assert.Equal(150 - 50 - 15, victim_health[1]);
+                Assert.Equal(max_speed * 0.5f, pvc.MaxSpeed, 2);
+                Assert.NotEqual(blade_start, blade.position);
+                Object.Destroy(grinder.gameObject);
+
+                // A ring counts a pass from one side zone out through the other, unless the player hits the ring on the way.
+                TrapRingController ring = Trap<TrapRingController>("trap_Desert_RingSun_01", position);
+                ring.RingName = "Sun";
+                TrapRingChildController[] zones = new TrapRingChildController[2];
+                for (int i = 0; i < 2; ++i)
+                {
+                    zones[i] = VehicleTests.Child(ring.gameObject, "Zone " + i).AddComponent<TrapRingChildController>();
+                    zones[i].Index = i;
+                }
+                GameObject success = VehicleTests.Child(ring.gameObject, "Effects/Success");
+                Use(ring);
+                zones[0].SendMessage("OnTriggerEnter", body);
+                ring.SendMessage("OnCollisionEnter", new Collision { collider = body });
+                zones[1].SendMessage("OnTriggerExit", body);
+                run.Seconds(3.2f);
+                Assert.Empty(passes);
+                zones[1].SendMessage("OnTriggerEnter", body);
+                zones[0].SendMessage("OnTriggerExit", body);
+                run.Run(2);
+                Assert.Single(passes);
+                Assert.True(passes[0].Succeed);
+                Assert.Equal("Sun", passes[0].TrapName);
+                Assert.True(success.activeSelf);
+
+                // A rising bollard's signal goes green, yellow, then red as the bollards rise, and back to green as they sink.
+                TrapRisingBollard bollard = Trap<TrapRisingBollard>("trap_RisingBollard_01", position);
+                Animator bars = VehicleTests.Child(bollard.gameObject, "Mesh/Body").AddComponent<Animator>();
+                GameObject green = VehicleTests.Child(bollard.gameObject, "Mesh/Signal/Green");
+                GameObject yellow = VehicleTests.Child(bollard.gameObject, "Mesh/Signal/Yellow");
+                GameObject red = VehicleTests.Child(bollard.gameObject, "Mesh/Signal/Red");
+                Use(bollard);
+                Assert.True(green.activeSelf);
+                for (int i = 0; i < 4 * 60 && !yellow.activeSelf; ++i)
+                {
+                    run.Run(1);
+                }
+                Assert.False(green.activeSelf);
+                run.Seconds(1f);
+                Assert.True(red.activeSelf);
+                Assert.True(bars.GetBool("Activate"));
+                run.Seconds(2f);
+                Assert.True(green.activeSelf);
+                Assert.True(bars.GetBool("Deactivate"));
+
+                // The magnetic crane's rope swings away from a vehicle that hits it faster than 40 km/h, along its heading.
+                GameObject crane = new GameObject("Junkyard_MagneticCrane_01");
+                crane.AddComponent<EventController>();
+                Rigidbody rope = VehicleTests.Child(crane, "Mesh/Rope").AddComponent<Rigidbody>();
+                Use(crane.AddComponent<JYMagneticCraneController>());
+                vehicle.GetComponent<Rigidbody>().velocity = vehicle.transform.forward * 10f;
+                run.Run(2);
+                crane.SendMessage("OnCollisionEnter", new Collision { collider = body });
+                Assert.Equal(Vector3.zero, rope.velocity);
+                vehicle.GetComponent<Rigidbody>().velocity = vehicle.transform.forward * 20f;
+                run.Run(2);
+                crane.SendMessage("OnCollisionEnter", new Collision { collider = body });
+                Assert.Equal(36f, Vector3.Dot(rope.velocity, vehicle.transform.forward), 3);
+
+                Assert.Empty(run.Errors);
+            }
+        }
+
         [Fact]
         public void ProjectilesFlyFromTheirDataAndDamageWhatTheyHit()
         {
             using (GameRun run = new GameRun())
             {
-                GameObject missile_prefab = new GameObject("HC_Missile_01");
-                missile_prefab.SetActive(false);
-                missile_prefab.AddComponent<EventController>();
-                HCMissile missile_component = missile_prefab.AddComponent<HCMissile>();
-                missile_component.DataKey = "prj_HC_Missile_01";
-                missile_component.CitizenProjectile = true;
-                EngineLoop.RegisterAsset("Prefabs/Projectiles/HC_Missile_01", missile_prefab);
-
-                GameObject bullet_prefab = new GameObject("HC_Sniper_Bullet_01");
-                bullet_prefab.SetActive(false);
-                bullet_prefab.AddComponent<EventController>();
-                bullet_prefab.AddComponent<BulletController>().CitizenProjectile = true;
-                EngineLoop.RegisterAsset("Prefabs/Projectiles/HC_Sniper_Bullet_01", bullet_prefab);
+                HCMissile missile_prefab = Prefab<HCMissile>("Prefabs/Projectiles/HC_Missile_01");
+                missile_prefab.DataKey = "prj_HC_Missile_01";
+                missile_prefab.CitizenProjectile = true;
+                Prefab<BulletController>("Prefabs/Projectiles/HC_Sniper_Bullet_01").CitizenProjectile = true;
 
                 run.Start();
-                GDEProjectileData missile_data = new GDEProjectileData("prj_HC_Missile_01");
-                missile_data.target_type = (int)Common.ETargetType.Player;
-                missile_data.min_damage = 15;
-                missile_data.max_damage = 15;
-                missile_data.float_1 = 40f;
-                missile_data.float_2 = 5f;
                 VehicleTests.RegisterPlayerVehicle(null);
 
                 VehicleTests.StartRunDriving(run);
@@ -284,7 +498,8 @@ namespace Tests
                 Assert.True((missile.transform.position - vehicle.position).magnitude < 28f);
                 run.Seconds(1.5f);
                 Assert.False(missile.activeSelf);
-                Assert.Equal(health - 15, player.Health);
+                Assert.InRange(health - player.Health, 15, 20);
+                health = player.Health;
 
                 // A sniper's bullet flies along its velocity, hits the player and is gone; past its range it is gone too.
                 GameObject bullet = ObjectPoolManager.Instance.GetGameObject("HC_Sniper_Bullet_01");
@@ -298,7 +513,7 @@ namespace Tests
                 bullet.SendMessage("OnTriggerEnter", PlayerBody());
                 run.Run(2);
                 Assert.False(bullet.activeSelf);
-                Assert.InRange(health - 15 - player.Health, 10, 15);
+                Assert.InRange(health - player.Health, 10, 15);
 
                 bullet = ObjectPoolManager.Instance.GetGameObject("HC_Sniper_Bullet_01");
                 controller = bullet.GetComponent<BulletController>();
@@ -311,6 +526,85 @@ namespace Tests
 
                 Assert.Empty(run.Errors);
             }
+        }
+
+        [Fact]
+        public void SmokeWallsAndSelfDestructingBombsHurtTheCitizensTheyTarget()
+        {
+            using (GameRun run = new GameRun())
+            {
+                EngineLoop.RegisterAsset("Prefabs/Police/Police_Patrol_Car_01", PoliceCar(Vector3.zero));
+                Prefab<SmokeBulletController>("Prefabs/Projectiles/Poison_Gas_01");
+                Prefab<SelfDestructionBomb>("Prefabs/Projectiles/Tibbers_01");
+                Prefab<ObstacleWall>("Prefabs/Projectiles/Twings_Wall_01").WallDataKey = "custom_OW_Twings_01";
+                Prefab<ObstacleWall>("Prefabs/Projectiles/8Bit_Wall_01").WallDataKey = "custom_OW_8Bit_01";
+
+                run.Start();
+                VehicleTests.RegisterPlayerVehicle(null);
+                // Wide enough for police cars to spawn on: the bomb looks for them.
+                VehicleTests.Floor().GetComponent<BoxCollider>().size = new Vector3(1000f, 1f, 1000f);
+                VehicleTests.StartRunDriving(run);
+                run.Seconds(2f);
+                PlayerController player = GameObject.Find("/Game Objects/Player").GetComponent<PlayerController>();
+                GameObject vehicle = GameManager.Instance.PlayerVehicle;
+                int health = player.Health;
+                HostileCitizen victim = Victim(vehicle.transform.position + new Vector3(0f, 0f, 15f));
+                List<int> victim_health = new List<int>();
+                victim.GetComponent<EventController>().AddListener<EvntInternalUpdateHealth>(e => victim_health.Add(e.Health));
+
+                // Poison gas: whoever of the citizens enters takes a tick of damage every half second for three seconds; the player is spared.
+                GameObject smoke = Launch<SmokeBulletController>("Poison_Gas_01", "prj_PoisionGas_01", victim.transform.position);
+                smoke.SendMessage("OnTriggerEnter", victim.GetComponent<Collider>());
+                smoke.SendMessage("OnTriggerEnter", PlayerBody());
+                run.Seconds(3.2f);
+                Assert.InRange(victim_health.Count, 5, 6);
+                Assert.InRange(150 - victim_health[victim_health.Count - 1], 3 * victim_health.Count, 5 * victim_health.Count);
+                Assert.True(smoke.activeSelf);
+                run.Seconds(1f);
+                Assert.False(smoke.activeSelf);
+                victim_health.Clear();
+
+                // Walls: one blows up after its delay and hurts the citizens around it, the other just stands for its lifespan.
+                GameObject wall = ObjectPoolManager.Instance.GetGameObject("Twings_Wall_01");
+                wall.transform.position = victim.transform.position + new Vector3(3f, 0f, 0f);
+                wall.GetComponent<ObstacleWall>().OnUsed(GameManager.Instance.ParentProjectiles);
+                GameObject block = ObjectPoolManager.Instance.GetGameObject("8Bit_Wall_01");
+                block.GetComponent<ObstacleWall>().OnUsed(GameManager.Instance.ParentProjectiles);
+
+                // Meanwhile a bomb dropped near the police runs to one of them and blows up there.
+                List<int> police_hits = new List<int>();
+                foreach (GameObject police in GameManager.Instance.HostileCitizens)
+                {
+                    police.GetComponent<EventController>().AddListener<EvntInternalUpdateHealth>(e => police_hits.Add(e.Health));
+                }
+                Vector3 police_position = GameManager.Instance.HostileCitizens[0].transform.position;
+                GameObject bomb = Launch<SelfDestructionBomb>("Tibbers_01", "prj_Bomb_Tibbers", police_position + (vehicle.transform.position - police_position).normalized * 10f);
+                bomb.transform.rotation = Quaternion.LookRotation(police_position - bomb.transform.position);
+
+                run.Seconds(3.2f);
+                Assert.False(bomb.activeSelf);
+                Assert.Single(police_hits);
+                Assert.False(wall.activeSelf);
+                Assert.Single(victim_health);
+                Assert.Equal(health, player.Health);
+                Assert.True(block.activeSelf);
+                run.Seconds(3f);
+                Assert.False(block.activeSelf);
+
+                Assert.Empty(run.Errors);
+            }
+        }
+
+        // A projectile from the pool, set up from its data as the player's weapon fires one.
+        static GameObject Launch<T>(string prefab_id, string data_key, Vector3 position) where T : ProjectileController
+        {
+            GameObject obj = ObjectPoolManager.Instance.GetGameObject(prefab_id);
+            obj.transform.position = position;
+            T projectile = obj.GetComponent<T>();
+            projectile.PrjData = new GDEProjectileData(data_key);
+            projectile.Owner = GameManager.Instance.PlayerVehicle;
+            projectile.OnUsed(GameManager.Instance.ParentProjectiles);
+            return obj;
         }
 
         [Fact]
@@ -371,7 +665,11 @@ namespace Tests
 
                 Vector3 position = GameManager.Instance.GetVehiclePosition();
                 HostileCitizen near = Spawn(Hostile("Near", position + new Vector3(0f, 0f, -100f)), "hsl_Police_Attack_Tower_01");
-                HostileCitizen far = Spawn(Hostile("Far", position + new Vector3(0f, 30f, -160f)), "hsl_Police_Helicopter_01");
+                // The far one comes from the pool, as the game's do: it goes back there, and its health bar with it.
+                EngineLoop.RegisterAsset("Prefabs/Police/Police_Helicopter_01", Hostile("Far", Vector3.zero));
+                GameObject far_object = ObjectPoolManager.Instance.GetGameObject("Police_Helicopter_01");
+                far_object.transform.position = position + new Vector3(0f, 30f, -160f);
+                HostileCitizen far = Spawn(far_object, "hsl_Police_Helicopter_01");
                 run.Run(3);
 
                 Assert.Equal(new[] { far.Identifier }, gone);

@@ -11,7 +11,7 @@ namespace Tests
 {
     /// <summary>
     /// The lobby's vehicles, profile, daily missions, shop, dialogues, tutorial and intro, on the screens the scene holds.
-    /// The garage's vehicle list, the intro and the pooled entry prefabs are added here as the scene and the prefabs hold them.
+    /// The intro is added here as the scene holds it.
     /// </summary>
     public class LobbyTests : IDisposable
     {
@@ -26,9 +26,8 @@ namespace Tests
         [Fact]
         public void TheGarageListsABrandsVehiclesAndBuysOneWithStars()
         {
-            RegisterVehicleEntryPrefab();
             Player.GameScene.Build();
-            Transform garage = AddVehicleSelection();
+            Transform garage = Scene("Lobby/Garage");
             Transform info = Scene("Lobby/Vehicle Information");
             _run.Seconds(2f);
 
@@ -192,7 +191,6 @@ namespace Tests
         [Fact]
         public void TheShopShowsTheStoresPricesAndAnUnpaidPurchaseBuysNothing()
         {
-            RegisterShopEntryPrefab();
             Player.GameScene.Build();
             Transform shop = Scene("Lobby/Shop");
             _run.Seconds(1f);
@@ -225,10 +223,7 @@ namespace Tests
         [Fact]
         public void DialoguesTutorialAndIntroRunTheirSteps()
         {
-            RegisterVehicleEntryPrefab();
-            RegisterShopEntryPrefab();
             Player.GameScene.Build();
-            AddVehicleSelection();
             Transform shop = Scene("Lobby/Shop");
             Transform modal = Scene("Modal Panel");
             Transform tutorial = Scene("Tutorial");
@@ -243,7 +238,7 @@ namespace Tests
             UIManager.Instance.BuyVehicleByStar();
             Assert.Equal("Lobby/modal_not_enough_star", Text(modal, "Dialogue/Question"));
             Assert.True(Active(modal, "Dialogue/YesNo Panel") && !Active(modal, "Dialogue/OK Panel"));
-            modal.FindChild("Dialogue/YesNo Panel/YES").GetComponent<Button>().onClick.Invoke();
+            Player.Program.Deliver("/Canvas/Modal Panel/Dialogue/YesNo Panel/YES: OnPointerClick");
             Assert.True(shop.FindChild("Panel").gameObject.activeSelf);
             Assert.False(Active(modal, "Dialogue") || Active(modal, "Background"));
 
@@ -285,7 +280,7 @@ namespace Tests
             Assert.Empty(_run.Errors);
         }
 
-        // ---- the screens the scene holds, and what the tests add: the garage's vehicle list, the intro, the pooled prefabs ----
+        // ---- the screens the scene holds, and what the tests add: the intro ----
 
         private static GameObject Node(Transform root, string path)
         {
@@ -306,11 +301,6 @@ namespace Tests
             return current.gameObject;
         }
 
-        private static T Add<T>(Transform root, string path) where T : Component
-        {
-            return Node(root, path).AddComponent<T>();
-        }
-
         private static Transform Scene(string path)
         {
             return GameObject.Find("/Canvas").transform.FindChild(path);
@@ -325,42 +315,6 @@ namespace Tests
         private static string Text(Transform root, string path)
         {
             return root.FindChild(path).GetComponent<TextMeshProUGUI>().text;
-        }
-
-        private static void RegisterVehicleEntryPrefab()
-        {
-            Transform prefab = Node(null, "Vehicle_Selection_Entry").transform;
-            foreach (string name in new[] { "Selected", "Owned Back", "Rental Back", "Lock", "Rental Key", "New Icon" })
-            {
-                Node(prefab, name);
-            }
-            Add<Image>(prefab, "Icon");
-            Add<Image>(prefab, "Rarity Badge");
-            prefab.gameObject.AddComponent<VehicleSelectionEntry>();
-            EngineLoop.RegisterAsset("Prefabs/UI/Vehicle_Selection_Entry", prefab.gameObject);
-        }
-
-        private static void RegisterShopEntryPrefab()
-        {
-            Transform prefab = Node(null, "Shop_Selection_Entry").transform;
-            Add<Image>(prefab, "Icon");
-            Node(prefab, "No Ads");
-            Add<TextMeshProUGUI>(prefab, "Bonus/Count");
-            Node(prefab, "Title/Star Banner");
-            Node(prefab, "Title/Like Banner");
-            Add<TextMeshProUGUI>(prefab, "Title/Name");
-            Add<TextMeshProUGUI>(prefab, "Price/Count");
-            prefab.gameObject.AddComponent<ShopSelectionEntry>();
-            EngineLoop.RegisterAsset("Prefabs/UI/Shop_Selection_Entry", prefab.gameObject);
-        }
-
-        private static Transform AddVehicleSelection()
-        {
-            Transform garage = Scene("Lobby/Garage");
-            ScrollRect scroll = Add<ScrollRect>(garage, "Panel/Vehicle Selection/Selection");
-            scroll.content = (RectTransform)Node(scroll.transform, "Contents").transform;
-            garage.FindChild("Panel/Vehicle Selection").gameObject.AddComponent<LobbyVehicleSelection>();
-            return garage;
         }
 
         private static Transform AddIntro()

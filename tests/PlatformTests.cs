@@ -83,7 +83,6 @@ namespace Tests
                 Common.PlatformInfo zoo = new Common.PlatformInfo(true);
                 zoo.TotalStarCount = 100;
                 SaveUser("me", "plf_desert_local_tv", Platforms("plf_desert_local_tv", local, "plf_zoofreeca_tv", zoo));
-                RegisterRegionPrefabs();
                 run.Start();
 
                 Program.Deliver("UIManager: ShowPlatformPanel");
@@ -112,7 +111,7 @@ namespace Tests
                 run.Run(2);
                 Assert.Equal("plf_desert_local_tv", CoreManager.Instance.CurrentPlatformKey);
 
-                desert.Find("Buildings/plf_zoofreeca_tv").GetComponent<PlatformBuilding>().OnPointerClick(null);
+                Program.Deliver(kWindow + "/Selection/Contents/Region_Desert_01/Buildings/plf_zoofreeca_tv: OnPointerClick");
                 run.Run(2);
                 Assert.Equal("Zoofreeca TV", Text(window, "Selection/Platform Info Panel/Name"));
                 Program.Deliver(kWindow + ": ActivateCurrentPlatform");
@@ -246,33 +245,6 @@ namespace Tests
             run.Run(2);
             Thread.Sleep(200);
             run.Run(2);
-        }
-
-        // The region prefabs the selection window's pool loads, as their assets hold them.
-        private static void RegisterRegionPrefabs()
-        {
-            RegionPrefab("Region_Desert_01", "plf_desert_local_tv", "plf_oasis_live", "plf_zoofreeca_tv");
-            RegionPrefab("Region_SF_01", "plf_tatooine_tv", "plf_trooper_live", "plf_vader_stream");
-            RegionPrefab("Region_Arcade_01", "plf_8bit_live", "plf_16bitube", "plf_atarrii_tv");
-        }
-
-        private static void RegionPrefab(string name, params string[] platforms)
-        {
-            GameObject region = new GameObject(name, typeof(RectTransform));
-            EngineLoop.RegisterAsset("Prefabs/UI/" + name, region);
-            Transform root = region.transform;
-            for (int i = 1; i <= 3; i++)
-            {
-                LobbyPlatformScene.Make(root, "Progress Panel/Progress " + i + "/Gauge", "Progress Panel/Progress " + i + "/Count:T");
-            }
-            LobbyPlatformScene.Make(root, "Progress Panel/Activation Button:B");
-            foreach (string platform in platforms)
-            {
-                Transform building = LobbyPlatformScene.Make(root, "Buildings/" + platform);
-                LobbyPlatformScene.Make(building, "Selection", "Outline", "Active Sign", "Lock", "Sign", "Progress/Gauge/Count:T");
-                building.gameObject.AddComponent<PlatformBuilding>().DataKey = platform;
-            }
-            region.AddComponent<PlatformRegion>();
         }
 
         private static void RunUntil(GameRun run, Func<bool> done)

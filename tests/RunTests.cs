@@ -22,16 +22,6 @@ namespace Tests
             Assert.True(done());
         }
 
-        // The money particle reaching the top bar: what GameManager counts as earned.
-        static void ObtainMoney(Common.MoneyType type, Common.MoneySourceType source, int amount)
-        {
-            EvntGameObtainMoneyParticle e = EventManager.Instance.GetEvent<EvntGameObtainMoneyParticle>();
-            e.Type = type;
-            e.SourceType = source;
-            e.Amount = amount;
-            EventManager.Instance.QueueEvent(e);
-        }
-
         [Fact]
         public void ARunGoesFromTheLobbyStartOnAirToGameOverAndBackWithTheEarningsSaved()
         {
@@ -58,6 +48,8 @@ namespace Tests
                 EventManager.Instance.AddListener<EvntGameInGameReadyProcess>(e => ready.Add(e));
                 EventManager.Instance.AddListener<EvntGameStarChat>(e => chats.Add(e));
                 EventManager.Instance.AddListener<EvntGameObtainMoney>(e => money.Add(e));
+                List<Common.ActionFeedbackType> feedbacks = new List<Common.ActionFeedbackType>();
+                EventManager.Instance.AddListener<EvntGameActionFeedback>(e => feedbacks.Add(e.Type));
                 EventManager.Instance.AddListener<EvntGameCrimeLevel>(e => crime_levels.Add(e.Level));
                 EventManager.Instance.AddListener<EvntGameUpdateViewerIncrement>(e => increments.Add(e));
 
@@ -102,32 +94,25 @@ namespace Tests
                 Assert.Equal(2f, GameManager.Instance.ViewerIncrement);
                 Assert.InRange(GameManager.Instance.CurrentViewerCount, 9, 12);
 
-                // A star chat: once shown, its stars fly to the top bar and count as the viewers' income.
+                // A star chat: once the floating chat shows it, its stars fly to the top bar and count as the viewers' income.
                 GameManager.Instance.AddStaDebug();
-                run.Run(2);
+                RunUntil(run, () => money.Exists(e => e.Type == Common.MoneyType.Star), 3f);
                 EvntGameStarChat chat = Assert.Single(chats);
-                EvntGameStarChatDisplayed shown = EventManager.Instance.GetEvent<EvntGameStarChatDisplayed>();
-                shown.Identifier = chat.Identifier;
-                EventManager.Instance.QueueEvent(shown);
-                run.Run(2);
                 EvntGameObtainMoney star = Assert.Single(money, e => e.Type == Common.MoneyType.Star);
                 Assert.Equal(Common.MoneySourceType.Viewer, star.MoneySource);
                 Assert.Equal(chat.Count, star.Amount);
-                ObtainMoney(Common.MoneyType.Star, Common.MoneySourceType.Viewer, star.Amount);
 
-                // Wrecking a tree is a crime and earns likes.
+                // Wrecking a tree is a crime and earns likes, and its action feedback earns more.
                 EvntGameDestroyCityObject tree = EventManager.Instance.GetEvent<EvntGameDestroyCityObject>();
                 tree.Type = Common.CityObjectType.Common_Tree;
                 tree.Killer = vehicle;
                 EventManager.Instance.QueueEvent(tree);
+                RunUntil(run, () => feedbacks.Contains(Common.ActionFeedbackType.Destruction_Tree), 3f);
                 run.Run(2);
-                EvntGameObtainMoney like = Assert.Single(money, e => e.Type == Common.MoneyType.Like);
-                Assert.True(like.Amount > 0);
-                ObtainMoney(Common.MoneyType.Like, Common.MoneySourceType.None, like.Amount);
-                run.Run(2);
-                Assert.Equal(chat.Count, GameManager.Instance.CurrentStarCount);
+                int likes = 0;
+                money.FindAll(e => e.Type == Common.MoneyType.Like).ForEach(e => likes += e.Amount);
+                RunUntil(run, () => GameManager.Instance.CurrentStarCount == chat.Count && GameManager.Instance.CurrentLikeCount == likes, 5f);
                 Assert.Equal(chat.Count, GameManager.Instance.StarIncomeViewer);
-                Assert.Equal(like.Amount, GameManager.Instance.CurrentLikeCount);
 
                 // Pause stops the clock, resume restarts it.
                 Deliver(run, "/UIManager: PauseGame");
@@ -155,7 +140,7 @@ namespace Tests
 
                 // The platform takes its commission (Desert Local TV: 30%) from the stars.
                 kept_star = chat.Count - Mathf.FloorToInt(chat.Count * 0.3f);
-                kept_like = like.Amount;
+                kept_like = likes;
                 Assert.Equal(kept_star.ToString("N0"), star_text.text);
                 Assert.Equal(kept_like.ToString("N0"), like_text.text);
                 Assert.Equal(kept_star, CoreManager.Instance.CurrentStar);
@@ -183,9 +168,9 @@ namespace Tests
             }
         }
 
-        static T Add<T>(GameObject root, string path) where T : Component
+        static GameObject InGame(string path)
         {
-            return VehicleTests.Child(root, path).AddComponent<T>();
+            return GameObject.Find("/Canvas").transform.Find("InGame/" + path).gameObject;
         }
 
         static string Text(GameObject root, string path)
@@ -198,55 +183,19 @@ namespace Tests
         {
             using (GameRun run = new GameRun())
             {
-                // The money particle the pool pre-loads when the scene starts.
-                GameObject particle = new GameObject("Money_Particle_01", typeof(RectTransform));
-                particle.SetActive(false);
-                particle.AddComponent<EventController>();
-                particle.AddComponent<InGameMoneyParticle>();
-                Add<UnityEngine.UI.Image>(particle, "Icon");
-                EngineLoop.RegisterAsset("Prefabs/UI/Money_Particle_01", particle);
-
-                // The screens the scene holds under /Canvas/InGame, with the children they look up.
-                Player.GameScene.Build();
-                GameObject ingame = GameObject.Find("/Canvas/InGame");
-                GameObject top_bar = VehicleTests.Child(ingame, "Top Bar");
-                foreach (string path in new[] { "Left/Logo/Name", "Right/Star/Count", "Right/Like/Count", "Game Time" })
-                {
-                    Add<TextMeshProUGUI>(top_bar, path);
-                }
-                Add<RectTransform>(top_bar, "Right/Star/Icon");
-                Add<RectTransform>(top_bar, "Right/Like/Icon");
-                top_bar.AddComponent<InGameTopBar>();
-
-                GameObject viewer = VehicleTests.Child(top_bar, "Left/Viewer Count");
-                Add<TextMeshProUGUI>(viewer, "Count");
-                Add<TextMeshProUGUI>(viewer, "Increment");
-                viewer.AddComponent<InGameViewerCount>();
-
-                GameObject crime = VehicleTests.Child(ingame, "Crime Meter");
-                Sprite on = new Sprite();
-                Sprite off = new Sprite();
-                for (int i = 1; i <= 6; ++i)
-                {
-                    Add<UnityEngine.UI.Image>(crime, i.ToString());
-                }
-                crime.AddComponent<InGameCrimeMeter>().StarIcons = new[] { on, off };
-
-                GameObject health = VehicleTests.Child(ingame, "Health Bar");
-                UnityEngine.UI.Image health_gauge = Add<UnityEngine.UI.Image>(health, "Current");
-                Add<TextMeshProUGUI>(health, "Text");
-                health.AddComponent<InGameHealthBar>();
-
-                GameObject start_message = VehicleTests.Child(ingame, "Start Message");
-                GameObject countdown = Add<TextMeshProUGUI>(start_message, "Countdown").gameObject;
-                GameObject live = VehicleTests.Child(start_message, "Live");
-                start_message.AddComponent<InGameStartMessage>();
-
-                GameObject arrest = VehicleTests.Child(GameObject.Find("/Canvas 3D"), "Arrest Indicator");
-                GameObject indicator = Add<TextMeshProUGUI>(arrest, "Indicator/Counter").transform.parent.gameObject;
-                arrest.AddComponent<GUIArrestIndicator>();
-
-                run.Run(10);
+                run.Start();
+                GameObject top_bar = InGame("Top Bar");
+                GameObject viewer = InGame("Top Bar/Left/Viewer Count");
+                GameObject crime = InGame("Crime Meter");
+                GameObject health = InGame("Health Bar");
+                UnityEngine.UI.Image health_gauge = health.transform.Find("Current").GetComponent<UnityEngine.UI.Image>();
+                GameObject start_message = InGame("Start Message");
+                GameObject countdown = start_message.transform.Find("Countdown").gameObject;
+                GameObject live = start_message.transform.Find("Live").gameObject;
+                GameObject arrest = GameObject.Find("/Canvas 3D/Arrest Indicator");
+                GameObject indicator = arrest.transform.Find("Indicator").gameObject;
+                Sprite on = crime.GetComponent<InGameCrimeMeter>().StarIcons[0];
+                Sprite off = crime.GetComponent<InGameCrimeMeter>().StarIcons[1];
                 VehicleTests.RegisterPlayerVehicle(null);
                 CoreManager.Instance.RegisterInitialUserName("Streamer", null);
 
@@ -318,11 +267,147 @@ namespace Tests
                 damage = EventManager.Instance.GetEvent<EvntGameTrapDamage>();
                 damage.Damage = 10000;
                 EventManager.Instance.QueueEvent(damage);
-                RunUntil(run, () => GameObject.Find("/Canvas/InGame/Result") != null, 5f);
+                RunUntil(run, () => InGame("Result").activeSelf, 5f);
                 foreach (GameObject screen in new[] { top_bar, viewer, crime, health, start_message })
                 {
                     Assert.False(screen.activeSelf, screen.name);
                 }
+                Assert.Empty(run.Errors);
+            }
+        }
+
+        // A map item as an item spawn spot places it.
+        static FloatingItemController MapItem(Common.ItemType type, string data_key, Vector3 position)
+        {
+            GameObject item = new GameObject(data_key);
+            item.transform.position = position;
+            FloatingItemController controller = item.AddComponent<FloatingItemController>();
+            controller.ItemType = type;
+            controller.MapItemData = new GameDataEditor.GDEMapItemData(data_key);
+            return controller;
+        }
+
+        [Fact]
+        public void ChatsDonationsActionFeedbackParticlesMarksAndThePhotoCameraReachTheirScreens()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Start();
+                VehicleTests.RegisterPlayerVehicle("bw_BumbleBee_Drift");
+                List<EvntGameStarChat> chats = new List<EvntGameStarChat>();
+                List<Common.ActionCategory> absorbed = new List<Common.ActionCategory>();
+                EventManager.Instance.AddListener<EvntGameStarChat>(e => chats.Add(e));
+                EventManager.Instance.AddListener<EvntGameAPParticleDestory>(e => absorbed.Add(e.Category));
+                VehicleTests.StartRunDriving(run);
+                GameObject vehicle = GameManager.Instance.PlayerVehicle;
+                Collider body = vehicle.GetComponentInChildren<Collider>();
+                GameObject subtitle = InGame("Subtitle");
+                GameObject chat = InGame("Floating Chat");
+                GameObject viewer = InGame("Top Bar/Left/Viewer Count");
+
+                // On air: the subtitle runs a tip; the skill button counts the vehicle's skills and times the one it fires.
+                Assert.Equal("InGame/bb_title_tip", Text(subtitle, "Title/Text"));
+                Assert.Equal("Tips/tip_001", Text(subtitle, "Subtitle"));
+                GameObject skill = InGame("Skill Button");
+                int max_skill = GameLogicUtility.CalculateMaxSkillCount();
+                Assert.Equal("X" + max_skill, Text(skill, "Count/Count"));
+                skill.GetComponent<InGameSkillButton>().OnPointerDown(null);
+                run.Seconds(1f);
+                Assert.Equal("X" + (max_skill - 1), Text(skill, "Count/Count"));
+                Assert.InRange(skill.transform.Find("Count/Timer").GetComponent<UnityEngine.UI.Image>().fillAmount, 0.5f, 0.8f);
+
+                // A star chat: its donation joins the subtitle's row, the floating chat shows it, then its stars fly to the top bar.
+                GameManager.Instance.AddStaDebug();
+                RunUntil(run, () => chat.transform.Find("Panel/Chat/Current/Star").gameObject.activeInHierarchy, 2f);
+                int stars = Assert.Single(chats).Count;
+                Transform donations = subtitle.transform.Find("Donation");
+                Assert.Equal(1, donations.childCount);
+                Assert.Equal("+" + stars, Text(donations.GetChild(0).gameObject, "Count/Count"));
+                Assert.Equal(stars.ToString(), Text(chat, "Panel/Chat/Current/Star/Count"));
+                RunUntil(run, () => GameManager.Instance.CurrentStarCount == stars, 3f);
+
+                // A wrecked tree: its feedback floats over the car, its progress flies into the devastator gauge, the chat answers.
+                EvntGameDestroyCityObject tree = EventManager.Instance.GetEvent<EvntGameDestroyCityObject>();
+                tree.Type = Common.CityObjectType.Common_Tree;
+                tree.Killer = vehicle;
+                EventManager.Instance.QueueEvent(tree);
+                RunUntil(run, () => GameObject.Find("/Canvas 3D/Action_Feedback_01") != null, 1f);
+                GameObject feedback = GameObject.Find("/Canvas 3D/Action_Feedback_01");
+                Assert.Equal("ActionFeedback/af_destruction_tree", Text(feedback, "Text"));
+                Assert.True(feedback.transform.Find("Backgrounds/Devastator").gameObject.activeSelf);
+                Assert.False(feedback.transform.Find("Backgrounds/Attention").gameObject.activeSelf);
+                RunUntil(run, () => absorbed.Contains(Common.ActionCategory.Devastator), 3f);
+                Assert.True(InGame("Top Bar/Center/Action Progress/Devastator/Progress").GetComponent<UnityEngine.UI.Image>().fillAmount > 0f);
+                RunUntil(run, () => Text(chat, "Panel/Chat/Current/Normal").StartsWith("InGameChat/chat_af_destruction_tree_"), 4f);
+
+                // A viewer item picked up: its particle flies to the viewer count, which shows the viewers it brings.
+                string variation = null;
+                EventManager.Instance.AddListener<EvntGameUpdateViewer>(e => variation = e.Variation == 10 ? Text(viewer, "Variation") : variation);
+                MapItem(Common.ItemType.Viewer, "mitm_Viewer_01", vehicle.transform.position).SendMessage("OnTriggerEnter", body);
+                RunUntil(run, () => variation != null, 3f);
+                Assert.Equal("<#01bf13>+10</color>", variation);
+
+                // A star item placed far off screen gets a mark at the screen's edge, until it is picked up.
+                FloatingItemController star = MapItem(Common.ItemType.Star, "mitm_Star_01", vehicle.transform.position + new Vector3(500f, 0f, 500f));
+                star.Identifier = 7;
+                star.OnUsed(null);
+                run.Run(2);
+                Transform navigation = InGame("Navigation").transform;
+                Assert.Equal(1, navigation.childCount);
+                Assert.True(navigation.GetChild(0).Find("Indicator").gameObject.activeSelf);
+                star.SendMessage("OnTriggerEnter", body);
+                run.Run(2);
+                Assert.Equal(0, navigation.childCount);
+
+                // The photo camera: the screens step aside for two seconds at half speed, then come back.
+                GameObject[] screens = { InGame("Top Bar"), InGame("Crime Meter"), InGame("Health Bar"), subtitle, chat };
+                Deliver(run, "/GameManager: PhotoCamera");
+                Assert.True(CoreManager.Instance.PhotoCameraObject.activeSelf);
+                Assert.Equal(0.5f, Time.timeScale);
+                Assert.All(screens, screen => Assert.False(screen.activeSelf, screen.name));
+                run.Seconds(2.5f);
+                Assert.False(CoreManager.Instance.PhotoCameraObject.activeSelf);
+                Assert.Equal(1f, Time.timeScale);
+                Assert.All(screens, screen => Assert.True(screen.activeSelf, screen.name));
+
+                // Meanwhile the viewer updates reached the hidden viewer count: Unity refuses an inactive object a coroutine
+                // and logs it, as the stand-in does.
+                Assert.All(run.Errors, e => Assert.StartsWith("Coroutine couldn't be started because the the game object 'Viewer Count'", e));
+            }
+        }
+
+        [Fact]
+        public void RepeatedActionsGiveOneFeedbackWithinItsCooldownAndTheirProgressLevelsUpForAStar()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Start();
+                VehicleTests.RegisterPlayerVehicle(null);
+                List<Common.ActionFeedbackType> feedbacks = new List<Common.ActionFeedbackType>();
+                List<EvntGameObtainMoney> money = new List<EvntGameObtainMoney>();
+                EventManager.Instance.AddListener<EvntGameActionFeedback>(e => feedbacks.Add(e.Type));
+                EventManager.Instance.AddListener<EvntGameObtainMoney>(e => money.Add(e));
+                VehicleTests.StartRunDriving(run);
+                GameObject attention = InGame("Top Bar/Center/Action Progress/Attention");
+
+                // Four near misses at once: one feedback (a repeat is dropped while it is queued or cooling down), but all
+                // their progress: 4 x 3 passes level 1's 10, so the gauge reads level 2 and the level-up pays a star.
+                for (int i = 0; i < 4; ++i)
+                {
+                    EventManager.Instance.QueueEvent(EventManager.Instance.GetEvent<EvntVehicleNearMiss>());
+                }
+                run.Seconds(1f);
+                Assert.Equal(new[] { Common.ActionFeedbackType.NearMiss }, feedbacks);
+                Assert.Equal("<size=-5>Lv.</size>2", Text(attention, "Count"));
+                EvntGameObtainMoney reward = Assert.Single(money, e => e.MoneySource == Common.MoneySourceType.ActionProgress);
+                Assert.Equal(1, reward.Amount);
+                RunUntil(run, () => GameManager.Instance.CurrentStarCount == 1, 3f);
+
+                // Once the cooldown (2 s) is over, a near miss gives its feedback again.
+                run.Seconds(1.5f);
+                EventManager.Instance.QueueEvent(EventManager.Instance.GetEvent<EvntVehicleNearMiss>());
+                run.Seconds(0.5f);
+                Assert.Equal(2, feedbacks.Count);
                 Assert.Empty(run.Errors);
             }
         }
@@ -402,13 +487,9 @@ namespace Tests
 
             using (GameRun run = new GameRun(folder))
             {
-                Player.GameScene.Build();
-                GameObject mission = VehicleTests.Child(GameObject.Find("/Canvas/InGame"), "Daily Mission");
-                Add<RectTransform>(mission, "Notification");
-                Add<TextMeshProUGUI>(mission, "Normal/Count");
-                UnityEngine.UI.Image gauge = Add<UnityEngine.UI.Image>(mission, "Normal/Gauge");
-                mission.AddComponent<InGameDailyMission>();
-                run.Run(10);
+                run.Start();
+                GameObject mission = InGame("Daily Mission");
+                UnityEngine.UI.Image gauge = mission.transform.Find("Normal/Gauge").GetComponent<UnityEngine.UI.Image>();
                 VehicleTests.RegisterPlayerVehicle(null);
 
                 List<Common.DailyMissionInfo> updates = new List<Common.DailyMissionInfo>();

@@ -52,6 +52,16 @@ namespace Tests
             vehicle.GetComponent<Rigidbody>().velocity = vehicle.forward * 10f;
         }
 
+        // Level ground around the start location, within the wheels' reach; too small for hostile citizens to spawn on (70 m off).
+        internal static GameObject Floor()
+        {
+            GameObject floor = new GameObject("Floor");
+            floor.layer = LayerMask.NameToLayer("Floor");
+            floor.transform.position = new Vector3(0f, -0.6f, 0f);
+            floor.AddComponent<BoxCollider>().size = new Vector3(60f, 1f, 60f);
+            return floor;
+        }
+
         static T Add<T>(GameObject root, string path) where T : Component
         {
             return Child(root, path).AddComponent<T>();
@@ -64,11 +74,14 @@ namespace Tests
             {
                 run.Start();
                 RegisterPlayerVehicle(null);
+                Floor();
 
                 List<EvntPlayerJump> jumps = new List<EvntPlayerJump>();
                 List<EvntVehicleNearMiss> near_misses = new List<EvntVehicleNearMiss>();
+                List<EvntVehicleReversing> reversings = new List<EvntVehicleReversing>();
                 EventManager.Instance.AddListener<EvntPlayerJump>(e => jumps.Add(e));
                 EventManager.Instance.AddListener<EvntVehicleNearMiss>(e => near_misses.Add(e));
+                EventManager.Instance.AddListener<EvntVehicleReversing>(e => reversings.Add(e));
 
                 StartRunDriving(run);
                 GameObject vehicle = GameManager.Instance.PlayerVehicle;
@@ -96,12 +109,17 @@ namespace Tests
                 Assert.Equal(72f, pvc.Speed);
                 Assert.Equal(72f, GameManager.Instance.GetVehicleSpeed());
 
-                // The stand-in's wheels never touch ground: the vehicle took off and reports how far it flew.
-                Assert.Contains(jumps, e => e.Phase == EvntPlayerJump.PhaseType.Start);
-                jumps.Clear();
-                vehicle.transform.position += new Vector3(30f, 0f, 0f);
+                // On the ground the rear wheels drive; off it the vehicle takes off, loses its torque, and on landing reports how far it flew.
+                Assert.True(pvc.RearWheel.ColliderLeft.motorTorque > 0f);
+                Assert.Empty(jumps);
+                vehicle.transform.position += new Vector3(0f, 5f, 0f);
+                run.Seconds(0.5f);
+                Assert.Single(jumps, e => e.Phase == EvntPlayerJump.PhaseType.Start);
+                Assert.Equal(0f, pvc.RearWheel.ColliderLeft.motorTorque);
+                vehicle.transform.position += new Vector3(20f, -5f, 0f);
                 run.Run(2);
-                Assert.Contains(jumps, e => e.Phase == EvntPlayerJump.PhaseType.InProgress && Mathf.Abs(e.Distance - 30f) < 1f);
+                Assert.Contains(jumps, e => e.Phase == EvntPlayerJump.PhaseType.InProgress);
+                Assert.Single(jumps, e => e.Phase == EvntPlayerJump.PhaseType.Done && Mathf.Abs(e.Distance - 20f) < 0.01f);
 
                 // A car passing through the near-miss zone without touching is a near miss; one that crashes is not.
                 GameObject car = new GameObject("Car", typeof(Rigidbody), typeof(EventController));
@@ -139,6 +157,24 @@ namespace Tests
                 Assert.False(pvc.Drifting);
                 Assert.Single(drifts);
                 Assert.True(drifts[0].Duration > 0.5f);
+
+                // Stuck against a wall it backs off; once the way ahead is clear it drives forward again.
+                GameObject wall = new GameObject("Wall");
+                wall.layer = LayerMask.NameToLayer("Block");
+                wall.transform.position = vehicle.transform.position + vehicle.transform.forward * 3f + Vector3.up;
+                wall.AddComponent<BoxCollider>().size = new Vector3(10f, 2f, 1f);
+                vehicle.GetComponent<Rigidbody>().velocity = Vector3.zero;
+                run.Seconds(0.5f);
+                Assert.True(pvc.Reversing);
+                Assert.Single(reversings, e => e.Phase == EvntVehicleReversing.PhaseType.Start);
+                Assert.True(Vector3.Dot(vehicle.GetComponent<Rigidbody>().velocity, vehicle.transform.forward) < 0f);
+                run.Seconds(0.5f);
+                Assert.True(pvc.Reversing);
+                Object.Destroy(wall);
+                run.Run(3);
+                Assert.False(pvc.Reversing);
+                Assert.Equal(2, reversings.Count);
+                Assert.Equal(EvntVehicleReversing.PhaseType.End, reversings[1].Phase);
 
                 Assert.Empty(run.Errors);
             }
@@ -182,19 +218,12 @@ namespace Tests
         {
             using (GameRun run = new GameRun())
             {
-                // Prefabs the pool loads: the floating health is pre-loaded when the scene starts.
+                // The missile's prefab, which the pool loads (the floating health's is the start's).
                 GameObject missile = new GameObject("Missile_Ghost_01");
                 missile.SetActive(false);
                 missile.AddComponent<EventController>();
                 missile.AddComponent<BulletController>();
                 EngineLoop.RegisterAsset("Prefabs/Projectiles/Missile_Ghost_01", missile);
-
-                GameObject floating = new GameObject("Floating_Health_01", typeof(RectTransform));
-                floating.SetActive(false);
-                floating.AddComponent<EventController>();
-                floating.AddComponent<InGameFloatingHealth>();
-                Add<TextMeshProUGUI>(floating, "Text");
-                EngineLoop.RegisterAsset("Prefabs/UI/Floating_Health_01", floating);
 
                 run.Start();
 

@@ -255,11 +255,25 @@ namespace UnityEngine
         public float brakeTorque { get; set; }
         public float steerAngle { get; set; }
         public float rpm { get { return 0f; } }
-        public bool isGrounded { get { return false; } }
+        public bool isGrounded { get { WheelHit hit; return GetGroundHit(out hit); } }
 
+        // Unity's wheel casts a ray down from its center through suspension distance + radius; its own body's colliders and triggers are not ground.
         public bool GetGroundHit(out WheelHit hit)
         {
             hit = new WheelHit();
+            if (!enabled)
+            {
+                return false;
+            }
+            Rigidbody body = attachedRigidbody;
+            foreach (RaycastHit h in Physics.Cast(transform.TransformPoint(center), -transform.up, suspensionDistance + radius, ~0, Vector3.zero))
+            {
+                if (!h.collider.isTrigger && (body == null || h.collider.attachedRigidbody != body))
+                {
+                    hit = new WheelHit { collider = h.collider, point = h.point, normal = h.normal };
+                    return true;
+                }
+            }
             return false;
         }
 
@@ -393,7 +407,7 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = -5;
 
-        private static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, Vector3 grow)
+        internal static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, Vector3 grow)
         {
             List<RaycastHit> hits = new List<RaycastHit>();
             direction = direction.normalized;
