@@ -347,17 +347,21 @@ namespace Tests
                 RunUntil(run, () => variation != null, 3f);
                 Assert.Equal("<#01bf13>+10</color>", variation);
 
-                // A star item placed far off screen gets a mark at the screen's edge, until it is picked up.
-                FloatingItemController star = MapItem(Common.ItemType.Star, "mitm_Star_01", vehicle.transform.position + new Vector3(500f, 0f, 500f));
-                star.Identifier = 7;
-                star.OnUsed(null);
-                run.Run(2);
+                // A star item placed far off screen gets a mark at the screen's edge, until it is picked up; picked-up marks
+                // leave room for new ones (at most five at once).
                 Transform navigation = InGame("Navigation").transform;
-                Assert.Equal(1, navigation.childCount);
-                Assert.True(navigation.GetChild(0).Find("Indicator").gameObject.activeSelf);
-                star.SendMessage("OnTriggerEnter", body);
-                run.Run(2);
-                Assert.Equal(0, navigation.childCount);
+                for (int i = 0; i < 6; ++i)
+                {
+                    FloatingItemController star = MapItem(Common.ItemType.Star, "mitm_Star_01", vehicle.transform.position + new Vector3(500f, 0f, 500f));
+                    star.Identifier = 7 + i;
+                    star.OnUsed(null);
+                    run.Run(2);
+                    Assert.Equal(1, navigation.childCount);
+                    Assert.True(navigation.GetChild(0).Find("Indicator").gameObject.activeSelf);
+                    star.SendMessage("OnTriggerEnter", body);
+                    run.Run(2);
+                    Assert.Equal(0, navigation.childCount);
+                }
 
                 // The photo camera: the screens step aside for two seconds at half speed, then come back.
                 GameObject[] screens = { InGame("Top Bar"), InGame("Crime Meter"), InGame("Health Bar"), subtitle, chat };

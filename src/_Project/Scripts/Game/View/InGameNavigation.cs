@@ -79,6 +79,7 @@ public class InGameNavigation : MonoBehaviour
         entry.TargetID = identifier;
         entry.Type = type;
         entry.TargetPosition = position;
+        entry.OnDestroyCallback = delegate { _indicators.Remove(go); };
 
         entry.OnUsed(transform);
 
