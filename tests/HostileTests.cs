@@ -548,47 +548,48 @@ namespace Tests
                 PlayerController player = GameObject.Find("/Game Objects/Player").GetComponent<PlayerController>();
                 GameObject vehicle = GameManager.Instance.PlayerVehicle;
                 int health = player.Health;
-                HostileCitizen victim = Victim(vehicle.transform.position + new Vector3(0f, 0f, 15f));
-                List<int> victim_health = new List<int>();
-                victim.GetComponent<EventController>().AddListener<EvntInternalUpdateHealth>(e => victim_health.Add(e.Health));
-
-                // Poison gas: whoever of the citizens enters takes a tick of damage every half second for three seconds; the player is spared.
-                GameObject smoke = Launch<SmokeBulletController>("Poison_Gas_01", "prj_PoisionGas_01", victim.transform.position);
-                smoke.SendMessage("OnTriggerEnter", victim.GetComponent<Collider>());
-                smoke.SendMessage("OnTriggerEnter", PlayerBody());
-                run.Seconds(3.2f);
-                Assert.InRange(victim_health.Count, 5, 6);
-                Assert.InRange(150 - victim_health[victim_health.Count - 1], 3 * victim_health.Count, 5 * victim_health.Count);
-                Assert.True(smoke.activeSelf);
-                run.Seconds(1f);
-                Assert.False(smoke.activeSelf);
-                victim_health.Clear();
-
-                // Walls: one blows up after its delay and hurts the citizens around it, the other just stands for its lifespan.
-                GameObject wall = ObjectPoolManager.Instance.GetGameObject("Twings_Wall_01");
-                wall.transform.position = victim.transform.position + new Vector3(3f, 0f, 0f);
-                wall.GetComponent<ObstacleWall>().OnUsed(GameManager.Instance.ParentProjectiles);
-                GameObject block = ObjectPoolManager.Instance.GetGameObject("8Bit_Wall_01");
-                block.GetComponent<ObstacleWall>().OnUsed(GameManager.Instance.ParentProjectiles);
-
-                // Meanwhile a bomb dropped near the police runs to one of them and blows up there.
+                HostileCitizen gassed = Victim(vehicle.transform.position + new Vector3(0f, 0f, 15f));
+                HostileCitizen walled = Victim(vehicle.transform.position + new Vector3(15f, 0f, 15f));
+                List<int> gassed_health = new List<int>();
+                List<int> walled_health = new List<int>();
+                gassed.GetComponent<EventController>().AddListener<EvntInternalUpdateHealth>(e => gassed_health.Add(e.Health));
+                walled.GetComponent<EventController>().AddListener<EvntInternalUpdateHealth>(e => walled_health.Add(e.Health));
                 List<int> police_hits = new List<int>();
                 foreach (GameObject police in GameManager.Instance.HostileCitizens)
                 {
                     police.GetComponent<EventController>().AddListener<EvntInternalUpdateHealth>(e => police_hits.Add(e.Health));
                 }
+
+                // Poison gas: a citizen in it takes a tick of damage every half second for three seconds; the player is spared.
+                GameObject smoke = Launch<SmokeBulletController>("Poison_Gas_01", "prj_PoisionGas_01", gassed.transform.position);
+                smoke.SendMessage("OnTriggerEnter", gassed.GetComponent<Collider>());
+                smoke.SendMessage("OnTriggerEnter", PlayerBody());
+
+                // Walls: one blows up after its delay and hurts the citizens around it, the other just stands for its lifespan.
+                GameObject wall = ObjectPoolManager.Instance.GetGameObject("Twings_Wall_01");
+                wall.transform.position = walled.transform.position + new Vector3(3f, 0f, 0f);
+                wall.GetComponent<ObstacleWall>().OnUsed(GameManager.Instance.ParentProjectiles);
+                GameObject block = ObjectPoolManager.Instance.GetGameObject("8Bit_Wall_01");
+                block.GetComponent<ObstacleWall>().OnUsed(GameManager.Instance.ParentProjectiles);
+
+                // A bomb dropped near the police runs to one of them and blows up there.
                 Vector3 police_position = GameManager.Instance.HostileCitizens[0].transform.position;
                 GameObject bomb = Launch<SelfDestructionBomb>("Tibbers_01", "prj_Bomb_Tibbers", police_position + (vehicle.transform.position - police_position).normalized * 10f);
                 bomb.transform.rotation = Quaternion.LookRotation(police_position - bomb.transform.position);
 
                 run.Seconds(3.2f);
+                Assert.InRange(gassed_health.Count, 5, 6);
+                Assert.InRange(150 - gassed_health[gassed_health.Count - 1], 3 * gassed_health.Count, 5 * gassed_health.Count);
+                Assert.False(wall.activeSelf);
+                Assert.Single(walled_health);
                 Assert.False(bomb.activeSelf);
                 Assert.Single(police_hits);
-                Assert.False(wall.activeSelf);
-                Assert.Single(victim_health);
                 Assert.Equal(health, player.Health);
+                Assert.True(smoke.activeSelf);
+                run.Seconds(1f);
+                Assert.False(smoke.activeSelf);
                 Assert.True(block.activeSelf);
-                run.Seconds(3f);
+                run.Seconds(2f);
                 Assert.False(block.activeSelf);
 
                 Assert.Empty(run.Errors);

@@ -156,6 +156,17 @@ namespace UnityEngine
             }
         }
 
+        internal static void Quit()
+        {
+            foreach (MonoBehaviour b in _behaviours.ToArray())
+            {
+                if (IsLive(b))
+                {
+                    CallLifecycle(b, "OnApplicationQuit");
+                }
+            }
+        }
+
         internal static Component AddComponent(GameObject go, Type type)
         {
             foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))

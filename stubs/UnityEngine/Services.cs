@@ -144,6 +144,7 @@ namespace UnityEngine
 
         public static void Quit()
         {
+            EngineLoop.Quit();
             Action handler = quitting;
             if (handler != null)
             {
