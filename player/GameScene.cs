@@ -17,6 +17,7 @@ namespace Player
             new GameObject("ResourceManager").AddComponent<ResourceManager>();
             LobbyPrefabs.RegisterAll();
             InGameScene.RegisterPrefabs();
+            WorldPrefabs.RegisterAll();
             new GameObject("ObjectPoolManager").AddComponent<ObjectPoolManager>();
             new GameObject("WorldManager").AddComponent<WorldManager>();
             new GameObject("IAPManager").AddComponent<IAPManager>();

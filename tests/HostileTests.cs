@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using BehaviorDesigner.Runtime;
 using GameDataEditor;
-using Pathfinding;
 using UnityEngine;
 using Xunit;
 
@@ -25,6 +23,7 @@ namespace Tests
             return hc;
         }
 
+        // A bare hostile citizen: a target with nothing of its own that acts.
         static GameObject Hostile(string name, Vector3 position)
         {
             GameObject obj = new GameObject(name);
@@ -36,37 +35,12 @@ namespace Tests
             return obj;
         }
 
-        // A police car laid out as the player's vehicle is, driven by its behaviour tree.
-        static GameObject PoliceCar(Vector3 position)
+        // A prefab of the start's (player/WorldPrefabs.cs), from the pool, placed.
+        static GameObject Pooled(string prefab_id, Vector3 position)
         {
-            GameObject car = Hostile("Police_Patrol_Car_01", position);
-            car.AddComponent<Rigidbody>();
-            car.AddComponent<BehaviorTree>();
-            car.AddComponent<Seeker>();
-            PatrolCarController controller = car.AddComponent<PatrolCarController>();
-            controller.DataKey = "vhc_Police_PatrolCar_01";
-            controller.Sensor = new SensorInfo();
-            VehicleTests.Child(car, "Mesh/Body").AddComponent<MeshRenderer>();
-            foreach (string wheel in new[] { "WheelFL", "WheelFR", "WheelRL", "WheelRR" })
-            {
-                VehicleTests.Child(car, "Mesh/" + wheel);
-                VehicleTests.Child(car, "Colliders/" + wheel).AddComponent<WheelCollider>();
-            }
-            GameObject body = VehicleTests.Child(car, "Colliders/Body");
-            body.layer = car.layer;
-            body.AddComponent<BoxCollider>();
-            VehicleTests.Child(car, "Effects/Damage Smoke");
-            return car;
-        }
-
-        // A pooled prefab as Resources would load it: inactive, with its events and the given component.
-        static T Prefab<T>(string path) where T : Component
-        {
-            GameObject prefab = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
-            prefab.SetActive(false);
-            prefab.AddComponent<EventController>();
-            EngineLoop.RegisterAsset(path, prefab);
-            return prefab.AddComponent<T>();
+            GameObject obj = ObjectPoolManager.Instance.GetGameObject(prefab_id);
+            obj.transform.position = position;
+            return obj;
         }
 
         static Collider PlayerBody()
@@ -79,32 +53,14 @@ namespace Tests
         {
             using (GameRun run = new GameRun())
             {
-                // The grenade launcher's shells.
-                foreach (string shell in new[] { "HC_BouncingBomb_01", "HC_CurvedBomb_01", "HC_Slippery_Bullet_01", "HC_Sticky_Bullet_01" })
-                {
-                    GameObject prefab = new GameObject(shell);
-                    prefab.SetActive(false);
-                    prefab.AddComponent<EventController>();
-                    HCStrayBullet bullet = prefab.AddComponent<HCStrayBullet>();
-                    bullet.DataKey = "prj_HC_BouncingBomb_01";
-                    bullet.CitizenProjectile = true;
-                    EngineLoop.RegisterAsset("Prefabs/Projectiles/" + shell, prefab);
-                }
-
-                Prefab<BulletController>("Prefabs/Projectiles/HC_Sniper_Bullet_01").CitizenProjectile = true;
-                HCMissile missile_prefab = Prefab<HCMissile>("Prefabs/Projectiles/HC_Missile_01");
-                missile_prefab.DataKey = "prj_HC_Missile_01";
-                missile_prefab.CitizenProjectile = true;
-                SniperRedDotController red_dot_prefab = Prefab<SniperRedDotController>("Prefabs/Effects/Sniper_Red_Dot_01");
-                red_dot_prefab.gameObject.AddComponent<RectTransform>();
-                VehicleTests.Child(red_dot_prefab.gameObject, "Red Dot").AddComponent<UnityEngine.UI.Image>();
-
                 run.Start();
-                // The run keeps the player moving (or it is arrested), so the shells land ahead of it: a wide blast.
+                // The run keeps the player moving (or it is arrested), so the shells land ahead of it: bouncing bombs, a wide blast.
+                GDEBasicWeaponData launcher_data = new GDEBasicWeaponData("bw_HC_Grenade_Launcher");
+                launcher_data.string_list_1 = new List<string> { "HC_BouncingBomb_01" };
+                launcher_data.Set_string_list_1();
                 new GDEProjectileData("prj_HC_BouncingBomb_01").float_2 = 50f;
                 CoreManager.Instance.CurrentVehicleData.max_health = 500;
                 VehicleTests.RegisterPlayerVehicle(null);
-                VehicleTests.Floor();
 
                 List<EvntPlayerUpdateHealth> health = new List<EvntPlayerUpdateHealth>();
                 List<EvntCitizenDead> dead = new List<EvntCitizenDead>();
@@ -117,24 +73,12 @@ namespace Tests
                 Vector3 target = vehicle.position;
 
                 // A helicopter comes after the player to its place in the formation.
-                GameObject heli = Hostile("Police_Helicopter_01", target + new Vector3(0f, 30f, -90f));
-                HelicopterController flight = heli.AddComponent<HelicopterController>();
-                flight.NormalSpeed = 25f;
-                flight.SeparationSpeed = 10f;
-                flight.NearDistanceSpeed = 5f;
-                flight.NearDistanceThreshold = 5f;
-                flight.AngularSpeed = 90f;
-                flight.RotateLimitPitch = 20f;
-                flight.VelocityDampingSpeed = 5f;
-                flight.ActivationTime = 60f;
-                flight.Sensor = new SensorInfo();
+                GameObject heli = Pooled("Police_Helicopter_01", target + new Vector3(0f, 30f, -90f));
                 Spawn(heli, "hsl_Police_Helicopter_01");
                 float heli_distance = (heli.transform.position - target).magnitude;
 
                 // A tower behind the player lobs shells at it.
-                GameObject tower = Hostile("Police_Attack_Tower_01", target + new Vector3(0f, 12f, -30f));
-                tower.AddComponent<HCGrenadeLauncher>().DataKey = "bw_HC_Grenade_Launcher";
-                VehicleTests.Child(tower, "Weapon");
+                GameObject tower = Pooled("Police_Attack_Tower_01", target + new Vector3(0f, 12f, -30f));
                 Spawn(tower, "hsl_Police_Attack_Tower_01");
 
                 run.Seconds(10f);
@@ -144,21 +88,16 @@ namespace Tests
                 vehicle.GetComponent<Rigidbody>().velocity = vehicle.forward * 10f;
                 run.Seconds(2f);
 
-                // A sniper behind the player locks on (red dot), loses it when the player turns away, locks on again and shoots.
-                GameObject sniper = Hostile("Police_Helicopter_02", target + new Vector3(0f, 10f, -30f));
-                HCSniperController aim = sniper.AddComponent<HCSniperController>();
-                aim.RotateLimitPitch = 60f;
-                aim.RotateLimitYaw = 60f;
-                aim.ShootTime = 1f;
-                aim.CoolDownTime = 0.5f;
-                aim.AngularSpeed = 720f;
-                VehicleTests.Child(sniper, "Mesh/Helicopter/Gun/Fire Hole");
+                // A sniper flying behind the player turns its gun down and locks on (red dot), loses it when the player turns away,
+                // locks on again and shoots.
+                GameObject sniper = Pooled("Police_Helicopter_02", target + new Vector3(0f, 10f, -30f));
+                HCSniperController aim = sniper.GetComponent<HCSniperController>();
                 List<EvntHCSniperAimInformation.PhaseType> aims = new List<EvntHCSniperAimInformation.PhaseType>();
                 EventManager.Instance.AddListener<EvntHCSniperAimInformation>(e => { if (e.Owner == sniper) aims.Add(e.Phase); });
                 Spawn(sniper, "hsl_Police_Helicopter_02");
                 Behaviour red_dot = Object.FindObjectOfType<SniperRedDotController>().transform.Find("Red Dot").GetComponent<UnityEngine.UI.Image>();
 
-                run.Run(3);
+                run.Run(6);
                 Assert.Equal(EvntHCSniperAimInformation.PhaseType.Start, aims[0]);
                 Assert.True(red_dot.enabled);
                 vehicle.rotation = Quaternion.Euler(0f, 90f, 0f);
@@ -180,14 +119,7 @@ namespace Tests
                 Assert.Contains(health, e => e.HealthType == Common.HealthType.Damage_Bullet && e.Variation < 0);
 
                 // A missile launcher fires at where the player is heading, on the ground; the player drives there and is hit.
-                GameObject launcher = Hostile("Police_Attack_Tower_02", target + new Vector3(0f, 10f, -30f));
-                HCMissileController launch = launcher.AddComponent<HCMissileController>();
-                launch.MissilesPerShot = 1;
-                launch.RateOfFire = 0.5f;
-                launch.CooldownTime = 5f;
-                launch.MinAttackRange = 10f;
-                launch.MaxAttackRange = 60f;
-                VehicleTests.Child(launcher, "Fire Hole");
+                GameObject launcher = Pooled("Police_Attack_Tower_02", target + new Vector3(0f, 10f, -30f));
                 Spawn(launcher, "hsl_Police_Attack_Tower_02");
                 run.Seconds(1.1f);
                 HCMissile missile = Object.FindObjectOfType<HCMissile>();
@@ -202,19 +134,16 @@ namespace Tests
                 launcher.SetActive(false);
                 vehicle.position = target;
 
-                // A police car with a crane: its tasks see the player in reach and swing.
-                GameObject car = PoliceCar(target + new Vector3(0f, 0f, -6f));
-                GameObject crane = VehicleTests.Child(car, "Crane");
-                crane.AddComponent<Rigidbody>().isKinematic = true;
-                crane.AddComponent<HCCraneAttack>().RateOfFire = 3f;
-                GameObject damage_point = VehicleTests.Child(car, "Crane/Damage Point");
-                damage_point.AddComponent<BoxCollider>().isTrigger = true;
-                HostileCitizen police = Spawn(car, "hsl_Police_PatrolCar_01");
-                BehaviorTree tree = car.GetComponent<BehaviorTree>();
-                tree.AddTask(new CanAttack());
-                tree.AddTask(new HCActionAttack());
+                // A police car with a crane: its tasks seek the player, see it in reach and swing (it stops for that frame).
+                GameObject car = Pooled("Police_Debuff_01", target + new Vector3(0f, 0f, -6f));
+                GameObject crane = car.transform.Find("Crane").gameObject;
+                GameObject damage_point = car.transform.Find("Crane/Damage Point").gameObject;
+                HostileCitizen police = Spawn(car, "hsl_Police_Debuff_01");
 
-                run.Run(3);
+                for (int i = 0; i < 60 && !damage_point.activeSelf; ++i)
+                {
+                    run.Run(1);
+                }
                 Assert.True(damage_point.activeSelf);
                 Assert.True(car.GetComponent<AIVehicleController>().Stop);
 
@@ -242,14 +171,8 @@ namespace Tests
         {
             using (GameRun run = new GameRun())
             {
-                GameObject police = PoliceCar(Vector3.zero);
-                EngineLoop.RegisterAsset("Prefabs/Police/Police_Patrol_Car_01", police);
-
                 run.Start();
                 VehicleTests.RegisterPlayerVehicle(null);
-                GameObject floor = new GameObject("Floor");
-                floor.layer = LayerMask.NameToLayer("Floor");
-                floor.AddComponent<BoxCollider>().size = new Vector3(1000f, 1f, 1000f);
 
                 VehicleTests.StartRunDriving(run);
                 run.Seconds(2f);
@@ -274,21 +197,10 @@ namespace Tests
                 VehicleController pvc = GameManager.Instance.VehicleController;
                 GameObject vehicle = GameManager.Instance.PlayerVehicle;
 
-                GameObject trap = new GameObject("Junkyard_Grinder_01");
-                trap.SetActive(false);
-                trap.AddComponent<EventController>();
-                foreach (string area in new[] { "Colliders/Active Area", "Colliders/Point 1", "Colliders/Point 2" })
-                {
-                    VehicleTests.Child(trap, area).AddComponent<CollisionEventDispatcher>();
-                }
-                GameObject grinder = VehicleTests.Child(trap, "Mesh/Grinders/1");
-                VehicleTests.Child(trap, "Mesh/Grinders/1/Grinder");
-                grinder.AddComponent<JYGrinderChildController>();
-                grinder.AddComponent<CollisionEventDispatcher>();
-                JYGrinderController controller = trap.AddComponent<JYGrinderController>();
-                controller.DataKey = "trap_Junkyard_Grinder_01";
-                trap.SetActive(true);
-                controller.OnUsed(null);
+                JYGrinderController controller = Trap<JYGrinderController>("Junkyard_Grinder_01", vehicle.transform.position);
+                Use(controller);
+                GameObject trap = controller.gameObject;
+                GameObject grinder = trap.transform.Find("Mesh/Grinders/1").gameObject;
 
                 Collider body = PlayerBody();
                 float max_speed = pvc.MaxSpeed;
@@ -328,16 +240,10 @@ namespace Tests
             return Spawn(obj, "hsl_Police_Attack_Tower_01");
         }
 
-        // A trap as its prefab holds it, before it wakes (its data is read on Awake): children are added, then Use.
-        static T Trap<T>(string data_key, Vector3 position) where T : TrapController
+        // A trap of the start's city objects, from the pool, placed.
+        static T Trap<T>(string prefab_id, Vector3 position) where T : ObjectPoolEntry
         {
-            GameObject obj = new GameObject(typeof(T).Name);
-            obj.SetActive(false);
-            obj.transform.position = position;
-            obj.AddComponent<EventController>();
-            T trap = obj.AddComponent<T>();
-            trap.DataKey = data_key;
-            return trap;
+            return Pooled(prefab_id, position).GetComponent<T>();
         }
 
         static void Use(ObjectPoolEntry entry)
@@ -374,7 +280,7 @@ namespace Tests
                 victim.GetComponent<EventController>().AddListener<EvntInternalUpdateHealth>(e => victim_health.Add(e.Health));
 
                 // A mine blows up under the player: a destroyed prop, a blast that hurts the player and the citizen beside it, and a stuck vehicle.
-                TrapExplosiveController mine = Trap<TrapExplosiveController>("trap_Mine_01", position);
+                TrapExplosiveController mine = Trap<TrapExplosiveController>("CT_Mine_01", position);
                 Use(mine);
                 int health = player.Health;
                 mine.SendMessage("OnTriggerEnter", body);
@@ -384,15 +290,14 @@ namespace Tests
                 Assert.Equal(health - 50, player.Health);
                 Assert.Equal(new[] { 150 - 50 }, victim_health);
                 Assert.Equal(max_speed * 0.5f, pvc.MaxSpeed, 2);
-                Assert.True(mine == null);
+                Assert.False(mine.gameObject.activeInHierarchy);
                 run.Seconds(2f);
                 Assert.Equal(max_speed, pvc.MaxSpeed, 2);
 
                 // A grinder sweeps between its edges; whoever it catches takes its damage once a second and slows down.
-                TrapGrinderController grinder = Trap<TrapGrinderController>("trap_Grinder_01", position);
-                VehicleTests.Child(grinder.gameObject, "Left Edge").transform.localPosition = new Vector3(-5f, 0f, 0f);
-                VehicleTests.Child(grinder.gameObject, "Right Edge").transform.localPosition = new Vector3(5f, 0f, 0f);
-                Transform blade = VehicleTests.Child(grinder.gameObject, "Grinder").transform;
+                TrapGrinderController grinder = Trap<TrapGrinderController>("CT_Grinder_03", position);
+                Transform blade = grinder.transform.Find("Grinder");
+                int grinder_damage = new GDETrapData("trap_Grinder_03").int_1;
                 Use(grinder);
                 Vector3 blade_start = blade.position;
                 health = player.Health;
@@ -401,22 +306,16 @@ namespace Tests
                 run.Run(3);
                 grinder.SendMessage("OnTriggerEnter", body);
                 run.Run(3);
-                Assert.Equal(health - 15, player.Health);
-                Assert.Equal(150 - 50 - 15, victim_health[1]);
+                Assert.Equal(health - grinder_damage, player.Health);
+                Assert.Equal(150 - 50 - grinder_damage, victim_health[1]);
                 Assert.Equal(max_speed * 0.5f, pvc.MaxSpeed, 2);
                 Assert.NotEqual(blade_start, blade.position);
                 Object.Destroy(grinder.gameObject);
 
                 // A ring counts a pass from one side zone out through the other, unless the player hits the ring on the way.
-                TrapRingController ring = Trap<TrapRingController>("trap_Desert_RingSun_01", position);
-                ring.RingName = "Sun";
-                TrapRingChildController[] zones = new TrapRingChildController[2];
-                for (int i = 0; i < 2; ++i)
-                {
-                    zones[i] = VehicleTests.Child(ring.gameObject, "Zone " + i).AddComponent<TrapRingChildController>();
-                    zones[i].Index = i;
-                }
-                GameObject success = VehicleTests.Child(ring.gameObject, "Effects/Success");
+                TrapRingController ring = Trap<TrapRingController>("D_Ring_Sun_01", position);
+                Transform[] zones = { ring.transform.Find("Zone 0"), ring.transform.Find("Zone 1") };
+                GameObject success = ring.transform.Find("Effects/Success").gameObject;
                 Use(ring);
                 zones[0].SendMessage("OnTriggerEnter", body);
                 ring.SendMessage("OnCollisionEnter", new Collision { collider = body });
@@ -432,11 +331,11 @@ namespace Tests
                 Assert.True(success.activeSelf);
 
                 // A rising bollard's signal goes green, yellow, then red as the bollards rise, and back to green as they sink.
-                TrapRisingBollard bollard = Trap<TrapRisingBollard>("trap_RisingBollard_01", position);
-                Animator bars = VehicleTests.Child(bollard.gameObject, "Mesh/Body").AddComponent<Animator>();
-                GameObject green = VehicleTests.Child(bollard.gameObject, "Mesh/Signal/Green");
-                GameObject yellow = VehicleTests.Child(bollard.gameObject, "Mesh/Signal/Yellow");
-                GameObject red = VehicleTests.Child(bollard.gameObject, "Mesh/Signal/Red");
+                TrapRisingBollard bollard = Trap<TrapRisingBollard>("CT_Rising_Bollard_01", position);
+                Animator bars = bollard.transform.Find("Mesh/Body").GetComponent<Animator>();
+                GameObject green = bollard.transform.Find("Mesh/Signal/Green").gameObject;
+                GameObject yellow = bollard.transform.Find("Mesh/Signal/Yellow").gameObject;
+                GameObject red = bollard.transform.Find("Mesh/Signal/Red").gameObject;
                 Use(bollard);
                 Assert.True(green.activeSelf);
                 for (int i = 0; i < 4 * 60 && !yellow.activeSelf; ++i)
@@ -452,10 +351,9 @@ namespace Tests
                 Assert.True(bars.GetBool("Deactivate"));
 
                 // The magnetic crane's rope swings away from a vehicle that hits it faster than 40 km/h, along its heading.
-                GameObject crane = new GameObject("Junkyard_MagneticCrane_01");
-                crane.AddComponent<EventController>();
-                Rigidbody rope = VehicleTests.Child(crane, "Mesh/Rope").AddComponent<Rigidbody>();
-                Use(crane.AddComponent<JYMagneticCraneController>());
+                JYMagneticCraneController crane = Trap<JYMagneticCraneController>("Junkyard_MagneticCrane_01", position);
+                Rigidbody rope = crane.transform.Find("Mesh/Rope").GetComponent<Rigidbody>();
+                Use(crane);
                 vehicle.GetComponent<Rigidbody>().velocity = vehicle.transform.forward * 10f;
                 run.Run(2);
                 crane.SendMessage("OnCollisionEnter", new Collision { collider = body });
@@ -474,11 +372,6 @@ namespace Tests
         {
             using (GameRun run = new GameRun())
             {
-                HCMissile missile_prefab = Prefab<HCMissile>("Prefabs/Projectiles/HC_Missile_01");
-                missile_prefab.DataKey = "prj_HC_Missile_01";
-                missile_prefab.CitizenProjectile = true;
-                Prefab<BulletController>("Prefabs/Projectiles/HC_Sniper_Bullet_01").CitizenProjectile = true;
-
                 run.Start();
                 VehicleTests.RegisterPlayerVehicle(null);
 
@@ -533,16 +426,10 @@ namespace Tests
         {
             using (GameRun run = new GameRun())
             {
-                EngineLoop.RegisterAsset("Prefabs/Police/Police_Patrol_Car_01", PoliceCar(Vector3.zero));
-                Prefab<SmokeBulletController>("Prefabs/Projectiles/Poison_Gas_01");
-                Prefab<SelfDestructionBomb>("Prefabs/Projectiles/Tibbers_01");
-                Prefab<ObstacleWall>("Prefabs/Projectiles/Twings_Wall_01").WallDataKey = "custom_OW_Twings_01";
-                Prefab<ObstacleWall>("Prefabs/Projectiles/8Bit_Wall_01").WallDataKey = "custom_OW_8Bit_01";
-
                 run.Start();
                 VehicleTests.RegisterPlayerVehicle(null);
-                // Wide enough for police cars to spawn on: the bomb looks for them.
-                VehicleTests.Floor().GetComponent<BoxCollider>().size = new Vector3(1000f, 1f, 1000f);
+                // A police car spawns on the world's floors around the start: the bomb looks for it.
+                new GDEHCSpawnData("hcspw_1").gc1 = 1;
                 VehicleTests.StartRunDriving(run);
                 run.Seconds(2f);
                 PlayerController player = GameObject.Find("/Game Objects/Player").GetComponent<PlayerController>();
@@ -667,10 +554,7 @@ namespace Tests
                 Vector3 position = GameManager.Instance.GetVehiclePosition();
                 HostileCitizen near = Spawn(Hostile("Near", position + new Vector3(0f, 0f, -100f)), "hsl_Police_Attack_Tower_01");
                 // The far one comes from the pool, as the game's do: it goes back there, and its health bar with it.
-                EngineLoop.RegisterAsset("Prefabs/Police/Police_Helicopter_01", Hostile("Far", Vector3.zero));
-                GameObject far_object = ObjectPoolManager.Instance.GetGameObject("Police_Helicopter_01");
-                far_object.transform.position = position + new Vector3(0f, 30f, -160f);
-                HostileCitizen far = Spawn(far_object, "hsl_Police_Helicopter_01");
+                HostileCitizen far = Spawn(Pooled("Police_Helicopter_01", position + new Vector3(0f, 30f, -160f)), "hsl_Police_Helicopter_01");
                 run.Run(3);
 
                 Assert.Equal(new[] { far.Identifier }, gone);

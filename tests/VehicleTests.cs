@@ -52,16 +52,6 @@ namespace Tests
             vehicle.GetComponent<Rigidbody>().velocity = vehicle.forward * 10f;
         }
 
-        // Level ground around the start location, within the wheels' reach; too small for hostile citizens to spawn on (70 m off).
-        internal static GameObject Floor()
-        {
-            GameObject floor = new GameObject("Floor");
-            floor.layer = LayerMask.NameToLayer("Floor");
-            floor.transform.position = new Vector3(0f, -0.6f, 0f);
-            floor.AddComponent<BoxCollider>().size = new Vector3(60f, 1f, 60f);
-            return floor;
-        }
-
         static T Add<T>(GameObject root, string path) where T : Component
         {
             return Child(root, path).AddComponent<T>();
@@ -74,7 +64,6 @@ namespace Tests
             {
                 run.Start();
                 RegisterPlayerVehicle(null);
-                Floor();
 
                 List<EvntPlayerJump> jumps = new List<EvntPlayerJump>();
                 List<EvntVehicleNearMiss> near_misses = new List<EvntVehicleNearMiss>();
@@ -218,13 +207,6 @@ namespace Tests
         {
             using (GameRun run = new GameRun())
             {
-                // The missile's prefab, which the pool loads (the floating health's is the start's).
-                GameObject missile = new GameObject("Missile_Ghost_01");
-                missile.SetActive(false);
-                missile.AddComponent<EventController>();
-                missile.AddComponent<BulletController>();
-                EngineLoop.RegisterAsset("Prefabs/Projectiles/Missile_Ghost_01", missile);
-
                 run.Start();
 
                 // The skill: one shot of the forward missile and a shield; the vehicle regains a skill every second.

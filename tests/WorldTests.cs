@@ -6,8 +6,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The world around the player: sectors from Resources/Data/Map, their citizens, traffic and map items.
-    /// The prefabs the pool loads are built here as the project's prefabs hold them.
+    /// The world around the player: sectors from Resources/Data/Map, their citizens, traffic and map items,
+    /// from the prefabs the start registers (player/WorldPrefabs.cs).
     /// </summary>
     public class WorldTests : IDisposable
     {
@@ -190,113 +190,10 @@ namespace Tests
 
         private GameObject StartWithVehicle()
         {
-            RegisterWorldPrefabs();
             _run.Start();
-
-            GameDataEditor.GDEVehicleData data = CoreManager.Instance.CurrentVehicleData;
-            GameObject player = Vehicle("Prefabs/Vehicles/" + data.prefab_id + "/" + data.prefab_id, data.Key, typeof(PlayerVehicleController));
-            player.tag = "Player";
-            player.layer = LayerMask.NameToLayer("Player");
-
             CoreManager.Instance.StartGame();
             _run.Seconds(2f);
             return GameManager.Instance.PlayerVehicle;
-        }
-
-        private static void RegisterWorldPrefabs()
-        {
-            GameObject sector = Asset("Prefabs/World/World_Sector");
-            GameObject buildings = Child(sector, "Buildings");
-            Child(sector, "Citizens");
-            GameObject floors = Child(sector, "Floors");
-            Child(sector, "Items");
-            GameObject props = Child(sector, "Props");
-            Child(props, "Fence");
-            GameObject traps = Child(props, "Traps");
-            Child(props, "Misc");
-            Child(sector, "Trees");
-            Child(sector, "Vehicles");
-            sector.AddComponent<WorldSector>();
-            buildings.AddComponent<DeployController>();
-            traps.AddComponent<DeployController>();
-            floors.AddComponent<Rigidbody>().isKinematic = true;
-
-            Asset("Prefabs/World/Citizen_Group").AddComponent<CitizenGroupController>();
-            Asset("Prefabs/World/Environment_Group").AddComponent<EnvironmentsController>();
-            GameObject fence = Asset("Prefabs/World/Fence_Group");
-            foreach (string direction in new[] { "East", "West", "South", "North" })
-            {
-                Child(fence, direction);
-            }
-            fence.AddComponent<FenceGroupController>();
-            Asset("Prefabs/World/Item_Spawn_Spot").AddComponent<ItemSpawnSpotController>();
-            Asset("Prefabs/World/Vehicle_Spawn_Spot").AddComponent<VehicleDeployController>();
-
-            GameObject tile = Asset("Prefabs/Tiles/Tile_Desert_01");
-            tile.layer = LayerMask.NameToLayer("Floor");
-            tile.AddComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
-            tile.AddComponent<ObjectPoolEntry>();
-            foreach (string name in new[] { "D_House_01", "D_Cactus_01", "D_Pot_01", "D_Fence_01" })
-            {
-                Asset("Prefabs/City Objects/" + name).AddComponent<ObjectPoolEntry>();
-            }
-
-            GameObject citizen = Asset("Prefabs/Citizens/PC_Cowboy_01");
-            citizen.tag = "Citizen";
-            citizen.AddComponent<Rigidbody>();
-            citizen.AddComponent<CapsuleCollider>().isTrigger = true;
-            citizen.AddComponent<PeacefulCitizen>();
-
-            Item("FloatingItem_Health_01", typeof(FloatingItemController), Common.ItemType.Like);
-            Item("FloatingItem_Like_01", typeof(FloatingItemController), Common.ItemType.Like);
-            Item("FloatingItem_Star_01", typeof(FloatingItemController), Common.ItemType.Star);
-            Item("FloatingItem_Viewer_01", typeof(FloatingItemController), Common.ItemType.Viewer);
-            Item("FloatingItem_Explosion_01", typeof(FloatingItemExplosion), Common.ItemType.Like);
-
-            GameObject car = Vehicle("Prefabs/Vehicles/Citizen_Car_01", "vhc_Citizen_01", typeof(CitizenVehicleController));
-            car.layer = LayerMask.NameToLayer("Vehicle");
-            car.GetComponent<CitizenVehicleController>().Movable = true;
-            car.AddComponent<ObjectPoolEntry>();
-        }
-
-        private static void Item(string name, Type controller, Common.ItemType type)
-        {
-            GameObject item = Asset("Prefabs/Items/" + name);
-            item.AddComponent<SphereCollider>().isTrigger = true;
-            ((FloatingItemController)item.AddComponent(controller)).ItemType = type;
-        }
-
-        private static GameObject Vehicle(string path, string data_key, Type controller)
-        {
-            GameObject root = Asset(path);
-            GameObject mesh = Child(root, "Mesh");
-            GameObject colliders = Child(root, "Colliders");
-            Child(mesh, "Body").AddComponent<MeshRenderer>();
-            Child(colliders, "Body").AddComponent<BoxCollider>();
-            foreach (string wheel in new[] { "WheelFL", "WheelFR", "WheelRL", "WheelRR" })
-            {
-                Child(mesh, wheel);
-                Child(colliders, wheel).AddComponent<WheelCollider>();
-            }
-            Child(root, "CoM");
-            root.AddComponent<Rigidbody>();
-            root.AddComponent<EventController>();
-            ((VehicleController)root.AddComponent(controller)).DataKey = data_key;
-            return root;
-        }
-
-        private static GameObject Asset(string path)
-        {
-            GameObject go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
-            EngineLoop.RegisterAsset(path, go);
-            return go;
-        }
-
-        private static GameObject Child(GameObject parent, string name)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
         }
 
         private static WorldSector Sector(int x, int y)
