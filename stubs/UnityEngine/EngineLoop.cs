@@ -17,6 +17,7 @@ namespace UnityEngine
 
         private static readonly List<GameObject> _objects = new List<GameObject>();
         private static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
+        private static readonly List<Collider> _colliders = new List<Collider>();
         private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         private static readonly List<KeyValuePair<Object, double>> _pendingDestroy = new List<KeyValuePair<Object, double>>();
         private static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
@@ -34,6 +35,7 @@ namespace UnityEngine
             }
             _objects.Clear();
             _behaviours.Clear();
+            _colliders.Clear();
             _coroutines.Clear();
             _pendingDestroy.Clear();
             _assets.Clear();
@@ -63,6 +65,7 @@ namespace UnityEngine
             RunDestroys();
             _objects.RemoveAll(go => go._destroyed);
             _behaviours.RemoveAll(b => b._destroyed);
+            _colliders.RemoveAll(c => c._destroyed);
             _coroutines.RemoveAll(c => c._done);
         }
 
@@ -94,6 +97,21 @@ namespace UnityEngine
 
         internal static void Register(MonoBehaviour behaviour) { _behaviours.Add(behaviour); }
 
+        internal static void Register(Collider collider) { _colliders.Add(collider); }
+
+        // The colliders of the scene, for the physics queries.
+        internal static IEnumerable<Collider> Colliders()
+        {
+            for (int i = 0; i < _colliders.Count; ++i)
+            {
+                Collider c = _colliders[i];
+                if (!c._destroyed && c._gameObject.IsLive)
+                {
+                    yield return c;
+                }
+            }
+        }
+
         internal static IEnumerable<GameObject> SceneObjects()
         {
             foreach (GameObject go in _objects.ToArray())
@@ -105,11 +123,13 @@ namespace UnityEngine
             }
         }
 
+        // Nothing runs while the callers walk this, so it walks the lists themselves (no copies: raycasts come often).
         internal static IEnumerable<Object> FindObjects(Type type)
         {
-            foreach (GameObject go in SceneObjects())
+            for (int i = 0; i < _objects.Count; ++i)
             {
-                if (!go.ActiveInTree)
+                GameObject go = _objects[i];
+                if (!go.ActiveInTree || !go.InScene)
                 {
                     continue;
                 }
@@ -117,8 +137,9 @@ namespace UnityEngine
                 {
                     yield return go;
                 }
-                foreach (Component c in go._components.ToArray())
+                for (int n = 0; n < go._components.Count; ++n)
                 {
+                    Component c = go._components[n];
                     if (!c._destroyed && type.IsInstanceOfType(c))
                     {
                         yield return c;

@@ -146,6 +146,10 @@ namespace UnityEngine
             {
                 EngineLoop.Register((MonoBehaviour)component);
             }
+            else if (component is Collider)
+            {
+                EngineLoop.Register((Collider)component);
+            }
         }
 
         public GameObject gameObject { get { return this; } }

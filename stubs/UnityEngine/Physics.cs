@@ -411,9 +411,8 @@ namespace UnityEngine
         {
             List<RaycastHit> hits = new List<RaycastHit>();
             direction = direction.normalized;
-            foreach (Object o in EngineLoop.FindObjects(typeof(Collider)))
+            foreach (Collider c in EngineLoop.Colliders())
             {
-                Collider c = (Collider)o;
                 RaycastHit hit;
                 if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && c.Cast(origin, direction, maxDistance, grow, out hit))
                 {
@@ -461,9 +460,8 @@ namespace UnityEngine
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
         {
             List<Collider> found = new List<Collider>();
-            foreach (Object o in EngineLoop.FindObjects(typeof(Collider)))
+            foreach (Collider c in EngineLoop.Colliders())
             {
-                Collider c = (Collider)o;
                 if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius)
                 {
                     found.Add(c);
