@@ -108,7 +108,6 @@ namespace UnityEngine
         }
 
         public Shader shader { get; set; }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
         private T Get<T>(string name, T fallback)
@@ -123,11 +122,6 @@ namespace UnityEngine
         public float GetFloat(string name) { return Get(name, 0f); }
         public void SetInt(string name, int value) { _properties[name] = (float)value; }
         public int GetInt(string name) { return (int)Get(name, 0f); }
-        public void SetTexture(string name, Texture value) { _properties[name] = value; }
-        public Texture GetTexture(string name) { return Get<Texture>(name, null); }
-        public void SetVector(string name, Vector4 value) { _properties[name] = value; }
-        public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
-        public bool HasProperty(string name) { return _properties.ContainsKey(name); }
     }
 
     public class AudioClip : Object

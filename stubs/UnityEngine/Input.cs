@@ -35,9 +35,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -52,8 +50,6 @@ namespace UnityEngine
         public static int touchCount { get { return 0; } }
 
         public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
-        public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
-        public static bool GetKeyUp(KeyCode key) { return false; }
     }
 }

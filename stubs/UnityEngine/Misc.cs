@@ -3,13 +3,6 @@ namespace UnityEngine.Assertions
 {
     public static class Assert
     {
-        public static void IsTrue(bool condition)
-        {
-            if (!condition)
-            {
-                Debug.LogAssertion("Assertion failed. Value was False");
-            }
-        }
     }
 }
 

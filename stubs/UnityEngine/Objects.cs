@@ -77,9 +77,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) { EngineLoop.MarkDestroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { EngineLoop.MarkDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { EngineLoop.DestroyNow(obj); }
         public static void DestroyObject(Object obj) { Destroy(obj); }
-        public static void DontDestroyOnLoad(Object target) { }
 
         public static Object FindObjectOfType(Type type)
         {

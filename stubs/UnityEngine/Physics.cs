@@ -34,13 +34,6 @@ namespace UnityEngine
         Extrapolate
     }
 
-    public enum QueryTriggerInteraction
-    {
-        UseGlobal,
-        Ignore,
-        Collide
-    }
-
     public struct LayerMask
     {
         private static readonly List<string> _names = new List<string>
@@ -69,8 +62,6 @@ namespace UnityEngine
             }
             return index;
         }
-
-        public static string LayerToName(int layer) { return layer >= 0 && layer < _names.Count ? _names[layer] : ""; }
 
         public static int GetMask(params string[] layerNames)
         {
@@ -209,25 +200,9 @@ namespace UnityEngine
         public float height { get; set; } = 2f;
     }
 
-    public class MeshCollider : Collider
-    {
-        public bool convex { get; set; }
-    }
-
     public struct WheelFrictionCurve
     {
-        public float extremumSlip { get; set; }
-        public float extremumValue { get; set; }
-        public float asymptoteSlip { get; set; }
-        public float asymptoteValue { get; set; }
         public float stiffness { get; set; }
-    }
-
-    public struct JointSpring
-    {
-        public float spring;
-        public float damper;
-        public float targetPosition;
     }
 
     public struct WheelHit
@@ -236,8 +211,6 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public float force { get; set; }
-        public float forwardSlip { get; set; }
-        public float sidewaysSlip { get; set; }
     }
 
     public class WheelCollider : Collider
@@ -246,16 +219,11 @@ namespace UnityEngine
         public float radius { get; set; } = 0.5f;
         public float mass { get; set; } = 20f;
         public float suspensionDistance { get; set; } = 0.3f;
-        public float forceAppPointDistance { get; set; }
-        public float wheelDampingRate { get; set; } = 0.25f;
-        public JointSpring suspensionSpring { get; set; }
         public WheelFrictionCurve forwardFriction { get; set; }
         public WheelFrictionCurve sidewaysFriction { get; set; }
         public float motorTorque { get; set; }
         public float brakeTorque { get; set; }
         public float steerAngle { get; set; }
-        public float rpm { get { return 0f; } }
-        public bool isGrounded { get { WheelHit hit; return GetGroundHit(out hit); } }
 
         // Unity's wheel casts a ray down from its center through suspension distance + radius; its own body's colliders and triggers are not ground.
         public bool GetGroundHit(out WheelHit hit)
@@ -276,12 +244,6 @@ namespace UnityEngine
             }
             return false;
         }
-
-        public void GetWorldPose(out Vector3 pos, out Quaternion quat)
-        {
-            pos = transform.position;
-            quat = transform.rotation * Quaternion.Euler(0f, steerAngle, 0f);
-        }
     }
 
     public class Rigidbody : Component
@@ -292,7 +254,6 @@ namespace UnityEngine
         public float drag { get; set; }
         public float angularDrag { get; set; } = 0.05f;
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
         public RigidbodyConstraints constraints { get; set; }
         public Vector3 centerOfMass { get; set; }
         public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
@@ -339,35 +300,20 @@ namespace UnityEngine
         {
             AddExplosionForce(explosionForce, explosionPosition, explosionRadius, 0f, ForceMode.Force);
         }
-
-        public void MovePosition(Vector3 position) { transform.position = position; }
-        public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
     }
 
     public class Joint : Component
     {
         public Rigidbody connectedBody { get; set; }
         public Vector3 anchor { get; set; }
-        public Vector3 connectedAnchor { get; set; }
         public Vector3 axis { get; set; } = Vector3.right;
         public bool autoConfigureConnectedAnchor { get; set; } = true;
         public float breakForce { get; set; } = Mathf.Infinity;
         public float breakTorque { get; set; } = Mathf.Infinity;
-        public bool enableCollision { get; set; }
-    }
-
-    public struct JointLimits
-    {
-        public float min { get; set; }
-        public float max { get; set; }
     }
 
     public class HingeJoint : Joint
     {
-        public bool useSpring { get; set; }
-        public JointSpring spring { get; set; }
-        public bool useLimits { get; set; }
-        public JointLimits limits { get; set; }
     }
 
     public class FixedJoint : Joint
@@ -378,8 +324,6 @@ namespace UnityEngine
     {
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
-        public Collider thisCollider { get; set; }
-        public Collider otherCollider { get; set; }
     }
 
     public class Collision
@@ -389,7 +333,6 @@ namespace UnityEngine
         public Transform transform { get { return collider != null ? collider.transform : null; } }
         public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
         public Vector3 relativeVelocity { get; set; }
-        public Vector3 impulse { get; set; }
         public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
     }
 

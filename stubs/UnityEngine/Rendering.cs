@@ -67,18 +67,6 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
     }
 
-    public class LineRenderer : Renderer
-    {
-        private Vector3[] _positions = new Vector3[2];
-
-        public int positionCount { get { return _positions.Length; } set { Array.Resize(ref _positions, value); } }
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-
-        public void SetPosition(int index, Vector3 position) { _positions[index] = position; }
-        public Vector3 GetPosition(int index) { return _positions[index]; }
-    }
-
     public class Camera : Behaviour
     {
         public float fieldOfView { get; set; } = 60f;
@@ -214,7 +202,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { _parameters[name] = value; }
         public float GetFloat(string name) { return Get<float>(name); }
         public void SetInteger(string name, int value) { _parameters[name] = value; }
-        public int GetInteger(string name) { return Get<int>(name); }
 
         public AnimatorControllerParameter[] parameters
         {
@@ -248,7 +235,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
         public bool loop { get; set; }
         public bool isPlaying { get; private set; }
 

@@ -26,7 +26,6 @@ namespace UnityEngine
         public static float time { get { return (float)(_inFixedStep ? _fixedTime : _time); } }
         public static float deltaTime { get { return _inFixedStep ? fixedDeltaTime : _deltaTime; } }
         public static float unscaledDeltaTime { get; private set; }
-        public static float unscaledTime { get { return (float)_unscaledTime; } }
         public static float realtimeSinceStartup { get { return (float)_unscaledTime; } }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -65,9 +64,6 @@ namespace UnityEngine
         public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
         public static void LogError(object message) { Write(LogType.Error, Text(message), new System.Diagnostics.StackTrace(1).ToString()); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
-
-        public static void LogAssertion(object message) { Write(LogType.Assert, Text(message), new System.Diagnostics.StackTrace(1).ToString()); }
 
         public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? ""); }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
@@ -103,12 +99,6 @@ namespace UnityEngine
         LinuxPlayer = 13
     }
 
-    public enum SystemLanguage
-    {
-        English = 10,
-        Korean = 23
-    }
-
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -136,11 +126,8 @@ namespace UnityEngine
             }
         }
 
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static int targetFrameRate { get; set; } = -1;
 
         public static void Quit()
         {
@@ -204,14 +191,6 @@ namespace UnityEngine
         }
 
         public static void DeleteKey(string key) { Remove(key); Save(); }
-
-        public static void DeleteAll()
-        {
-            Data.Ints.Clear();
-            Data.Floats.Clear();
-            Data.Strings.Clear();
-            Save();
-        }
 
         public static void Save()
         {

@@ -118,7 +118,6 @@ namespace UnityEngine
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     public sealed class CanvasRenderer : Component
@@ -126,7 +125,6 @@ namespace UnityEngine
         private float _alpha = 1f;
 
         public void SetAlpha(float alpha) { _alpha = alpha; }
-        public float GetAlpha() { return _alpha; }
     }
 }
 
@@ -147,7 +145,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Image : MaskableGraphic
@@ -273,7 +270,5 @@ namespace UnityEngine.UI
         public RectTransform content { get; set; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
-        public float horizontalNormalizedPosition { get; set; }
-        public float verticalNormalizedPosition { get; set; }
     }
 }
