@@ -104,6 +104,7 @@ public class PlayerVehicleWeapon : MonoBehaviour
         }
     }
 
+    // 한 발이 split_count 갈래로, split_angle 간격의 부채꼴로 나간다.
     void Fire(string projectile_key)
     {
         GDEProjectileData prj_data = new GDEProjectileData(projectile_key);
@@ -112,6 +113,17 @@ public class PlayerVehicleWeapon : MonoBehaviour
             return;
         }
 
+        Vector3 direction = _data.bool_1 ? -_transform.forward : _transform.forward;
+        int split = Mathf.Max(1, prj_data.split_count);
+        for (int i = 0; i < split; ++i)
+        {
+            float angle = (i - (split - 1) * 0.5f) * prj_data.split_angle;
+            Fire(prj_data, Quaternion.Euler(0f, angle, 0f) * direction);
+        }
+    }
+
+    void Fire(GDEProjectileData prj_data, Vector3 direction)
+    {
         GameObject obj = ObjectPoolManager.Instance.GetGameObject(prj_data.prefab_name);
         if (obj == null)
         {
@@ -126,8 +138,6 @@ public class PlayerVehicleWeapon : MonoBehaviour
         }
 
         Transform origin = (_fireHole != null) ? _fireHole : _transform;
-        Vector3 direction = _data.bool_1 ? -_transform.forward : _transform.forward;
-
         obj.transform.position = origin.position;
         obj.transform.rotation = Quaternion.LookRotation(direction);
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using GameDataEditor;
 using TMPro;
@@ -216,6 +217,9 @@ namespace Tests
                 weapon.bool_3 = true;
                 weapon.string_list_1 = new List<string> { "prj_Missile_Forward" };
                 weapon.Set_string_list_1();
+                GDEProjectileData missile = new GDEProjectileData("prj_Missile_Forward");
+                missile.split_count = 3;
+                missile.split_angle = 20f;
                 GDEVehicleData vehicle_data = CoreManager.Instance.CurrentVehicleData;
                 vehicle_data.ability_1_key = (int)Common.UserStatusType.Vehicle_Skill_Regeneration;
                 vehicle_data.ability_1_value = 60f;
@@ -263,7 +267,8 @@ namespace Tests
                 run.Run(3);
                 Assert.Equal(max_health - 15, player.Health);
 
-                // The skill button fires: one skill used, a missile flies forward, the shield makes the player invincible.
+                // The skill button fires: one skill used, the missile splits in three flying forward, left and right, the
+                // shield makes the player invincible.
                 button.OnPointerDown(null);
                 run.Run(3);
                 Assert.True(activations[0].Success);
@@ -272,10 +277,12 @@ namespace Tests
                 Assert.True(player.Invincible);
                 Assert.Contains(invincibles, e => e.Invincible);
                 BulletController[] missiles = Object.FindObjectsOfType<BulletController>();
-                Assert.Single(missiles);
+                Assert.Equal(3, missiles.Length);
                 Vector3 fired_at = missiles[0].transform.position;
                 run.Run(10);
-                Assert.True(missiles[0].transform.position.z > fired_at.z);
+                Assert.All(missiles, m => Assert.True(m.transform.position.z > fired_at.z));
+                Vector3 forward = GameManager.Instance.PlayerVehicle.transform.forward;
+                Assert.Equal(new[] { 0, 20, 20 }, missiles.Select(m => Mathf.RoundToInt(Vector3.Angle(forward, m.Velocity))).OrderBy(a => a));
 
                 // Not again while it is active; damage is ignored while invincible.
                 EventManager.Instance.QueueEvent(EventManager.Instance.GetEvent<EvntInputBasciWeapon>());
