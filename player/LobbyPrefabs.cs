@@ -50,7 +50,7 @@ namespace Player
             }
             if (id.StartsWith("Brand_Booth_"))
             {
-                GameObject booth = Root(id);
+                GameObject booth = WorldPrefabs.Root(id);
                 booth.AddComponent<ObjectPoolEntry>();
                 return booth;
             }
@@ -104,7 +104,7 @@ namespace Player
         // A UI entry: a RectTransform root with its component and the children made by LobbyPlatformScene.Make's specs.
         private static GameObject Entry(string id, Type component, params string[] children)
         {
-            GameObject root = Root(id);
+            GameObject root = WorldPrefabs.Root(id);
             root.AddComponent<RectTransform>();
             LobbyPlatformScene.Make(root.transform, children);
             root.AddComponent(component);
@@ -114,16 +114,9 @@ namespace Player
         // A base camp model: the root with its component and the Mesh it looks up.
         private static GameObject Model(string id, Type component, params Type[] mesh)
         {
-            GameObject root = Root(id);
+            GameObject root = WorldPrefabs.Root(id);
             new GameObject("Mesh", mesh).transform.SetParent(root.transform, false);
             root.AddComponent(component);
-            return root;
-        }
-
-        private static GameObject Root(string id)
-        {
-            GameObject root = new GameObject(id);
-            root.SetActive(false);
             return root;
         }
     }

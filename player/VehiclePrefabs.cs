@@ -35,41 +35,25 @@ namespace Player
             root.AddComponent<PlayerVehicleController>().DataKey = data.Key;
             root.AddComponent<PlayerVehicleWeapon>().DataKey = weapon_key;
 
-            Child(root, "Mesh/Body").AddComponent<MeshRenderer>();
+            WorldPrefabs.Child(root, "Mesh/Body").AddComponent<MeshRenderer>();
             foreach (string wheel in new[] { "WheelFL", "WheelFR", "WheelRL", "WheelRR" })
             {
-                Child(root, "Mesh/" + wheel);
-                Child(root, "Colliders/" + wheel).AddComponent<WheelCollider>();
+                WorldPrefabs.Child(root, "Mesh/" + wheel);
+                WorldPrefabs.Child(root, "Colliders/" + wheel).AddComponent<WheelCollider>();
             }
-            GameObject body = Child(root, "Colliders/Body");
+            GameObject body = WorldPrefabs.Child(root, "Colliders/Body");
             body.tag = "Player";
             body.layer = LayerMask.NameToLayer("Player");
             body.AddComponent<BoxCollider>();
-            Child(root, "Weapon").transform.localPosition = new Vector3(0f, 1f, 2f);
-            Child(root, "CoM");
-            Child(root, "Effects/Damage Smoke");
-            Child(root, "Effects/Destroy Smoke");
-            Child(root, "Effects/Destroy Explosion");
+            WorldPrefabs.Child(root, "Weapon").transform.localPosition = new Vector3(0f, 1f, 2f);
+            WorldPrefabs.Child(root, "CoM");
+            WorldPrefabs.Child(root, "Effects/Damage Smoke");
+            WorldPrefabs.Child(root, "Effects/Destroy Smoke");
+            WorldPrefabs.Child(root, "Effects/Destroy Explosion");
 
             EngineLoop.RegisterAsset("Prefabs/Vehicles/" + data.prefab_id + "/" + data.prefab_id, root);
             root.SetActive(true);
             return root;
-        }
-
-        private static GameObject Child(GameObject root, string path)
-        {
-            Transform parent = root.transform;
-            foreach (string name in path.Split('/'))
-            {
-                Transform child = parent.Find(name);
-                if (child == null)
-                {
-                    child = new GameObject(name).transform;
-                    child.SetParent(parent, false);
-                }
-                parent = child;
-            }
-            return parent.gameObject;
         }
     }
 }

@@ -406,7 +406,8 @@ namespace Player
             return root;
         }
 
-        private static GameObject Root(string id, params Type[] components)
+        // A prefab root, saved inactive, with its components.
+        internal static GameObject Root(string id, params Type[] components)
         {
             GameObject root = new GameObject(id);
             root.SetActive(false);
@@ -417,7 +418,8 @@ namespace Player
             return root;
         }
 
-        private static GameObject Child(GameObject root, string path, params Type[] components)
+        // The node at path under root, made where missing, with components added.
+        public static GameObject Child(GameObject root, string path, params Type[] components)
         {
             Transform parent = root.transform;
             foreach (string name in path.Split('/'))

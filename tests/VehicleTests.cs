@@ -20,18 +20,7 @@ namespace Tests
 
         internal static GameObject Child(GameObject root, string path)
         {
-            Transform parent = root.transform;
-            foreach (string name in path.Split('/'))
-            {
-                Transform child = parent.Find(name);
-                if (child == null)
-                {
-                    child = new GameObject(name).transform;
-                    child.SetParent(parent, false);
-                }
-                parent = child;
-            }
-            return parent.gameObject;
+            return Player.WorldPrefabs.Child(root, path);
         }
 
         // From the lobby: the game-start handler, then the ready countdown until the run is on air.
