@@ -9,6 +9,9 @@ namespace Player
     /// </summary>
     public static class BaseCampScene
     {
+        // How far apart the rooms stand along x, in LobbyCameraController.NodeType's order; the lobby camera's nodes face them.
+        public const float RoomSpacing = 30.0f;
+
         private static readonly string[] kRarities = { "Common", "Rare", "Epic", "Legendary", "Myth" };
         private static readonly string[] kEquipments = { "Cabinet", "Camera", "Chair", "Desk", "Light", "MIC", "Monitor", "PC", "Speaker/L", "Speaker/R" };
 
@@ -42,6 +45,11 @@ namespace Player
                     LobbyPlatformScene.Make(rooms, slot + "/Rarity Effects/" + rarity, slot + "/Rarity Effects Open/" + rarity,
                         slot + "/Rarity Effects Closed/" + rarity);
                 }
+            }
+            string[] order = { "Garage", "Studio", "Delivery", "Vehicle Shop" };
+            for (int i = 0; i < order.Length; ++i)
+            {
+                rooms.Find(order[i]).localPosition = new Vector3(RoomSpacing * i, 0.0f, 0.0f);
             }
             foreach (string effect in new[] { "Studio/Effects", "Vehicle Shop/Effects", "Delivery/Effects" })
             {

@@ -44,14 +44,25 @@ namespace Player
             GameObject photoCamera = Child(cameras, "Photo Camera", typeof(Camera));
             photoCamera.SetActive(false);
             photoCamera.AddComponent<InGamePhotoCamera>();
-            Child(cameras, "Lobby Camera", typeof(Camera), typeof(LobbyCameraController));
+            // The lobby camera's place for each room, in LobbyCameraController.NodeType's order, before the room it looks at.
+            GameObject lobbyCamera = Child(cameras, "Lobby Camera", typeof(Camera), typeof(LobbyCameraController));
+            string[] rooms = { "Garage", "Studio", "Delivery", "Vehicle Shop" };
+            GameObject nodeRoot = Child(cameras, "Lobby Camera Nodes");
+            Transform[] nodes = new Transform[rooms.Length];
+            for (int i = 0; i < rooms.Length; ++i)
+            {
+                nodes[i] = Child(nodeRoot, rooms[i]).transform;
+                nodes[i].position = new Vector3(BaseCampScene.RoomSpacing * i, 6.0f, -10.0f);
+                nodes[i].rotation = Quaternion.Euler(20.0f, 0.0f, 0.0f);
+            }
+            lobbyCamera.GetComponent<LobbyCameraController>().Nodes = nodes;
+            lobbyCamera.transform.position = nodes[0].position;
+            lobbyCamera.transform.rotation = nodes[0].rotation;
 
             Child(canvas, "Loading Screen");
             GameObject lobby = Child(canvas, "Lobby");
             Child(lobby, "Main Menu", typeof(LobbyMainMenu));
             Child(lobby, "Garage", typeof(LobbyGarage));
-            Child(lobby, "Delivery", typeof(LobbyDelivery));
-            Child(lobby, "Vehicle Shop", typeof(LobbyVehicleShop));
             Child(lobby, "Shop", typeof(LobbyShop));
             Child(lobby, "Option", typeof(LobbyOption));
             LobbyPlatformScene.Build(canvas.transform);

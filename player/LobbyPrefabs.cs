@@ -32,9 +32,12 @@ namespace Player
         {
             if (path.StartsWith("Prefabs/Vehicles/Model_"))
             {
-                GameObject model = Model(id, typeof(LobbyModel), typeof(Animator));
-                new GameObject("Effects").transform.SetParent(model.transform, false);
-                return model;
+                // The skill show's effects (LobbyModel turns them on and off) stand under Effects, before the model looks.
+                GameObject model = WorldPrefabs.Root(id);
+                GameObject skill = Child(Child(model, "Effects"), "Skill");
+                Child(skill, "Particles").AddComponent<ParticleSystem>();
+                skill.AddComponent<LobbyModelEffect>();
+                return Model(model, typeof(LobbyModel), typeof(Animator));
             }
             if (path.StartsWith("Prefabs/Studio Equipments/"))
             {
@@ -50,7 +53,14 @@ namespace Player
             }
             if (id.StartsWith("Brand_Booth_"))
             {
+                // The rental shop's booth carries its turning sign over the rented car.
                 GameObject booth = WorldPrefabs.Root(id);
+                if (id == "Brand_Booth_Rental_Shop")
+                {
+                    GameObject sign = Child(booth, "Sign");
+                    sign.transform.localPosition = new Vector3(0.0f, 3.0f, 0.0f);
+                    sign.AddComponent<BCRentalCarSign>();
+                }
                 booth.AddComponent<ObjectPoolEntry>();
                 return booth;
             }
@@ -95,7 +105,13 @@ namespace Player
                     continue;
                 }
                 Transform building = LobbyPlatformScene.Make(region.transform, "Buildings/" + platform);
-                LobbyPlatformScene.Make(building, "Selection", "Outline", "Active Sign", "Lock", "Sign", "Progress/Gauge/Count:T");
+                LobbyPlatformScene.Make(building, "Selection", "Outline", "Active Sign", "Lock", "Sign", "Progress/Gauge/Current",
+                    "Progress/Gauge/Count:T");
+                ((RectTransform)building.Find("Progress/Gauge/Current")).sizeDelta = new Vector2(100.0f, 10.0f);
+                for (int i = 1; i <= 6; i++)
+                {
+                    LobbyPlatformScene.Make(building, "Progress/" + i + "/On");
+                }
                 building.gameObject.AddComponent<PlatformBuilding>().DataKey = platform;
             }
             return region;
@@ -114,10 +130,21 @@ namespace Player
         // A base camp model: the root with its component and the Mesh it looks up.
         private static GameObject Model(string id, Type component, params Type[] mesh)
         {
-            GameObject root = WorldPrefabs.Root(id);
-            new GameObject("Mesh", mesh).transform.SetParent(root.transform, false);
+            return Model(WorldPrefabs.Root(id), component, mesh);
+        }
+
+        private static GameObject Model(GameObject root, Type component, params Type[] mesh)
+        {
+            Child(root, "Mesh", mesh);
             root.AddComponent(component);
             return root;
+        }
+
+        private static GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            GameObject child = new GameObject(name, components);
+            child.transform.SetParent(parent.transform, false);
+            return child;
         }
     }
 }

@@ -20,9 +20,32 @@ namespace Player
             "Vehicle/Skill Max", "Vehicle/Skill Duration", "Vehicle/Skill Regeneration"
         };
 
+        // Each tutorial screen's name, then its sequences.
+        private static readonly string[][] kTutorials =
+        {
+            new[] { "Lobby Ready", "1", "2" }, new[] { "Lobby Moving Mart", "1", "2" }, new[] { "Lobby Daily Mission", "1", "2" },
+            new[] { "Ingame Steering", "1" }, new[] { "Ingame Skill", "1", "2" }, new[] { "Ingame UI", "1", "2", "3" }
+        };
+
         public static void Build(Transform canvas)
         {
             Transform lobby = LobbyPlatformScene.Make(canvas, "Lobby");
+
+            // The delivery and vehicle shop menus: the panel each shows while the user is in its room, and the delivery's
+            // vehicle entry bubble (UIManager looks it up; its entries are the three delivery slots).
+            Transform delivery = LobbyPlatformScene.Make(lobby, "Delivery/Panel");
+            for (int i = 1; i <= Common.Globals.MaxDeliveryVehicleCount; ++i)
+            {
+                LobbyPlatformScene.Make(lobby, "Delivery/Delivery/Vehicle Entry Bubble/Entries/" + i + ":I",
+                    "Delivery/Delivery/Vehicle Entry Bubble/Entries/" + i + "/Icon:I", "Delivery/Delivery/Vehicle Entry Bubble/Entries/" + i + "/Rarity:T");
+            }
+            Transform bubble = lobby.Find("Delivery/Delivery/Vehicle Entry Bubble");
+            Hide(lobby, "Delivery/Panel", "Delivery/Delivery/Vehicle Entry Bubble");
+            bubble.gameObject.AddComponent<LobbyVehicleDeliveryBubble>();
+            delivery.parent.gameObject.AddComponent<LobbyDelivery>();
+            Transform shop = LobbyPlatformScene.Make(lobby, "Vehicle Shop/Panel");
+            shop.gameObject.SetActive(false);
+            shop.parent.gameObject.AddComponent<LobbyVehicleShop>();
 
             Transform userName = LobbyPlatformScene.Make(lobby, "User Name");
             LobbyPlatformScene.Make(userName, "Panel/Input", "Background/Waiting Circle");
@@ -71,10 +94,24 @@ namespace Player
             Hide(modal, "Background", "Dialogue");
             modal.gameObject.AddComponent<GUIModalDialogue>();
 
+            // The tutorial screens GUITutorial looks up, each with its sequences.
             Transform tutorial = LobbyPlatformScene.Make(canvas, "Tutorial");
-            LobbyPlatformScene.Make(tutorial, "Background:I", "Lobby Ready/Sequences/1", "Lobby Ready/Sequences/2");
-            Hide(tutorial, "Lobby Ready");
+            LobbyPlatformScene.Make(tutorial, "Background:I");
+            foreach (string[] screen in kTutorials)
+            {
+                for (int i = 1; i < screen.Length; ++i)
+                {
+                    LobbyPlatformScene.Make(tutorial, screen[0] + "/Sequences/" + i);
+                }
+                Hide(tutorial, screen[0]);
+            }
             tutorial.gameObject.AddComponent<GUITutorial>();
+
+            // The intro CoreManager plays for a new user: its pages and the next button (OnClickNext).
+            Transform intro = LobbyPlatformScene.Make(canvas, "Intro");
+            LobbyPlatformScene.Make(intro, "Button:B", "Scenes/1", "Scenes/2", "Scenes/3");
+            Hide(intro, "Button", "Scenes/1", "Scenes/2", "Scenes/3");
+            intro.gameObject.AddComponent<GUIIntro>();
         }
 
         private static void Hide(Transform root, params string[] paths)

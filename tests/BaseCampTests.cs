@@ -23,10 +23,11 @@ namespace Tests
         }
 
         [Fact]
-        public void TheLobbyMenuMovesTheBaseCampToTheMatchingRoom()
+        public void TheLobbyMenuMovesTheBaseCampToTheMatchingRoomAndTheCameraToItsNode()
         {
-            Player.GameScene.Build();
+            _run.Start();
             _run.Seconds(2f);
+            Transform camera = GameObject.Find("/Cameras/Lobby Camera").transform;
 
             // The lobby opens on the garage with the current vehicle's brand booth.
             AssertRoom("Garage");
@@ -42,6 +43,7 @@ namespace Tests
                 Player.Program.Deliver("/UIManager: " + move[0]);
                 _run.Seconds(1.5f);
                 AssertRoom(move[1]);
+                Assert.Equal(GameObject.Find("/Cameras/Lobby Camera Nodes/" + move[1]).transform.position, camera.position);
             }
             Assert.Equal(Common.LobbyMenuType.Garage, UIManager.Instance.CurrentLobbyMenuType);
 

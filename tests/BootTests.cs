@@ -19,6 +19,7 @@ namespace Tests
                 Player.GameScene.Build();
                 EventManager.Instance.AddListener<EvntGameInitialLoading>(e => phases.Add(e.Phase));
                 run.Run(10);
+                run.PassIntro();
 
                 Assert.Equal(new[] { EvntGameInitialLoading.PhaseType.Start, EvntGameInitialLoading.PhaseType.End }, phases);
                 Assert.Equal(Common.GamePhaseType.Lobby, CoreManager.Instance.Phase);

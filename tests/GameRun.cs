@@ -29,10 +29,36 @@ namespace Tests
             Application.logMessageReceived += OnLog;
         }
 
+        /// <summary>
+        /// Whether the user has already been through the run's pausing tutorials (skill, in-run screens), as after a first
+        /// run; tests of a run's own timing start so. The steering tutorial, which does not pause, plays as for a new user.
+        /// </summary>
+        public bool SeenRunTutorials = true;
+
         public void Start()
         {
             Player.GameScene.Build();
             Run(10);
+            PassIntro();
+            if (SeenRunTutorials)
+            {
+                CoreManager.Instance.MarkDoneUserBehaviour(Common.UserBehaviourCheckType.Tutorial_Ingame_Skill);
+                CoreManager.Instance.MarkDoneUserBehaviour(Common.UserBehaviourCheckType.Tutorial_Ingame_UI);
+            }
+        }
+
+        // A new user's first start plays the intro: the user taps its next button on each page until the lobby comes up.
+        public void PassIntro()
+        {
+            for (int i = 0; i < 20 && CoreManager.Instance.Phase != Common.GamePhaseType.Lobby; ++i)
+            {
+                Seconds(0.5f);
+                if (GameObject.Find("/Canvas/Intro/Button") != null)
+                {
+                    Player.Program.Deliver("/Canvas/Intro: OnClickNext");
+                }
+            }
+            Run(2);
         }
 
         public void Run(int frames)

@@ -10,8 +10,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The lobby's vehicles, profile, daily missions, shop, dialogues, tutorial and intro, on the screens the scene holds.
-    /// The intro is added here as the scene holds it.
+    /// The lobby's vehicles, profile, daily missions, shop, dialogues, tutorials and intro, on the screens the scene holds.
     /// </summary>
     public class LobbyTests : IDisposable
     {
@@ -26,7 +25,7 @@ namespace Tests
         [Fact]
         public void TheGarageListsABrandsVehiclesAndBuysOneWithStars()
         {
-            Player.GameScene.Build();
+            _run.Start();
             Transform garage = Scene("Lobby/Garage");
             Transform info = Scene("Lobby/Vehicle Information");
             _run.Seconds(2f);
@@ -92,7 +91,7 @@ namespace Tests
             using (GameServer server = new GameServer(GameServer.FreePort()))
             {
                 Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
-                Player.GameScene.Build();
+                _run.Start();
                 Transform userName = Scene("Lobby/User Name");
                 Transform status = Scene("Lobby/User Status");
                 Transform mission = Scene("Lobby/Viewer Mission");
@@ -170,10 +169,9 @@ namespace Tests
                 _run.Dispose();
                 using (GameRun again = new GameRun(folder))
                 {
-                    Player.GameScene.Build();
+                    again.Start();
                     Transform againName = Scene("Lobby/User Name");
                     Transform againMission = Scene("Lobby/Viewer Mission");
-                    again.Run(10);
                     Assert.False(againName.FindChild("Panel").gameObject.activeSelf);
                     Assert.Equal("Streamer", CoreManager.Instance.UserName);
 
@@ -191,7 +189,7 @@ namespace Tests
         [Fact]
         public void TheShopShowsTheStoresPricesAndAnUnpaidPurchaseBuysNothing()
         {
-            Player.GameScene.Build();
+            _run.Start();
             Transform shop = Scene("Lobby/Shop");
             _run.Seconds(1f);
 
@@ -221,13 +219,11 @@ namespace Tests
         }
 
         [Fact]
-        public void DialoguesTutorialAndIntroRunTheirSteps()
+        public void DialoguesRunTheirActions()
         {
-            Player.GameScene.Build();
+            _run.Start();
             Transform shop = Scene("Lobby/Shop");
             Transform modal = Scene("Modal Panel");
-            Transform tutorial = Scene("Tutorial");
-            Transform intro = AddIntro();
             _run.Seconds(1f);
 
             // Not enough stars: yes opens the shop.
@@ -252,54 +248,65 @@ namespace Tests
             ok.onClick.Invoke();
             Assert.Equal(new[] { "first", "second" }, done);
             Assert.False(Active(modal, "Dialogue"));
-
-            // The tutorial plays its sequences, then is marked done.
-            Common.UserBehaviourCheckType ready = Common.UserBehaviourCheckType.Tutorial_Lobby_Ready;
-            UIManager.Instance.ShowTutorial(ready, true, 0f);
-            _run.Seconds(2f);
-            Assert.True(Active(tutorial, "Lobby Ready/Sequences/1") && !Active(tutorial, "Lobby Ready/Sequences/2"));
-            Assert.Equal(0f, Time.timeScale);
-            tutorial.SendMessage("ProceedCurrentTutorial");
-            _run.Seconds(1.5f);
-            Assert.True(Active(tutorial, "Lobby Ready/Sequences/2") && !Active(tutorial, "Lobby Ready/Sequences/1"));
-            Assert.False(CoreManager.Instance.IsDoneUserBehaviour(ready));
-            tutorial.SendMessage("ProceedCurrentTutorial");
-            _run.Run(2);
-            Assert.True(CoreManager.Instance.IsDoneUserBehaviour(ready));
-            Assert.False(Active(tutorial, "Lobby Ready") || Active(tutorial, "Background"));
-            Assert.Equal(1f, Time.timeScale);
-
-            // The intro pages through its scenes with the next button.
-            GUIIntro guiIntro = intro.GetComponent<GUIIntro>();
-            guiIntro.StartCoroutine(guiIntro.IntroProcess());
-            _run.Seconds(1.5f);
-            Assert.True(Active(intro, "Scenes/1") && Active(intro, "Button"));
-            intro.SendMessage("OnClickNext");
-            _run.Seconds(1.5f);
-            Assert.True(Active(intro, "Scenes/2") && !Active(intro, "Scenes/1"));
             Assert.Empty(_run.Errors);
         }
 
-        // ---- the screens the scene holds, and what the tests add: the intro ----
-
-        private static GameObject Node(Transform root, string path)
+        [Fact]
+        public void ANewUserSeesTheIntroAndTheFirstRunsTutorials()
         {
-            Transform current = root;
-            foreach (string part in path.Split('/'))
+            Player.GameScene.Build();
+            Transform intro = Scene("Intro");
+            Transform tutorial = Scene("Tutorial");
+
+            // The intro holds the lobby back and pages through its scenes with the next button.
+            _run.Seconds(1.5f);
+            Assert.True(Active(intro, "Scenes/1") && Active(intro, "Button"));
+            Assert.NotEqual(Common.GamePhaseType.Lobby, CoreManager.Instance.Phase);
+            Player.Program.Deliver("/Canvas/Intro: OnClickNext");
+            _run.Seconds(1.5f);
+            Assert.True(Active(intro, "Scenes/2") && !Active(intro, "Scenes/1"));
+            _run.PassIntro();
+            Assert.False(intro.gameObject.activeSelf);
+
+            // The first run: the steering tutorial shows without pausing and ends on its own.
+            Player.Program.Deliver("UIManager: StartGame");
+            Until(() => Active(tutorial, "Ingame Steering"));
+            Assert.Equal(1f, Time.timeScale);
+            Until(() => CoreManager.Instance.IsDoneUserBehaviour(Common.UserBehaviourCheckType.Tutorial_Ingame_Steering));
+            Assert.False(Active(tutorial, "Ingame Steering") || Active(tutorial, "Background"));
+
+            // The skill tutorial pauses the run until each of its sequences is tapped, then the in-run screens' one follows.
+            Until(() => Active(tutorial, "Ingame Skill/Sequences/1"));
+            Assert.Equal(0f, Time.timeScale);
+            Player.Program.Deliver("/Canvas/Tutorial: ProceedCurrentTutorial");
+            _run.Run(2);
+            Assert.True(Active(tutorial, "Ingame Skill/Sequences/2") && !Active(tutorial, "Ingame Skill/Sequences/1"));
+            Player.Program.Deliver("/Canvas/Tutorial: ProceedCurrentTutorial");
+            _run.Run(2);
+            Assert.True(CoreManager.Instance.IsDoneUserBehaviour(Common.UserBehaviourCheckType.Tutorial_Ingame_Skill));
+            Assert.Equal(1f, Time.timeScale);
+            for (int sequence = 1; sequence <= 3; ++sequence)
             {
-                Transform next = current != null ? current.FindChild(part) : null;
-                if (next == null)
-                {
-                    next = new GameObject(part, typeof(RectTransform)).transform;
-                    if (current != null)
-                    {
-                        next.SetParent(current, false);
-                    }
-                }
-                current = next;
+                Until(() => Active(tutorial, "Ingame UI/Sequences/" + sequence));
+                Assert.Equal(0f, Time.timeScale);
+                Player.Program.Deliver("/Canvas/Tutorial: ProceedCurrentTutorial");
             }
-            return current.gameObject;
+            _run.Run(2);
+            Assert.True(CoreManager.Instance.IsDoneUserBehaviour(Common.UserBehaviourCheckType.Tutorial_Ingame_UI));
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Empty(_run.Errors);
         }
+
+        private void Until(Func<bool> done)
+        {
+            for (int i = 0; i < 20 * 60 && !done(); ++i)
+            {
+                _run.Run(1);
+            }
+            Assert.True(done());
+        }
+
+        // ---- the screens the scene holds ----
 
         private static Transform Scene(string path)
         {
@@ -315,18 +322,6 @@ namespace Tests
         private static string Text(Transform root, string path)
         {
             return root.FindChild(path).GetComponent<TextMeshProUGUI>().text;
-        }
-
-        private static Transform AddIntro()
-        {
-            Transform intro = Node(GameObject.Find("/Canvas").transform, "Intro").transform;
-            Node(intro, "Button").SetActive(false);
-            for (int page = 1; page <= 3; ++page)
-            {
-                Node(intro, "Scenes/" + page).SetActive(false);
-            }
-            intro.gameObject.AddComponent<GUIIntro>();
-            return intro;
         }
     }
 }

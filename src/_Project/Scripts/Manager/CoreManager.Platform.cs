@@ -283,6 +283,9 @@ public partial class CoreManager
             case 4:
                 _user.Star += amount;
                 break;
+            case 5:
+                AcquireSEQ(data_key);
+                break;
         }
     }
 

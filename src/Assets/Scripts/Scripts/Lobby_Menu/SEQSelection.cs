@@ -17,6 +17,17 @@ public class SEQSelection : MonoBehaviour
         _content = GetContent(this);
     }
 
+    // 정보 창에서 목록으로 돌아오면 설치된 장비 표시를 다시 맞춘다.
+    void OnEnable()
+    {
+        for (int i = 0; i < _entries.Count; ++i)
+        {
+            GDEStudioEquipmentData data = CoreManager.Instance.GetSEQData(_entries[i].name);
+            SetActive(_entries[i], "Equipped", data != null
+                && CoreManager.Instance.GetActiveSingleSEQ(GameLogicUtility.ConvertToSEQType(data.category)) == data.Key);
+        }
+    }
+
     public void LoadCategorySEQEntries(Common.StudioEquipmentType category)
     {
         LoadEntries(data => GameLogicUtility.ConvertToSEQType(data.category) == category);
