@@ -18,6 +18,7 @@ namespace UnityEngine
         private static readonly List<GameObject> _objects = new List<GameObject>();
         private static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
         private static readonly List<Collider> _colliders = new List<Collider>();
+        private static readonly List<Animator> _animators = new List<Animator>();
         private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         private static readonly List<KeyValuePair<Object, double>> _pendingDestroy = new List<KeyValuePair<Object, double>>();
         private static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
@@ -36,6 +37,7 @@ namespace UnityEngine
             _objects.Clear();
             _behaviours.Clear();
             _colliders.Clear();
+            _animators.Clear();
             _coroutines.Clear();
             _pendingDestroy.Clear();
             _assets.Clear();
@@ -60,12 +62,20 @@ namespace UnityEngine
             }
             RunPhase("Update");
             ResumeCoroutines(Phase.Update);
+            for (int i = 0; i < _animators.Count; i++)
+            {
+                if (!_animators[i]._destroyed)
+                {
+                    _animators[i].Advance(Time.deltaTime);
+                }
+            }
             RunPhase("LateUpdate");
             ResumeCoroutines(Phase.EndOfFrame);
             RunDestroys();
             _objects.RemoveAll(go => go._destroyed);
             _behaviours.RemoveAll(b => b._destroyed);
             _colliders.RemoveAll(c => c._destroyed);
+            _animators.RemoveAll(a => a._destroyed);
             _coroutines.RemoveAll(c => c._done);
         }
 
@@ -98,6 +108,8 @@ namespace UnityEngine
         internal static void Register(MonoBehaviour behaviour) { _behaviours.Add(behaviour); }
 
         internal static void Register(Collider collider) { _colliders.Add(collider); }
+
+        internal static void Register(Animator animator) { _animators.Add(animator); }
 
         // The colliders of the scene, for the physics queries.
         internal static IEnumerable<Collider> Colliders()

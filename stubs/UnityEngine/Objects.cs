@@ -148,6 +148,10 @@ namespace UnityEngine
             {
                 EngineLoop.Register((Collider)component);
             }
+            else if (component is Animator)
+            {
+                EngineLoop.Register((Animator)component);
+            }
         }
 
         public GameObject gameObject { get { return this; } }

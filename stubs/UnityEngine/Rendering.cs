@@ -1,4 +1,4 @@
-// Stand-in for Unity's rendering, camera, lights, particles, animation and audio (not the engine): components that hold what is set on them.
+// Stand-in for Unity's rendering, camera, lights, particles, animation and audio (not the engine): components that hold what is set on them; the Animator plays the clips its states are handed.
 using System;
 using System.Collections.Generic;
 
@@ -163,6 +163,38 @@ namespace UnityEngine
         }
     }
 
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+        public string stringParameter;
+
+        public AnimationEvent() { }
+
+        public AnimationEvent(float time, string functionName, string stringParameter = null)
+        {
+            this.time = time;
+            this.functionName = functionName;
+            this.stringParameter = stringParameter;
+        }
+    }
+
+    public class AnimationClip : Object
+    {
+        public float length;
+
+        public AnimationClip() { }
+
+        public AnimationClip(string name, float length, params AnimationEvent[] events)
+        {
+            this.name = name;
+            this.length = length;
+            this.events = events;
+        }
+
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+    }
+
     public class AnimatorControllerParameter
     {
         public string name { get; set; }
@@ -172,10 +204,35 @@ namespace UnityEngine
     {
     }
 
+    // The controller asset's states, handed in by the start (AddState); each frame the current state's clip plays
+    // and its events are sent to the animator's object, as Unity's animation events are.
     public class Animator : Behaviour
     {
+        [Serializable]
+        private class State
+        {
+            public string name;
+            public AnimationClip clip;
+            public string condition;
+            public string next;
+            public StateMachineBehaviour[] behaviours;
+        }
+
+        private List<State> _states = new List<State>();
         [NonSerialized] private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
-        [NonSerialized] private readonly Dictionary<int, string> _states = new Dictionary<int, string>();
+        [NonSerialized] private readonly List<KeyValuePair<State, float>> _pending = new List<KeyValuePair<State, float>>();
+        [NonSerialized] private readonly HashSet<string> _triggers = new HashSet<string>();
+        [NonSerialized] private State _current;
+        [NonSerialized] private float _time;
+        [NonSerialized] private bool _fresh;
+        [NonSerialized] private bool _running;
+
+        public float speed { get; set; } = 1f;
+
+        public void AddState(string state, AnimationClip clip, string condition = null, string next = null, params StateMachineBehaviour[] behaviours)
+        {
+            _states.Add(new State { name = state, clip = clip, condition = condition, next = next, behaviours = behaviours });
+        }
 
         public static int StringToHash(string name)
         {
@@ -196,33 +253,160 @@ namespace UnityEngine
             return _parameters.TryGetValue(name, out v) && v is T ? (T)v : default(T);
         }
 
-        public void SetTrigger(string name) { _parameters[name] = true; }
-        public void SetBool(string name, bool value) { _parameters[name] = value; }
+        private State Find(Predicate<State> match)
+        {
+            return _states.Find(match);
+        }
+
+        private void Queue(string condition)
+        {
+            State s = Find(x => x.condition == condition);
+            if (s != null)
+            {
+                _pending.Add(new KeyValuePair<State, float>(s, 0f));
+            }
+        }
+
+        public void SetTrigger(string name)
+        {
+            _parameters[name] = true;
+            _triggers.Add(name);
+            Queue(name);
+        }
+
+        public void SetBool(string name, bool value)
+        {
+            _parameters[name] = value;
+            if (value)
+            {
+                Queue(name);
+            }
+        }
+
         public bool GetBool(string name) { return Get<bool>(name); }
         public void SetFloat(string name, float value) { _parameters[name] = value; }
         public float GetFloat(string name) { return Get<float>(name); }
-        public void SetInteger(string name, int value) { _parameters[name] = value; }
+
+        public void SetInteger(string name, int value)
+        {
+            _parameters[name] = value;
+            Queue(name + "=" + value);
+        }
 
         public AnimatorControllerParameter[] parameters
         {
             get
             {
-                List<AnimatorControllerParameter> list = new List<AnimatorControllerParameter>();
-                foreach (string name in _parameters.Keys)
+                List<string> names = new List<string>(_parameters.Keys);
+                foreach (State s in _states)
                 {
-                    list.Add(new AnimatorControllerParameter { name = name });
+                    string n = s.condition == null ? null : s.condition.Split('=')[0];
+                    if (n != null && !names.Contains(n))
+                    {
+                        names.Add(n);
+                    }
                 }
-                return list.ToArray();
+                return names.ConvertAll(n => new AnimatorControllerParameter { name = n }).ToArray();
             }
         }
 
         public void Play(string stateName) { Play(stateName, -1, 0f); }
-        public void Play(string stateName, int layer, float normalizedTime) { _states[Mathf.Max(layer, 0)] = stateName; }
+
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            State s = Find(x => x.name == stateName);
+            if (s != null)
+            {
+                _pending.Add(new KeyValuePair<State, float>(s, normalizedTime));
+            }
+        }
 
         public bool HasState(int layerIndex, int stateID)
         {
-            string name;
-            return _states.TryGetValue(layerIndex, out name) && StringToHash(name) == stateID;
+            return Find(x => StringToHash(x.name) == stateID) != null;
+        }
+
+        private void Enter(State s, float normalizedTime)
+        {
+            if (_current != null)
+            {
+                foreach (StateMachineBehaviour b in _current.behaviours)
+                {
+                    b.OnStateExit(this, new AnimatorStateInfo(), 0);
+                }
+            }
+            if (s.condition != null && _triggers.Remove(s.condition))
+            {
+                _parameters[s.condition] = false;
+            }
+            _current = s;
+            _time = s.clip != null ? s.clip.length * normalizedTime : 0f;
+            _fresh = true;
+            foreach (StateMachineBehaviour b in s.behaviours)
+            {
+                b.OnStateEnter(this, new AnimatorStateInfo(), 0);
+            }
+        }
+
+        // One frame of the animator: the first run enters the default state, set triggers/bools/integers and Play
+        // enter theirs, then the clip's time moves on and the events it passes are sent; at its end the next state follows.
+        internal void Advance(float deltaTime)
+        {
+            if (!enabled || !gameObject.IsLive)
+            {
+                _running = false;
+                _current = null;
+                _pending.Clear();
+                return;
+            }
+            if (!_running)
+            {
+                _running = true;
+                State first = Find(x => x.condition == null);
+                if (first != null)
+                {
+                    Enter(first, 0f);
+                }
+            }
+            while (_pending.Count > 0)
+            {
+                KeyValuePair<State, float> p = _pending[0];
+                _pending.RemoveAt(0);
+                Enter(p.Key, p.Value);
+            }
+            if (_current == null || _current.clip == null)
+            {
+                return;
+            }
+            State state = _current;
+            float from = _time;
+            float to = Mathf.Min(from + deltaTime * speed, state.clip.length);
+            bool fresh = _fresh;
+            if (!fresh && from >= state.clip.length)
+            {
+                return;
+            }
+            _time = to;
+            _fresh = false;
+            foreach (AnimationEvent e in state.clip.events)
+            {
+                if ((fresh ? e.time >= from : e.time > from) && e.time <= to)
+                {
+                    gameObject.SendMessage(e.functionName, e.stringParameter ?? "", SendMessageOptions.RequireReceiver);
+                    if (_current != state)
+                    {
+                        return;
+                    }
+                }
+            }
+            if (to >= state.clip.length && state.next != null)
+            {
+                State next = Find(x => x.name == state.next);
+                if (next != null)
+                {
+                    Enter(next, 0f);
+                }
+            }
         }
     }
 

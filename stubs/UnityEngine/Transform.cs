@@ -174,7 +174,7 @@ namespace UnityEngine
         public Transform Find(string n)
         {
             Transform current = this;
-            foreach (string part in n.Split('/'))
+            foreach (string part in n.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 Transform next = null;
                 foreach (Transform child in current._children)
