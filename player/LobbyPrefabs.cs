@@ -37,7 +37,14 @@ namespace Player
                 GameObject skill = Child(Child(model, "Effects"), "Skill");
                 Child(skill, "Particles").AddComponent<ParticleSystem>();
                 skill.AddComponent<LobbyModelEffect>();
-                return Model(model, typeof(LobbyModel), typeof(Animator));
+                // Its animator: it appears, idles, and shows its skill; leaving the skill state ends the show.
+                Model(model, typeof(LobbyModel), typeof(Animator));
+                Animator animator = model.transform.Find("Mesh").GetComponent<Animator>();
+                animator.AddState("Appear", new AnimationClip("Appear", 0.5f), null, "Idle");
+                animator.AddState("Idle", null);
+                animator.AddState("Show Skill", new AnimationClip("Show Skill", 2.0f), "Show Skill", "Idle",
+                    ScriptableObject.CreateInstance<VehicleModelBehaviour>());
+                return model;
             }
             if (path.StartsWith("Prefabs/Studio Equipments/"))
             {

@@ -70,6 +70,11 @@ namespace Player
                 "Panel/Body/Cancel Message:T", "Panel/Body/Change Mark/Mission Change", "Panel/Body/Change Mark/Mission Clear",
                 "Panel/Body/Close Button:B");
             Hide(mission, "Panel", "Background");
+            // Its animator: a changed or cleared mission plays "Change", whose event updates the panel.
+            Animator missionAnimator = mission.gameObject.AddComponent<Animator>();
+            missionAnimator.AddState("Idle", null);
+            missionAnimator.AddState("Change", new AnimationClip("Change", 1.0f, new AnimationEvent(0.8f, "OnAnimationEvent", "Update_Panel")),
+                "Change", "Idle");
             mission.gameObject.AddComponent<LobbyDailyMission>();
 
             Transform money = LobbyPlatformScene.Make(lobby, "Money Panel");

@@ -11,7 +11,7 @@ namespace Tests
 {
     /// <summary>
     /// The base camp: its rooms follow the lobby menu, the studio's equipment, the deliveries, the vehicle shop and the
-    /// rental shop. The rooms' animation events are raised on the base camp's EventController as its animators would.
+    /// rental shop; the rooms wait for their animators' clips.
     /// </summary>
     public class BaseCampTests : IDisposable
     {
@@ -113,6 +113,7 @@ namespace Tests
             // Returning takes the previewed cabinet off again.
             Player.Program.Deliver("/Canvas/Lobby/Broadcasting: ReturnToSEQ");
             _run.Seconds(1f);
+            Assert.True(Active(seqs, "seq_chair_classic_b_01/Equipped") && !Active(seqs, "seq_cabinet_classic_b_01/Equipped"));
             Click(seqs, "seq_cabinet_classic_b_01");
             _run.Seconds(1f);
             Assert.Equal(1, ActiveChildren(Room("Studio/Equipments/Cabinet")));
@@ -148,15 +149,12 @@ namespace Tests
             });
             Player.GameScene.Build();
             _run.Seconds(2f);
-            EventController animations = GameObject.Find("/BaseCamp").GetComponent<EventController>();
 
             // Entering the delivery room calls the moving mart; when it has opened, the boxes open with their rarity.
             Player.Program.Deliver("/UIManager: MoveToDelivery");
-            _run.Seconds(1.5f);
-            Assert.True(Room("Delivery/Moving Mart/Base").GetComponent<Animator>().GetBool("Open"));
-            animations.Raise(new EvntInternalAnimationEvent { EventName = "MovingMart_Open" });
-            animations.Raise(new EvntInternalAnimationEvent { EventName = "MovingMart_Open_End" });
             _run.Seconds(2f);
+            Assert.False(Room("Delivery/Slots/1/Reward Box").gameObject.activeInHierarchy);
+            _run.Seconds(3.5f);
             Assert.True(Room("Delivery/Shop Man").gameObject.activeSelf);
             string[] rarities = { "Rare", "Epic", "Common" };
             string[] models = { "Delivery_Money_Star_01", "Model_Tracer_01", "Delivery_Money_Like_01" };
@@ -180,10 +178,7 @@ namespace Tests
             for (int roll = 1; roll <= 3; ++roll)
             {
                 Player.Program.Deliver("/UIManager: ProgressDelivery");
-                _run.Seconds(2f);
-                Assert.True(Room("Delivery/Moving Mart/Number Pad").GetComponent<Animator>().GetBool("Activate"));
-                animations.Raise(new EvntInternalAnimationEvent { EventName = "NumberPad_End_Activate" });
-                _run.Seconds(3f);
+                _run.Seconds(6f);
                 Assert.Equal(roll, picked.Count);
                 Assert.Equal(3 - roll, CoreManager.Instance.CalculateDeliveryRewardRemainCount());
                 Assert.True(CoreManager.Instance.DeliveryRewards[picked[roll - 1]].Picked);
@@ -192,7 +187,7 @@ namespace Tests
                 _run.Seconds(4f);
             }
             Assert.Equal(new[] { 0, 1, 2 }, new SortedSet<int>(picked));
-            Assert.True(Room("Delivery/Moving Mart/Base").GetComponent<Animator>().GetBool("Close"));
+            Assert.False(Room("Delivery/Shop Man").gameObject.activeSelf || Room("Delivery/Slots/1").gameObject.activeSelf);
             Assert.Equal(20, CoreManager.Instance.CurrentStar);
             Assert.Equal(500, CoreManager.Instance.CurrentLike);
             Assert.True(CoreManager.Instance.IsOwnedVehicle("vhc_Tracer_01") && CoreManager.Instance.IsBrandNewVehicle("vhc_Tracer_01"));
@@ -212,7 +207,8 @@ namespace Tests
                 again.Seconds(2f);
                 Player.Program.Deliver("/UIManager: MoveToDelivery");
                 again.Seconds(1.5f);
-                Assert.False(Room("Delivery/Moving Mart/Base").GetComponent<Animator>().GetBool("Open"));
+                again.Seconds(4f);
+                Assert.False(Room("Delivery/Shop Man").gameObject.activeSelf);
                 Assert.Equal(0, CoreManager.Instance.CalculateDeliveryRewardRemainCount());
                 Assert.Equal(20, CoreManager.Instance.CurrentStar);
                 Assert.Equal(500, CoreManager.Instance.CurrentLike);
@@ -226,34 +222,38 @@ namespace Tests
             Save(new JObject { { "UUID", "camp" }, { "Star", 500 } });
             Player.GameScene.Build();
             _run.Seconds(2f);
-            EventController animations = GameObject.Find("/BaseCamp").GetComponent<EventController>();
             Player.Program.Deliver("/UIManager: MoveToVehicleShop");
             _run.Seconds(1.5f);
 
             // Picking pays the stars and owns a new vehicle, which becomes current; the pick machine starts.
-            Assert.True(CoreManager.Instance.PickVehicle());
+            Player.Program.Deliver("CoreManager: PickVehicle");
             GDEVehicleData vehicle = CoreManager.Instance.PickedVehicleData;
             Assert.Equal(200, CoreManager.Instance.CurrentStar);
             Assert.True(CoreManager.Instance.IsOwnedVehicle(vehicle.Key));
             Assert.Equal(vehicle.Key, CoreManager.Instance.CurrentVehicleData.Key);
-            _run.Run(2);
-            Assert.True(Room("Vehicle Shop/Pick Machine").GetComponent<Animator>().GetBool("Activate"));
 
-            // The machine drops the box of the vehicle's rarity; it opens to the vehicle on its brand booth.
+            // The machine misses once or twice, then drops the box of the vehicle's rarity; it opens to the vehicle on its brand booth.
             List<GDEVehicleData> results = new List<GDEVehicleData>();
             EventManager.Instance.AddListener<EvntLobbyVehicleShopResult>(e => results.Add(e.PickedVehicleData));
-            animations.Raise(new EvntInternalAnimationEvent { EventName = "Ready_End" });
-            animations.Raise(new EvntInternalAnimationEvent { EventName = "VehicleShop_Pick" });
-            string box = "Gacha_Box_" + GameLogicUtility.ConvertToRarity(vehicle.rarity);
-            Assert.NotNull(GameObject.Find("/ObjectPoolManager/" + box) ?? Room("Vehicle Shop/Locations/Box/" + box)?.gameObject);
-            _run.Seconds(2f);
+            List<string> boxes = new List<string>();
+            for (int i = 0; i < 15 * 60 && results.Count == 0; ++i)
+            {
+                _run.Run(1);
+                foreach (GachaBox gacha in Room("Vehicle Shop/Locations/Box").GetComponentsInChildren<GachaBox>())
+                {
+                    boxes.Add((gacha.Picked ? "picked " : "missed ") + gacha.name);
+                }
+            }
+            Assert.Contains("missed", boxes[0]);
+            Assert.Equal("picked Gacha_Box_" + GameLogicUtility.ConvertToRarity(vehicle.rarity), boxes[boxes.Count - 1]);
+            _run.Seconds(1f);
             Assert.Equal(new[] { vehicle.Key }, results.ConvertAll(r => r.Key));
             Assert.True(Room("Vehicle Shop/Effects/Box Open").gameObject.activeSelf);
             Assert.NotNull(FindActive(vehicle.model_id));
             Assert.NotNull(FindActive("Brand_Booth_" + BoothName(vehicle.brand)));
 
             // Finalizing clears the shop for the next pick.
-            CoreManager.Instance.FinalizeVehicleShop();
+            Player.Program.Deliver("CoreManager: FinalizeVehicleShop");
             _run.Run(2);
             Assert.Null(FindActive(vehicle.model_id));
             Assert.False(Room("Vehicle Shop/Effects/Box Open").gameObject.activeSelf);
@@ -262,12 +262,12 @@ namespace Tests
             // The rental shop rents a vehicle into a slot, shown in the garage at the rental booth.
             Player.Program.Deliver("/UIManager: MoveToGarage");
             _run.Seconds(1.5f);
-            Assert.True(CoreManager.Instance.RentVehicle(1));
+            Player.Program.Deliver("CoreManager: RentVehicle 1");
             string rented = CoreManager.Instance.GetRentalShopVehicleKey(1);
             Assert.False(CoreManager.Instance.IsOwnedVehicle(rented));
             Assert.Equal(1, CoreManager.Instance.RentedSlotIndex);
             _run.Seconds(1f);
-            Assert.NotNull(Room("Garage/Brand Booth/Brand_Booth_Rental_Shop"));
+            Assert.NotNull(Room("Garage/Brand Booth/Brand_Booth_Rental_Shop/Sign").GetComponent<BCRentalCarSign>());
             Assert.NotNull(Room("Garage/Spawn Spot/" + new GDEVehicleData(rented).model_id));
             Assert.Empty(_run.Errors);
 
@@ -296,10 +296,10 @@ namespace Tests
             Player.GameScene.Build();
             _run.Seconds(2f);
             Player.Program.Deliver("/UIManager: MoveToDelivery");
-            _run.Seconds(1.5f);
+            _run.Seconds(6f);
 
             Assert.Equal(3, CoreManager.Instance.CalculateDeliveryRewardRemainCount());
-            Assert.True(Room("Delivery/Moving Mart/Base").GetComponent<Animator>().GetBool("Open"));
+            Assert.True(Room("Delivery/Shop Man").gameObject.activeSelf && Room("Delivery/Slots/3/Reward Box").gameObject.activeInHierarchy);
             foreach (Common.DeliveryRewardInfo reward in CoreManager.Instance.DeliveryRewards)
             {
                 switch (reward.RewardType)

@@ -154,6 +154,8 @@ namespace Tests
                 Assert.Equal(5.0, Achievements.AchievementService.GetProgress("ach_dm_success_20"));
 
                 _run.Seconds(3f);
+                Assert.True(mission.FindChild("Panel/Body/Close Button").GetComponent<Button>().interactable);
+                Assert.False(Active(mission, "Panel/Body/Change Mark/Mission Clear"));
                 Assert.Equal(CoreManager.Instance.CurrentStar.ToString("N0"), Text(money, "Star/Count"));
                 Assert.Equal(CoreManager.Instance.CurrentLike.ToString("N0"), Text(money, "Like/Count"));
                 Assert.Empty(_run.Errors);

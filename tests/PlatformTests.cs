@@ -169,7 +169,7 @@ namespace Tests
                 Common.PlatformInfo desert = new Common.PlatformInfo(true);
                 desert.TotalViewer = 11900;
                 desert.ViewerRecord = 700;
-                desert.AchieveReward1 = desert.AchieveReward2 = desert.AchieveReward3 = desert.AchieveReward4 = desert.AchieveReward5 = true;
+                desert.AchieveReward1 = desert.AchieveReward3 = desert.AchieveReward4 = desert.AchieveReward5 = true;
                 SaveUser("me", "plf_desert_local_tv", Platforms("plf_desert_local_tv", desert));
                 run.Start();
                 int like = CoreManager.Instance.CurrentLike;
@@ -180,7 +180,8 @@ namespace Tests
                 CoreManager.Instance.GetPlatformInfo("plf_desert_local_tv", out info);
                 Assert.Equal(12500, (int)info.TotalViewer);
                 Assert.Equal(700, (int)info.ViewerRecord);
-                Assert.True(info.AchieveReward6);
+                Assert.True(info.AchieveReward2 && info.AchieveReward6);
+                Assert.Equal("seq_chair_classic_b_01", CoreManager.Instance.OwnedSEQs[0].DataKey);
                 CoreManager.Instance.GetPlatformInfo("plf_oasis_live", out info);
                 Assert.True(info.Unlocked && info.BrandNew);
                 Assert.True(CoreManager.Instance.IsExistBrandNewPlatform());
