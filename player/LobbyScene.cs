@@ -5,9 +5,10 @@ using TMPro;
 namespace Player
 {
     /// <summary>
-    /// The lobby canvas's profile, vehicle and dialogue screens as the scene holds them: the user name, status, daily
-    /// mission, money and vehicle information panels, the garage's vehicle list and game-ready button, the shop's pages,
-    /// the modal dialogue and the lobby tutorial. Built before UIManager, which looks them up.
+    /// The lobby canvas's profile, vehicle and dialogue screens as the scene holds them: the delivery and vehicle shop
+    /// menus, the user name, status, daily mission, money and vehicle information panels, the garage's vehicle list and
+    /// game-ready button, the shop's pages, the modal dialogue, the tutorial screens and the intro. Built before UIManager,
+    /// which looks them up.
     /// </summary>
     public static class LobbyScene
     {
