@@ -52,7 +52,14 @@ namespace Tests
             EvntLobbySelectVehicle select = new EvntLobbySelectVehicle { VehicleData = ace };
             EventManager.Instance.QueueEvent(select);
             _run.Run(2);
-            Assert.NotNull(Room("Garage/Spawn Spot/Model_Ace_01"));
+            Transform model = Room("Garage/Spawn Spot/Model_Ace_01");
+            Assert.NotNull(model);
+
+            // After a while it shows its skill with its effects, which go off when the skill's clip ends.
+            _run.Seconds(2.5f);
+            Assert.True(model.Find("Effects").gameObject.activeSelf);
+            _run.Seconds(2f);
+            Assert.False(model.Find("Effects").gameObject.activeSelf);
             Assert.Empty(_run.Errors);
         }
 
