@@ -19,6 +19,7 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
         private static readonly List<Collider> _colliders = new List<Collider>();
         private static readonly List<Animator> _animators = new List<Animator>();
+        private static readonly List<Rigidbody> _bodies = new List<Rigidbody>();
         private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         private static readonly List<KeyValuePair<Object, double>> _pendingDestroy = new List<KeyValuePair<Object, double>>();
         private static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
@@ -38,6 +39,7 @@ namespace UnityEngine
             _behaviours.Clear();
             _colliders.Clear();
             _animators.Clear();
+            _bodies.Clear();
             _coroutines.Clear();
             _pendingDestroy.Clear();
             _assets.Clear();
@@ -57,6 +59,7 @@ namespace UnityEngine
                 _fixedStep++;
                 Time._inFixedStep = true;
                 RunPhase("FixedUpdate");
+                Physics.Simulate(Time.fixedDeltaTime);
                 ResumeCoroutines(Phase.Fixed);
                 Time._inFixedStep = false;
             }
@@ -76,6 +79,7 @@ namespace UnityEngine
             _behaviours.RemoveAll(b => b._destroyed);
             _colliders.RemoveAll(c => c._destroyed);
             _animators.RemoveAll(a => a._destroyed);
+            _bodies.RemoveAll(b => b._destroyed);
             _coroutines.RemoveAll(c => c._done);
         }
 
@@ -110,6 +114,21 @@ namespace UnityEngine
         internal static void Register(Collider collider) { _colliders.Add(collider); }
 
         internal static void Register(Animator animator) { _animators.Add(animator); }
+
+        internal static void Register(Rigidbody body) { _bodies.Add(body); }
+
+        // The scene's live rigidbodies, for the physics step.
+        internal static IEnumerable<Rigidbody> Bodies()
+        {
+            for (int i = 0; i < _bodies.Count; ++i)
+            {
+                Rigidbody b = _bodies[i];
+                if (!b._destroyed && b._gameObject.IsLive)
+                {
+                    yield return b;
+                }
+            }
+        }
 
         // The colliders of the scene, for the physics queries.
         internal static IEnumerable<Collider> Colliders()

@@ -152,6 +152,10 @@ namespace UnityEngine
             {
                 EngineLoop.Register((Animator)component);
             }
+            else if (component is Rigidbody)
+            {
+                EngineLoop.Register((Rigidbody)component);
+            }
         }
 
         public GameObject gameObject { get { return this; } }

@@ -1,4 +1,5 @@
-// Stand-in for Unity's physics (not the engine): bodies, colliders and joints hold values; queries test against box and sphere colliders, nothing is simulated.
+// Stand-in for Unity's physics (not the engine): queries test against box and sphere colliders; each fixed step moves the
+// non-kinematic bodies by their velocities, grounded wheels push, brake and steer them (no gravity, no collision response).
 using System;
 using System.Collections.Generic;
 
@@ -104,13 +105,14 @@ namespace UnityEngine
         {
             get
             {
-                Bounds b = new Bounds(transform.TransformPoint(center), Vector3.zero);
-                for (int i = 0; i < 8; i++)
+                Matrix4x4 m = transform.LocalToWorld;
+                Vector3 half = size * 0.5f;
+                Vector3 extents = Vector3.zero;
+                for (int r = 0; r < 3; r++)
                 {
-                    Vector3 corner = new Vector3((i & 1) == 0 ? -0.5f : 0.5f, (i & 2) == 0 ? -0.5f : 0.5f, (i & 4) == 0 ? -0.5f : 0.5f);
-                    b.Encapsulate(transform.TransformPoint(center + Vector3.Scale(size, corner)));
+                    extents[r] = Mathf.Abs(m[r, 0] * half.x) + Mathf.Abs(m[r, 1] * half.y) + Mathf.Abs(m[r, 2] * half.z);
                 }
-                return b;
+                return new Bounds(m.MultiplyPoint3x4(center), extents * 2f);
             }
         }
 
@@ -261,6 +263,15 @@ namespace UnityEngine
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
+        // What this step's grounded wheels add up to (Physics.Simulate).
+        [NonSerialized] internal bool _grounded;
+        [NonSerialized] internal Vector3 _push;
+        [NonSerialized] internal float _brake;
+        [NonSerialized] internal float _steer;
+        [NonSerialized] internal int _steered;
+        [NonSerialized] internal float _minZ;
+        [NonSerialized] internal float _maxZ;
+
         public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 
         public void AddForce(Vector3 force, ForceMode mode)
@@ -350,10 +361,152 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = -5;
 
+        // A car's wheelbase, for wheels placed at their body's centre.
+        private const float kWheelbase = 2.5f;
+
+        // During the step the scene's enabled colliders and their bounds are taken once, after the bodies moved.
+        private static readonly List<Collider> _live = new List<Collider>();
+        private static readonly List<Bounds> _liveBounds = new List<Bounds>();
+        private static bool _inStep;
+
+        private static bool Reaches(Bounds b, Vector3 origin, Vector3 direction, float maxDistance, Vector3 grow)
+        {
+            Vector3 lo = b.min - grow - Vector3.one * 0.01f;
+            Vector3 hi = b.max + grow + Vector3.one * 0.01f;
+            float near = 0f;
+            float far = maxDistance;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Mathf.Abs(direction[i]) < 1E-08f)
+                {
+                    if (origin[i] < lo[i] || origin[i] > hi[i])
+                    {
+                        return false;
+                    }
+                    continue;
+                }
+                float t1 = (lo[i] - origin[i]) / direction[i];
+                float t2 = (hi[i] - origin[i]) / direction[i];
+                near = Mathf.Max(near, Mathf.Min(t1, t2));
+                far = Mathf.Min(far, Mathf.Max(t1, t2));
+            }
+            return near <= far;
+        }
+
+        // One fixed step: bodies move by velocity and turn by angular velocity (drag slowing them); then the wheels
+        // that find ground push their body along their forward (motor torque / radius), brake it, and the steered
+        // ones set its yaw rate to speed * tan(steer) / wheelbase; grounded tyres keep the body moving along its heading.
+        internal static void Simulate(float dt)
+        {
+            foreach (Rigidbody body in EngineLoop.Bodies())
+            {
+                body._grounded = false;
+                if (body.isKinematic)
+                {
+                    continue;
+                }
+                body.velocity *= Mathf.Clamp01(1f - dt * body.drag);
+                body.angularVelocity *= Mathf.Clamp01(1f - dt * body.angularDrag);
+                Transform t = body.transform;
+                t.position += body.velocity * dt;
+                Vector3 w = body.angularVelocity;
+                if (w.sqrMagnitude > 1E-12f)
+                {
+                    t.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * t.rotation;
+                }
+            }
+            _live.Clear();
+            _liveBounds.Clear();
+            List<WheelCollider> wheels = new List<WheelCollider>();
+            foreach (Collider c in EngineLoop.Colliders())
+            {
+                if (c is WheelCollider)
+                {
+                    wheels.Add((WheelCollider)c);
+                }
+                else if (c.enabled)
+                {
+                    _live.Add(c);
+                    _liveBounds.Add(c.bounds);
+                }
+            }
+            _inStep = true;
+            foreach (WheelCollider wheel in wheels)
+            {
+                WheelHit hit;
+                Rigidbody body = wheel != null ? wheel.attachedRigidbody : null;
+                if (body == null || body.isKinematic || !wheel.GetGroundHit(out hit))
+                {
+                    continue;
+                }
+                float z = body.transform.InverseTransformPoint(wheel.transform.position).z;
+                if (!body._grounded)
+                {
+                    body._grounded = true;
+                    body._push = Vector3.zero;
+                    body._brake = body._steer = 0f;
+                    body._steered = 0;
+                    body._minZ = body._maxZ = z;
+                }
+                body._minZ = Mathf.Min(body._minZ, z);
+                body._maxZ = Mathf.Max(body._maxZ, z);
+                body._push += wheel.transform.forward * (wheel.motorTorque / wheel.radius);
+                body._brake += wheel.brakeTorque / wheel.radius;
+                if (wheel.steerAngle != 0f)
+                {
+                    body._steer += wheel.steerAngle;
+                    body._steered++;
+                }
+            }
+            _inStep = false;
+            foreach (Rigidbody body in EngineLoop.Bodies())
+            {
+                if (body._grounded)
+                {
+                    Drive(body, dt);
+                }
+            }
+        }
+
+        private static void Drive(Rigidbody body, float dt)
+        {
+            Transform t = body.transform;
+            Vector3 up = t.up;
+            Vector3 forward = t.forward;
+            Vector3 v = body.velocity + body._push * (dt / body.mass);
+            float speed = Vector3.Dot(v, forward);
+            float brake = body._brake * dt / body.mass;
+            speed = speed > 0f ? Mathf.Max(0f, speed - brake) : Mathf.Min(0f, speed + brake);
+            float rise = Vector3.Dot(v, up);
+            body.velocity = forward * speed + up * rise;
+            Vector3 w = body.angularVelocity;
+            float yaw = 0f;
+            if (body._steered > 0)
+            {
+                float wheelbase = body._maxZ - body._minZ > 0.1f ? body._maxZ - body._minZ : kWheelbase;
+                yaw = speed * Mathf.Tan(body._steer / body._steered * Mathf.Deg2Rad) / wheelbase;
+            }
+            body.angularVelocity = w - up * Vector3.Dot(w, up) + up * yaw;
+        }
+
         internal static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, Vector3 grow)
         {
             List<RaycastHit> hits = new List<RaycastHit>();
             direction = direction.normalized;
+            if (_inStep)
+            {
+                for (int i = 0; i < _live.Count; i++)
+                {
+                    RaycastHit hit;
+                    Collider c = _live[i];
+                    if ((layerMask & (1 << c.gameObject.layer)) != 0 && Reaches(_liveBounds[i], origin, direction, maxDistance, grow) && c.Cast(origin, direction, maxDistance, grow, out hit))
+                    {
+                        hits.Add(hit);
+                    }
+                }
+                hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+                return hits;
+            }
             foreach (Collider c in EngineLoop.Colliders())
             {
                 RaycastHit hit;
