@@ -273,6 +273,12 @@ namespace Player
             Type controller = id == "FloatingItem_Explosion_01" ? typeof(FloatingItemExplosion) : typeof(FloatingItemController);
             GameObject item = Root(id, typeof(SphereCollider), controller);
             item.GetComponent<SphereCollider>().isTrigger = true;
+            // The project's layer matrix: map items meet only the player's vehicle.
+            item.layer = LayerMask.NameToLayer("Item");
+            for (int layer = 0; layer < 32; layer++)
+            {
+                Physics.IgnoreLayerCollision(item.layer, layer, layer != LayerMask.NameToLayer("Player"));
+            }
             Common.ItemType type;
             Enum.TryParse(id.Split('_')[1], out type);
             item.GetComponent<FloatingItemController>().ItemType = type;

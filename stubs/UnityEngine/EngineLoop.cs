@@ -40,6 +40,7 @@ namespace UnityEngine
             _colliders.Clear();
             _animators.Clear();
             _bodies.Clear();
+            Physics.Reset();
             _coroutines.Clear();
             _pendingDestroy.Clear();
             _assets.Clear();

@@ -1,5 +1,6 @@
 // Stand-in for Unity's physics (not the engine): queries test against box and sphere colliders; each fixed step moves the
-// non-kinematic bodies by their velocities, grounded wheels push, brake and steer them (no gravity, no collision response).
+// non-kinematic bodies by their velocities, grounded wheels push, brake and steer them (no gravity, no collision response),
+// and colliders that start or stop overlapping get Unity's trigger and collision messages.
 using System;
 using System.Collections.Generic;
 
@@ -200,6 +201,16 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
+
+        public override Bounds bounds
+        {
+            get
+            {
+                Vector3 s = transform.lossyScale;
+                float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.z));
+                return new Bounds(transform.TransformPoint(center), new Vector3(r * 2f, Mathf.Max(height * Mathf.Abs(s.y), r * 2f), r * 2f));
+            }
+        }
     }
 
     public struct WheelFrictionCurve
@@ -369,6 +380,128 @@ namespace UnityEngine
         private static readonly List<Bounds> _liveBounds = new List<Bounds>();
         private static bool _inStep;
 
+        // The touching pairs of the last step (key: both instance ids), and the pairs told to ignore each other.
+        private struct Contact
+        {
+            public Collider a;
+            public Collider b;
+            public bool trigger;
+        }
+
+        private static Dictionary<long, Contact> _contacts = new Dictionary<long, Contact>();
+        private static Dictionary<long, Contact> _touching = new Dictionary<long, Contact>();
+        private static readonly HashSet<long> _ignored = new HashSet<long>();
+        private static readonly int[] _layerIgnores = new int[32];
+
+        private static long Key(Collider a, Collider b)
+        {
+            int x = a.GetInstanceID();
+            int y = b.GetInstanceID();
+            return x < y ? ((long)x << 32) | (uint)y : ((long)y << 32) | (uint)x;
+        }
+
+        internal static void Reset()
+        {
+            _contacts.Clear();
+            _ignored.Clear();
+            Array.Clear(_layerIgnores, 0, 32);
+        }
+
+        private static bool Overlap(Bounds p, Bounds q)
+        {
+            Vector3 a = p.min, b = p.max, c = q.min, d = q.max;
+            return a.x <= d.x && c.x <= b.x && a.y <= d.y && c.y <= b.y && a.z <= d.z && c.z <= b.z;
+        }
+
+        // Contacts, as Unity finds them: a collider on a non-kinematic body, or a trigger on any body, against the
+        // scene's colliders (not its own body's); pairs that begin touching get OnTriggerEnter (either is a trigger)
+        // or OnCollisionEnter, pairs that part get OnTriggerExit.
+        private static void Touch()
+        {
+            _touching.Clear();
+            for (int i = 0; i < _live.Count; i++)
+            {
+                Collider a = _live[i];
+                Rigidbody ra = a.attachedRigidbody;
+                if (ra == null || (ra.isKinematic && !a.isTrigger))
+                {
+                    continue;
+                }
+                for (int j = 0; j < _live.Count; j++)
+                {
+                    Collider b = _live[j];
+                    if (i == j || !Overlap(_liveBounds[i], _liveBounds[j]))
+                    {
+                        continue;
+                    }
+                    Rigidbody rb = b.attachedRigidbody;
+                    if (rb == ra || (j < i && rb != null && (!rb.isKinematic || b.isTrigger)))
+                    {
+                        continue;
+                    }
+                    long key = Key(a, b);
+                    if (!_ignored.Contains(key) && GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer) == false)
+                    {
+                        _touching[key] = new Contact { a = a, b = b, trigger = a.isTrigger || b.isTrigger };
+                    }
+                }
+            }
+            Dictionary<long, Contact> before = _contacts;
+            _contacts = _touching;
+            _touching = before;
+            foreach (KeyValuePair<long, Contact> pair in _contacts)
+            {
+                if (!before.ContainsKey(pair.Key))
+                {
+                    Contact c = pair.Value;
+                    if (c.trigger)
+                    {
+                        Send(c.a, "OnTriggerEnter", c.b);
+                        Send(c.b, "OnTriggerEnter", c.a);
+                    }
+                    else
+                    {
+                        Send(c.a, "OnCollisionEnter", Collide(c.a, c.b));
+                        Send(c.b, "OnCollisionEnter", Collide(c.b, c.a));
+                    }
+                }
+            }
+            foreach (KeyValuePair<long, Contact> pair in before)
+            {
+                Contact c = pair.Value;
+                if (c.trigger && !_contacts.ContainsKey(pair.Key) && c.a.enabled && c.b.enabled && c.a.gameObject.IsLive && c.b.gameObject.IsLive)
+                {
+                    Send(c.a, "OnTriggerExit", c.b);
+                    Send(c.b, "OnTriggerExit", c.a);
+                }
+            }
+        }
+
+        private static Collision Collide(Collider self, Collider other)
+        {
+            Bounds p = self.bounds, q = other.bounds;
+            Vector3 point = (Vector3.Max(p.min, q.min) + Vector3.Min(p.max, q.max)) * 0.5f;
+            Rigidbody rs = self.attachedRigidbody, ro = other.attachedRigidbody;
+            Vector3 relative = (rs != null ? rs.velocity : Vector3.zero) - (ro != null ? ro.velocity : Vector3.zero);
+            ContactPoint contact = new ContactPoint { point = point, normal = (p.center - q.center).normalized };
+            return new Collision { collider = other, relativeVelocity = relative, contacts = new[] { contact } };
+        }
+
+        // To the scripts of the collider's object, and of its body's object when that is another.
+        private static void Send(Collider self, string message, object value)
+        {
+            if (self._destroyed || !self.gameObject.IsLive)
+            {
+                return;
+            }
+            Rigidbody body = self.attachedRigidbody;
+            EngineLoop.SendMessage(self.gameObject, message, value);
+            if (body != null && body.gameObject != self.gameObject && body.gameObject.IsLive)
+            {
+                EngineLoop.SendMessage(body.gameObject, message, value);
+            }
+        }
+
         private static bool Reaches(Bounds b, Vector3 origin, Vector3 direction, float maxDistance, Vector3 grow)
         {
             Vector3 lo = b.min - grow - Vector3.one * 0.01f;
@@ -466,6 +599,7 @@ namespace UnityEngine
                     Drive(body, dt);
                 }
             }
+            Touch();
         }
 
         private static void Drive(Rigidbody body, float dt)
@@ -568,6 +702,33 @@ namespace UnityEngine
 
         public static bool CheckSphere(Vector3 position, float radius, int layerMask) { return OverlapSphere(position, radius, layerMask).Length > 0; }
 
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore) { }
+        // The project's layer collision matrix (the start sets it as the project's physics settings hold it).
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore)
+            {
+                _layerIgnores[layer1] |= 1 << layer2;
+                _layerIgnores[layer2] |= 1 << layer1;
+            }
+            else
+            {
+                _layerIgnores[layer1] &= ~(1 << layer2);
+                _layerIgnores[layer2] &= ~(1 << layer1);
+            }
+        }
+
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return (_layerIgnores[layer1] & (1 << layer2)) != 0; }
+
+        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
+        {
+            if (ignore)
+            {
+                _ignored.Add(Key(collider1, collider2));
+            }
+            else
+            {
+                _ignored.Remove(Key(collider1, collider2));
+            }
+        }
     }
 }
