@@ -528,7 +528,8 @@ namespace UnityEngine
 
         // One fixed step: bodies move by velocity and turn by angular velocity (drag slowing them); then the wheels
         // that find ground push their body along their forward (motor torque / radius), brake it, and the steered
-        // ones set its yaw rate to speed * tan(steer) / wheelbase; grounded tyres keep the body moving along its heading.
+        // ones set its yaw rate to speed * tan(steer) / wheelbase; grounded tyres keep the body moving along its heading
+        // and their suspension holds it up (it does not sink into the ground).
         internal static void Simulate(float dt)
         {
             foreach (Rigidbody body in EngineLoop.Bodies())
@@ -611,7 +612,7 @@ namespace UnityEngine
             float speed = Vector3.Dot(v, forward);
             float brake = body._brake * dt / body.mass;
             speed = speed > 0f ? Mathf.Max(0f, speed - brake) : Mathf.Min(0f, speed + brake);
-            float rise = Vector3.Dot(v, up);
+            float rise = Mathf.Max(0f, Vector3.Dot(v, up));
             body.velocity = forward * speed + up * rise;
             Vector3 w = body.angularVelocity;
             float yaw = 0f;
