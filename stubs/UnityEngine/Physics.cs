@@ -379,6 +379,7 @@ namespace UnityEngine
         private static readonly List<Collider> _live = new List<Collider>();
         private static readonly List<Bounds> _liveBounds = new List<Bounds>();
         private static bool _inStep;
+        private static readonly List<WheelCollider> _wheels = new List<WheelCollider>();
 
         // The touching pairs of the last step (key: both instance ids), and the pairs told to ignore each other.
         private struct Contact
@@ -469,13 +470,15 @@ namespace UnityEngine
             foreach (KeyValuePair<long, Contact> pair in before)
             {
                 Contact c = pair.Value;
-                if (c.trigger && !_contacts.ContainsKey(pair.Key) && c.a.enabled && c.b.enabled && c.a.gameObject.IsLive && c.b.gameObject.IsLive)
+                if (c.trigger && !_contacts.ContainsKey(pair.Key) && Touchable(c.a) && Touchable(c.b))
                 {
                     Send(c.a, "OnTriggerExit", c.b);
                     Send(c.b, "OnTriggerExit", c.a);
                 }
             }
         }
+
+        private static bool Touchable(Collider c) { return !c._destroyed && c.enabled && c.gameObject.IsLive; }
 
         private static Collision Collide(Collider self, Collider other)
         {
@@ -551,7 +554,8 @@ namespace UnityEngine
             }
             _live.Clear();
             _liveBounds.Clear();
-            List<WheelCollider> wheels = new List<WheelCollider>();
+            List<WheelCollider> wheels = _wheels;
+            wheels.Clear();
             foreach (Collider c in EngineLoop.Colliders())
             {
                 if (c is WheelCollider)
