@@ -78,7 +78,7 @@ namespace Player
                     }
                     Child(sector, "Buildings", typeof(DeployController));
                     Child(sector, "Props/Traps", typeof(DeployController));
-                    Child(sector, "Floors", typeof(Rigidbody)).GetComponent<Rigidbody>().isKinematic = true;
+                    Child(sector, "Floors");
                     return sector;
                 case "Citizen_Group":
                     return Root(id, typeof(CitizenGroupController));
@@ -100,10 +100,12 @@ namespace Player
             return null;
         }
 
-        // A tile's floor: its top just under the ground line, within reach of the wheels (they cast down from their centre).
+        // A tile's floor: its top just under the ground line, within reach of the wheels (they cast down from their centre);
+        // its own body is the ground a wheel stands on, named by the tile's concept.
         private static GameObject Ground(GameObject tile)
         {
             tile.layer = LayerMask.NameToLayer("Floor");
+            tile.AddComponent<Rigidbody>().isKinematic = true;
             BoxCollider floor = tile.AddComponent<BoxCollider>();
             floor.size = new Vector3(Common.Globals.TileWidth, 1f, Common.Globals.TileHeight);
             floor.center = new Vector3(0f, -0.6f, 0f);
@@ -116,9 +118,13 @@ namespace Player
             GameObject obj = Root(id);
             bool building = id.Contains("House");
             obj.layer = LayerMask.NameToLayer(building ? "Block" : "City Object");
-            BoxCollider body = obj.AddComponent<BoxCollider>();
-            body.size = building ? new Vector3(10f, 8f, 10f) : new Vector3(2f, 2f, 2f);
-            body.center = new Vector3(0f, body.size.y * 0.5f, 0f);
+            // The grinders' parts are their colliders.
+            BoxCollider body = id.Contains("Grinder") ? null : obj.AddComponent<BoxCollider>();
+            if (body != null)
+            {
+                body.size = building ? new Vector3(10f, 8f, 10f) : new Vector3(2f, 2f, 2f);
+                body.center = new Vector3(0f, body.size.y * 0.5f, 0f);
+            }
 
             switch (id)
             {
@@ -127,9 +133,11 @@ namespace Player
                 case "CT_GasPipe_01": return Trap<TrapExplosiveController>(obj, "trap_GasPipe_01");
                 case "CT_GasCanister_01": return Trap<TrapExplosiveController>(obj, "trap_GasCanister_01");
                 case "CT_Grinder_03":
+                    // The blade sweeps between the edges; its trigger reports to the trap through the root's body.
+                    obj.AddComponent<Rigidbody>().isKinematic = true;
                     Child(obj, "Left Edge").transform.localPosition = new Vector3(-5f, 0f, 0f);
                     Child(obj, "Right Edge").transform.localPosition = new Vector3(5f, 0f, 0f);
-                    Child(obj, "Grinder");
+                    Trigger(Child(obj, "Grinder"), new Vector3(2f, 2f, 2f), new Vector3(0f, 1f, 0f));
                     return Trap<TrapGrinderController>(obj, "trap_Grinder_03");
                 case "CT_Rising_Bollard_01":
                     Child(obj, "Mesh/Body", typeof(Animator));
@@ -138,21 +146,31 @@ namespace Player
                         Child(obj, part);
                     }
                     return Trap<TrapRisingBollard>(obj, "trap_RisingBollard_01");
-                case "D_Ring_Sun_01": return Ring(obj, "trap_Desert_RingSun_01", "Sun");
-                case "Junkyard_Ring_Tire_01": return Ring(obj, "trap_Junkyard_RingTire_01", "Tire");
+                case "D_Ring_Sun_01": return Ring(obj, body, "trap_Desert_RingSun_01", "Sun");
+                case "Junkyard_Ring_Tire_01": return Ring(obj, body, "trap_Junkyard_RingTire_01", "Tire");
                 case "Junkyard_Grinder_01":
-                    foreach (string area in new[] { "Colliders/Active Area", "Colliders/Point 1", "Colliders/Point 2" })
-                    {
-                        Child(obj, area, typeof(CollisionEventDispatcher));
-                    }
-                    Child(obj, "Mesh/Grinders/1/Grinder");
-                    Child(obj, "Mesh/Grinders/1", typeof(JYGrinderChildController), typeof(CollisionEventDispatcher));
+                    // A tunnel along z: in through one point, past the grinder sweeping across it, out through the other.
+                    Trigger(Child(obj, "Colliders/Active Area", typeof(CollisionEventDispatcher)), new Vector3(16f, 4f, 26f), new Vector3(0f, 2f, 0f));
+                    Trigger(Child(obj, "Colliders/Point 1", typeof(CollisionEventDispatcher)), new Vector3(14f, 4f, 2f), new Vector3(0f, 2f, -10f));
+                    Trigger(Child(obj, "Colliders/Point 2", typeof(CollisionEventDispatcher)), new Vector3(14f, 4f, 2f), new Vector3(0f, 2f, 10f));
+                    Trigger(Child(obj, "Mesh/Grinders/1/Grinder"), new Vector3(2f, 2f, 2f), new Vector3(0f, 1f, 0f));
+                    Child(obj, "Mesh/Grinders/1", typeof(Rigidbody), typeof(JYGrinderChildController), typeof(CollisionEventDispatcher))
+                        .GetComponent<Rigidbody>().isKinematic = true;
                     return Trap<JYGrinderController>(obj, "trap_Junkyard_Grinder_01");
                 case "Junkyard_MagneticCrane_01":
                     Child(obj, "Mesh/Rope", typeof(Rigidbody));
                     obj.AddComponent<EventController>();
                     obj.AddComponent<JYMagneticCraneController>();
                     return obj;
+                case "D_Well_01":
+                    // The bucket hangs from the rope's end on a hinge.
+                    Child(obj, "Mesh/Rope", typeof(Rigidbody)).GetComponent<Rigidbody>().isKinematic = true;
+                    Child(obj, "Joint Position").transform.localPosition = new Vector3(0f, 9.5f, 0f);
+                    obj.AddComponent<DesertWellController>();
+                    return obj;
+                case "D_Well_Bucket_01":
+                    obj.AddComponent<Rigidbody>();
+                    break;
             }
             obj.AddComponent<ObjectPoolEntry>();
             return obj;
@@ -160,17 +178,41 @@ namespace Player
 
         private static GameObject Trap<T>(GameObject obj, string data_key) where T : TrapController
         {
-            obj.GetComponent<BoxCollider>().isTrigger = typeof(T) == typeof(TrapExplosiveController) || typeof(T) == typeof(TrapGrinderController);
+            BoxCollider body = obj.GetComponent<BoxCollider>();
+            if (body != null)
+            {
+                body.isTrigger = typeof(T) == typeof(TrapExplosiveController);
+            }
             obj.AddComponent<EventController>();
             obj.AddComponent<T>().DataKey = data_key;
             return obj;
         }
 
-        private static GameObject Ring(GameObject obj, string data_key, string ring_name)
+        private static void Trigger(GameObject obj, Vector3 size, Vector3 center)
         {
+            BoxCollider area = obj.AddComponent<BoxCollider>();
+            area.isTrigger = true;
+            area.size = size;
+            area.center = center;
+        }
+
+        // A hoop turning about its upright: its frame (posts and bar) stops the car, the zones either side count the pass.
+        private static GameObject Ring(GameObject obj, BoxCollider bar, string data_key, string ring_name)
+        {
+            bar.size = new Vector3(8f, 1f, 1f);
+            bar.center = new Vector3(0f, 6.5f, 0f);
+            obj.AddComponent<Rigidbody>().isKinematic = true;
+            foreach (float x in new[] { -3.5f, 3.5f })
+            {
+                BoxCollider post = Child(obj, x < 0f ? "Mesh/Left" : "Mesh/Right", typeof(BoxCollider)).GetComponent<BoxCollider>();
+                post.size = new Vector3(1f, 7f, 1f);
+                post.center = new Vector3(x, 3.5f, 0f);
+            }
             for (int i = 0; i < 2; ++i)
             {
-                Child(obj, "Zone " + i, typeof(TrapRingChildController)).GetComponent<TrapRingChildController>().Index = i;
+                GameObject zone = Child(obj, "Zone " + i, typeof(TrapRingChildController));
+                zone.GetComponent<TrapRingChildController>().Index = i;
+                Trigger(zone, new Vector3(6f, 4f, 3f), new Vector3(0f, 2f, i == 0 ? -2f : 2f));
             }
             Child(obj, "Effects/Normal");
             Child(obj, "Effects/Success");
@@ -213,10 +255,7 @@ namespace Player
                     crane.AddComponent<Rigidbody>().isKinematic = true;
                     crane.AddComponent<HCCraneAttack>().RateOfFire = 3f;
                 }
-                BehaviorTree tree = hc.GetComponent<BehaviorTree>();
-                tree.AddTask(new SeekPlayer());
-                tree.AddTask(new CanAttack());
-                tree.AddTask(new HCActionAttack());
+                Tree(hc.GetComponent<BehaviorTree>(), hc.GetComponent<PatrolCarController>(), id);
                 return hc;
             }
 
@@ -237,8 +276,11 @@ namespace Player
                 }
                 else
                 {
-                    Child(hc, "Weapon").transform.localPosition = new Vector3(0f, 2f, 0f);
-                    hc.AddComponent<HCGrenadeLauncher>().DataKey = "bw_HC_Grenade_Launcher";
+                    // The launcher is mounted on the tower's top, above the height its data fires from.
+                    GameObject launcher = Child(hc, "Launcher");
+                    launcher.transform.localPosition = new Vector3(0f, 12f, 0f);
+                    Child(launcher, "Weapon").transform.localPosition = new Vector3(0f, 1f, 1f);
+                    launcher.AddComponent<HCGrenadeLauncher>().DataKey = "bw_HC_Grenade_Launcher";
                 }
                 return hc;
             }
@@ -265,6 +307,33 @@ namespace Player
                 aim.AngularSpeed = 720f;
             }
             return hc;
+        }
+
+        // A police car's tree, by what its kind does: the patrol car rams, the hummer blocks the player's way, the crane car
+        // swings its crane, the bulldozer runs down a player ahead of it; each seeks the player first.
+        private static void Tree(BehaviorTree tree, PatrolCarController car, string id)
+        {
+            tree.AddTask(new SeekPlayer());
+            switch (id)
+            {
+                case "Police_Patrol_Car_01":
+                    tree.AddTask(new CanSeePlayer { FieldOfViewDistance = car.FieldOfViewDistance, FieldOfViewAngle = car.FieldOfViewAngle });
+                    tree.AddTask(new ChasePlayer());
+                    break;
+                case "Police_Hummer_01":
+                    SharedVector3 destination = new SharedVector3 { Name = "Destination" };
+                    tree.AddTask(new CanObstruct { ObstructDistance = car.ObstructDistance, ObstructFrontAngle = car.FieldOfViewAngle, Destination = destination });
+                    tree.AddTask(new Obstruct { Destination = new SharedVector3 { Name = "Destination" } });
+                    break;
+                case "Police_Debuff_01":
+                    tree.AddTask(new CanAttack());
+                    tree.AddTask(new HCActionAttack());
+                    break;
+                default:
+                    tree.AddTask(new PlayerIsInsideArc { Radius = car.ObstructDistance, Angle = car.FieldOfViewAngle });
+                    tree.AddTask(new ChasePlayer());
+                    break;
+            }
         }
 
         // A map item: its trigger is picked up by what drives into it; its name tells the money it counts as.

@@ -37,7 +37,7 @@ public class HCGrenadeLauncher : MonoBehaviour
         _fireHole = _transform.FindChild("Weapon");
 
         // Event.
-        _ec = GetComponent<EventController>();
+        _ec = GetComponentInParent<EventController>();
         _animator = GetComponentInChildren<Animator>();
         if (_ec != null)
         {

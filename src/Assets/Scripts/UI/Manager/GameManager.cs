@@ -486,6 +486,7 @@ public class GameManager : MonoBehaviour {
 		}
 
 		if (_hostileCitizens != null) {
+			foreach (GameObject hc in _hostileCitizens.Values) ObjectPoolManager.Instance.ReturnGameObject(hc);
 			_hostileCitizens.Clear();
 		}
 	

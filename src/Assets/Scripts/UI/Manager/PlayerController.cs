@@ -51,6 +51,7 @@ public class PlayerController : MonoBehaviour
         EventManager.Instance.AddListener<EvntGameTrapDamage>(OnEvent);
         EventManager.Instance.AddListener<EvntGameExplosion>(OnEvent);
         EventManager.Instance.AddListener<EvntPlayerHeal>(OnEvent);
+        EventManager.Instance.AddListener<EvntGameGetMapItem>(OnEvent);
     }
 
     void Update()
@@ -337,6 +338,14 @@ public class PlayerController : MonoBehaviour
         if (IsInProgress())
         {
             ChangeHealth(e.Amount, Common.HealthType.Heal_Skill);
+        }
+    }
+
+    void OnEvent(EvntGameGetMapItem e)
+    {
+        if (e.Type == Common.ItemType.Health && IsInProgress())
+        {
+            ChangeHealth(e.Data.int_1, Common.HealthType.Heal_MapItem);
         }
     }
 }

@@ -4,6 +4,9 @@ namespace Common
     {
         Like,
         Star,
-        Viewer
+        Viewer,
+        Health,
+        Explosion,
+        Ammo
     }
 }
