@@ -140,7 +140,10 @@ namespace Player
                     Trigger(Child(obj, "Grinder"), new Vector3(2f, 2f, 2f), new Vector3(0f, 1f, 0f));
                     return Trap<TrapGrinderController>(obj, "trap_Grinder_03");
                 case "CT_Rising_Bollard_01":
-                    Child(obj, "Mesh/Body", typeof(Animator));
+                    Animator bars = Child(obj, "Mesh/Body", typeof(Animator)).GetComponent<Animator>();
+                    bars.AddState("Idle", new AnimationClip("Idle", 1f));
+                    bars.AddState("Rise", new AnimationClip("Rise", 0.5f), "Activate");
+                    bars.AddState("Sink", new AnimationClip("Sink", 0.5f), "Deactivate", "Idle");
                     foreach (string part in new[] { "Mesh/Body/Aspalt_TrapBar", "Mesh/Signal/Green", "Mesh/Signal/Yellow", "Mesh/Signal/Red" })
                     {
                         Child(obj, part);
@@ -228,7 +231,7 @@ namespace Player
             citizen.GetComponent<CapsuleCollider>().isTrigger = true;
             if (id.StartsWith("PC_Gunman", StringComparison.Ordinal) || id == "PC_Wizard_01")
             {
-                Child(citizen, "Mesh", typeof(Animator));
+                Clips(Child(citizen, "Mesh", typeof(Animator), typeof(AnimationEventReceiver)), "Attack", 0.6f, "Shoot", 0.2f);
                 Child(citizen, "FireHole").transform.localPosition = new Vector3(0f, 1.5f, 0.5f);
                 citizen.AddComponent<PCGunManController>().DataKey = "custom_" + id;
             }
@@ -248,10 +251,14 @@ namespace Player
                 Child(hc, "Effects/Siren");
                 if (id == "Police_Debuff_01")
                 {
+                    // The crane's swing reaches in front of the car.
                     GameObject damage_point = Child(hc, "Crane/Damage Point", typeof(BoxCollider));
+                    damage_point.transform.localPosition = new Vector3(0f, 1f, 5f);
+                    damage_point.GetComponent<BoxCollider>().size = new Vector3(4f, 3f, 6f);
                     damage_point.GetComponent<BoxCollider>().isTrigger = true;
                     damage_point.SetActive(false);
-                    GameObject crane = Child(hc, "Crane");
+                    GameObject crane = Child(hc, "Crane", typeof(Animator), typeof(AnimationEventReceiver));
+                    Clips(crane, "Attack", 1f, "End_Damage_Check", 0.7f);
                     crane.AddComponent<Rigidbody>().isKinematic = true;
                     crane.AddComponent<HCCraneAttack>().RateOfFire = 3f;
                 }
@@ -264,6 +271,8 @@ namespace Player
             hc.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 4f);
             if (data.type == 2)
             {
+                hc.GetComponent<BoxCollider>().size = new Vector3(4f, 12f, 4f);
+                hc.GetComponent<BoxCollider>().center = new Vector3(0f, 6f, 0f);
                 if (id == "Police_Attack_Tower_02")
                 {
                     Child(hc, "Fire Hole").transform.localPosition = new Vector3(0f, 2f, 0f);
@@ -277,10 +286,7 @@ namespace Player
                 else
                 {
                     // The launcher is mounted on the tower's top, above the height its data fires from.
-                    GameObject launcher = Child(hc, "Launcher");
-                    launcher.transform.localPosition = new Vector3(0f, 12f, 0f);
-                    Child(launcher, "Weapon").transform.localPosition = new Vector3(0f, 1f, 1f);
-                    launcher.AddComponent<HCGrenadeLauncher>().DataKey = "bw_HC_Grenade_Launcher";
+                    Launcher(hc, new Vector3(0f, 12f, 0f));
                 }
                 return hc;
             }
@@ -295,6 +301,10 @@ namespace Player
             flight.VelocityDampingSpeed = 5f;
             flight.ActivationTime = 60f;
             flight.Sensor = new SensorInfo();
+            if (id == "Police_Helicopter_01")
+            {
+                Launcher(hc, new Vector3(0f, -1f, 0f));
+            }
             if (id == "Police_Helicopter_02")
             {
                 Child(hc, "Mesh/Helicopter/Gun/Fire Hole");
@@ -334,6 +344,24 @@ namespace Player
                     tree.AddTask(new ChasePlayer());
                     break;
             }
+        }
+
+        // The grenade launcher on its mount: it lobs its data's shells from its fire hole when its clip's Shoot event comes.
+        private static void Launcher(GameObject hc, Vector3 mount)
+        {
+            GameObject launcher = Child(hc, "Launcher", typeof(Animator), typeof(AnimationEventReceiver));
+            launcher.transform.localPosition = mount;
+            Clips(launcher, "Shoot", 0.5f, "Shoot", 0.3f);
+            Child(launcher, "Weapon").transform.localPosition = new Vector3(0f, 1f, 1f);
+            launcher.AddComponent<HCGrenadeLauncher>().DataKey = "bw_HC_Grenade_Launcher";
+        }
+
+        // An animator that idles until its trigger plays the clip whose event the code waits for, then idles again.
+        private static void Clips(GameObject obj, string trigger, float length, string event_name, float time)
+        {
+            Animator animator = obj.GetComponent<Animator>();
+            animator.AddState("Idle", new AnimationClip("Idle", 1f));
+            animator.AddState(trigger, new AnimationClip(trigger, length, new AnimationEvent(time, "OnAnimationEvent", event_name)), trigger, "Idle");
         }
 
         // A map item: its trigger is picked up by what drives into it; its name tells the money it counts as.
