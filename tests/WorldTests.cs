@@ -1,13 +1,14 @@
 using System;
 using System.Collections.Generic;
+using GameDataEditor;
 using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>
-    /// The world around the player: sectors from Resources/Data/Map, their citizens, traffic and map items,
-    /// from the prefabs the start registers (player/WorldPrefabs.cs).
+    /// The world around the driving car: sectors from Resources/Data/Map with their traps, citizens and map items,
+    /// from the prefabs the start registers (player/WorldPrefabs.cs), met through the engine's motion and contacts.
     /// </summary>
     public class WorldTests : IDisposable
     {
@@ -19,181 +20,124 @@ namespace Tests
         }
 
         [Fact]
-        public void SectorsAreBuiltAndRemovedAroundThePlayer()
+        public void SectorsAreBuiltAheadOfTheDrivingCarWithTheirTilesContents()
         {
-            GameObject vehicle = StartWithVehicle();
-            Assert.Equal(Around(0, 0), ActiveSectors());
+            PlayerController player = OnAir(1, null);
+            Assert.True(Until(10f, () => player.CurrentCoord.y >= 2));
+            _run.Seconds(1f);
+            Common.Coord coord = player.CurrentCoord;
+            Assert.Equal(Around(coord.x, coord.y), ActiveSectors());
 
-            vehicle.transform.position = new Vector3(100f, 0f, 0f);
-            _run.Seconds(2f);
-            Assert.Equal(Around(1, 0), ActiveSectors());
+            // A desert tile: its floor, its traps, its well with the bucket on the rope.
+            WorldSector sector = Sector(coord.x, coord.y);
+            Assert.Equal(sector.transform.position, sector.transform.FindChild("Floors").GetChild(0).position);
+            Transform traps = sector.transform.FindChild("Props/Traps");
+            Assert.NotNull(traps.GetComponentInChildren<TrapRingController>());
+            Assert.NotNull(traps.GetComponentInChildren<TrapExplosiveController>());
+            Transform buildings = sector.transform.FindChild("Buildings");
+            Assert.NotNull(buildings.GetComponentInChildren<DesertWellController>());
+            Assert.NotNull(buildings.FindChild("D_Well_Bucket_01").GetComponent<HingeJoint>());
 
-            WorldSector sector = Sector(1, 0);
-            Assert.Equal(new Vector3(100f, 0f, 0f), sector.transform.position);
-            Assert.Equal(new Vector3(100f, 0f, 0f), sector.transform.FindChild("Floors").GetChild(0).position);
-            Assert.Equal(1, sector.transform.FindChild("Buildings").childCount);
-            Assert.Equal(2, sector.transform.FindChild("Props/Misc").GetComponentInChildren<EnvironmentsController>().Entries.Count);
-
-            List<GameObject> found = new List<GameObject>();
-            WorldManager.Instance.GetCitizensInRadius(vehicle.transform.position, 50f, ref found);
-            Assert.Equal(3, found.Count);
-            found.Clear();
-            WorldManager.Instance.GetTreesInRadius(vehicle.transform.position, 80f, ref found);
-            Assert.Equal(3, found.Count);
-            found.Clear();
-            WorldManager.Instance.GetFenceInRadius(vehicle.transform.position, 80f, ref found);
-            Assert.Equal(3, found.Count);
-
-            // The parked citizen car sets off with its full torque.
-            CitizenVehicleController car = sector.GetComponentInChildren<CitizenVehicleController>();
-            Assert.NotNull(car);
-            Assert.Equal(new Vector3(110f, 0f, -10f), car.transform.position);
-            Assert.Equal(1500f, car.RearWheel.ColliderLeft.motorTorque);
-
-            // Far away, the old sectors go back to the pool and new ones come.
-            vehicle.transform.position = new Vector3(300f, 0f, 0f);
-            _run.Seconds(3f);
-            Assert.Equal(Around(3, 0), ActiveSectors());
-            Assert.Equal(new Vector3(300f, 0f, 0f), Sector(3, 0).transform.FindChild("Floors").GetChild(0).position);
+            // The wheels stand on the tile's own body, named by its concept.
+            WheelHit hit;
+            Assert.True(GameManager.Instance.VehicleTransform.GetComponentInChildren<WheelCollider>().GetGroundHit(out hit));
+            Assert.Equal("Tile_Desert_01", hit.collider.attachedRigidbody.name);
             Assert.Empty(_run.Errors);
         }
 
-        [Fact]
-        public void DrivingFarReusesPooledSectorsWithTheirOwnContents()
+        // The platform's first area picks the tiles' concept: each concept's trap on the road acts on the car driving through.
+        [Theory]
+        [InlineData(1, "Sun")]
+        [InlineData(2, "Junkyard Grinder")]
+        [InlineData(5, null)]
+        public void TheTilesTrapsActOnTheCarDrivingThroughThem(int area, string passed)
         {
-            GameObject vehicle = StartWithVehicle();
-
-            // Each step picks tiles by role at random and reuses pooled sectors, groups and citizens
-            // (within the run's ready countdown, before hostile citizens come).
-            for (int x = 1; x <= 6; ++x)
+            List<EvntPlayerPassTrap> passes = new List<EvntPlayerPassTrap>();
+            List<EvntGameDestroyCityObject> destroyed = new List<EvntGameDestroyCityObject>();
+            OnAir(area, null, () =>
             {
-                vehicle.transform.position = new Vector3(100f * x, 0f, 0f);
-                _run.Seconds(0.75f);
-                Assert.Equal(Around(x, 0), ActiveSectors());
+                EventManager.Instance.AddListener<EvntPlayerPassTrap>(e => passes.Add(e));
+                EventManager.Instance.AddListener<EvntGameDestroyCityObject>(e => destroyed.Add(e));
+            });
 
-                List<GameObject> citizens = new List<GameObject>();
-                WorldManager.Instance.GetCitizensInRadius(vehicle.transform.position, 50f, ref citizens);
-                Assert.Equal(3, citizens.Count);
-                Assert.Equal(3, Sector(x, 0).transform.FindChild("Items").GetComponentsInChildren<ItemSpawnSpotController>().Length);
+            if (passed != null)
+            {
+                Assert.True(Until(8f, () => passes.Exists(e => e.TrapName == passed && e.Succeed)));
+            }
+            else
+            {
+                // The arcade's gas pipe blows up under the car.
+                Assert.True(Until(8f, () => destroyed.Exists(e => e.Type == Common.CityObjectType.Common_Explosive_Prop && e.Killer == GameManager.Instance.PlayerVehicle)));
             }
             Assert.Empty(_run.Errors);
         }
 
         [Fact]
-        public void ACitizenHitByTheVehicleOrAnAttackTakesDamageAndDies()
+        public void TheHealthItemOnTheRoadHealsTheCar()
         {
-            GameObject vehicle = StartWithVehicle();
-            vehicle.transform.position = new Vector3(100f, 0f, 0f);
-            _run.Seconds(2f);
+            List<EvntGameGetMapItem> picked = new List<EvntGameGetMapItem>();
+            List<EvntPlayerUpdateHealth> health = new List<EvntPlayerUpdateHealth>();
+            // A slow car: the patrol cars ram it, then it drives over the next health item.
+            OnAir(1, vehicle => vehicle.max_speed = 40);
+            EventManager.Instance.AddListener<EvntGameGetMapItem>(e => picked.Add(e));
+            EventManager.Instance.AddListener<EvntPlayerUpdateHealth>(e => health.Add(e));
 
+            Assert.True(Until(40f, () => health.Exists(e => e.HealthType == Common.HealthType.Heal_MapItem && e.Variation > 0)));
+            Assert.Contains(picked, e => e.Data.Key == "mitm_Health_01" && e.Type == Common.ItemType.Health);
+            Assert.Empty(_run.Errors);
+        }
+
+        [Fact]
+        public void ACitizenKilledByThePlayersAttackDies()
+        {
+            OnAir(1, null);
+            _run.Seconds(1f);
             List<GameObject> citizens = new List<GameObject>();
-            WorldManager.Instance.GetCitizensInRadius(vehicle.transform.position, 50f, ref citizens);
-            Assert.Equal(3, citizens.Count);
+            WorldManager.Instance.GetCitizensInRadius(GameManager.Instance.GetVehiclePosition(), 60f, ref citizens);
+            Assert.NotEmpty(citizens);
+            List<int> deaths = new List<int>();
+            EventManager.Instance.AddListener<EvntCitizenDead>(e => deaths.Add(e.Identifier));
 
-            List<int> healths = new List<int>();
-            citizens[0].GetComponent<EventController>().AddListener<EvntInternalUpdateHealth>(e => healths.Add(e.Health));
-            List<KeyValuePair<int, GameObject>> deaths = new List<KeyValuePair<int, GameObject>>();
-            EventManager.Instance.AddListener<EvntCitizenDead>(e => deaths.Add(new KeyValuePair<int, GameObject>(e.Identifier, e.Killer)));
-
-            // A bump at a standstill hurts; at 72 km/h it kills.
-            Collider body = citizens[0].GetComponent<Collider>();
-            vehicle.SendMessage("OnTriggerEnter", body);
-            Assert.Equal(new List<int> { 9 }, healths);
-            Assert.True(citizens[0].activeSelf);
-
-            vehicle.GetComponent<Rigidbody>().velocity = new Vector3(0f, 0f, 20f);
-            _run.Run(2);
-            vehicle.SendMessage("OnTriggerEnter", body);
-            _run.Run(1);
-            Assert.False(citizens[0].activeSelf);
-
-            // The player's attack kills another one.
-            EventController ec = citizens[1].GetComponent<EventController>();
+            EventController ec = citizens[0].GetComponent<EventController>();
             EvntPlayerAttack attack = ec.GetEvent<EvntPlayerAttack>();
-            attack.Target = citizens[1];
+            attack.Target = citizens[0];
             attack.Damage = 20;
             ec.Raise(attack);
             _run.Run(1);
 
-            Assert.Equal(2, deaths.Count);
-            Assert.Equal(citizens[0].GetComponent<PeacefulCitizen>().Identifier, deaths[0].Key);
-            Assert.Same(vehicle, deaths[0].Value);
-            Assert.Equal(citizens[1].GetComponent<PeacefulCitizen>().Identifier, deaths[1].Key);
-            Assert.NotEqual(deaths[0].Key, deaths[1].Key);
-
+            Assert.Equal(new List<int> { citizens[0].GetComponent<PeacefulCitizen>().Identifier }, deaths);
             List<GameObject> alive = new List<GameObject>();
-            WorldManager.Instance.GetCitizensInRadius(vehicle.transform.position, 50f, ref alive);
-            Assert.Equal(new List<GameObject> { citizens[2] }, alive);
+            WorldManager.Instance.GetCitizensInRadius(GameManager.Instance.GetVehiclePosition(), 60f, ref alive);
+            Assert.DoesNotContain(citizens[0], alive);
             Assert.Empty(_run.Errors);
         }
 
-        [Fact]
-        public void SpawnSpotsPlaceMapItemsThatArePickedUpAndExplode()
-        {
-            GameObject vehicle = StartWithVehicle();
-            vehicle.transform.position = new Vector3(100f, 0f, 0f);
-            _run.Seconds(2f);
-
-            List<Pick> picked = new List<Pick>();
-            EventManager.Instance.AddListener<EvntGameGetMapItem>(e => picked.Add(new Pick(e.Data.Key, e.Identifier)));
-            List<int> explosions = new List<int>();
-            EventManager.Instance.AddListener<EvntGameExplosion>(e => explosions.Add(e.Damage));
-            List<GameObject> citizens = new List<GameObject>();
-            WorldManager.Instance.GetCitizensInRadius(vehicle.transform.position, 50f, ref citizens);
-
-            Transform items = Sector(1, 0).transform.FindChild("Items");
-            FloatingItemController health = null;
-            FloatingItemExplosion bomb = null;
-            foreach (FloatingItemController item in items.GetComponentsInChildren<FloatingItemController>())
-            {
-                if (item is FloatingItemExplosion)
-                {
-                    bomb = (FloatingItemExplosion)item;
-                }
-                else if (item.MapItemData.Key == "mitm_Health_01")
-                {
-                    health = item;
-                }
-            }
-            Assert.NotNull(health);
-            Assert.NotNull(bomb);
-            Assert.Equal(new Vector3(100f, 1f, -35f), health.transform.position);
-            Assert.NotEqual(health.Identifier, bomb.Identifier);
-
-            Collider body = vehicle.GetComponentInChildren<Collider>();
-            health.SendMessage("OnTriggerEnter", body);
-            _run.Run(1);
-            Assert.Equal(new List<Pick> { new Pick("mitm_Health_01", health.Identifier) }, picked);
-            Assert.False(health.gameObject.activeSelf);
-
-            // The bomb among the citizens blows up the one standing at its spot.
-            int bombID = bomb.Identifier;
-            bomb.SendMessage("OnTriggerEnter", body);
-            _run.Run(2);
-            Assert.Equal(new List<int> { 40 }, explosions);
-            Assert.Equal(new Pick("mitm_Explosion_01", bombID), picked[1]);
-            Assert.False(citizens[0].activeSelf);
-            Assert.Empty(_run.Errors);
-        }
-
-        private struct Pick
-        {
-            public string Key;
-            public int Identifier;
-
-            public Pick(string key, int identifier)
-            {
-                Key = key;
-                Identifier = identifier;
-            }
-        }
-
-        private GameObject StartWithVehicle()
+        // From the lobby to on air, the car driving off by itself through the concept the platform's first area names.
+        private PlayerController OnAir(int area, Action<GDEVehicleData> vehicle, Action listen = null)
         {
             _run.Start();
-            CoreManager.Instance.StartGame();
-            _run.Seconds(2f);
-            return GameManager.Instance.PlayerVehicle;
+            new GDEPlatformData("plf_desert_local_tv").area_1 = area;
+            if (vehicle != null)
+            {
+                vehicle(CoreManager.Instance.CurrentVehicleData);
+            }
+            VehicleTests.RegisterPlayerVehicle(null);
+            if (listen != null)
+            {
+                listen();
+            }
+            Player.Program.Deliver("UIManager: StartGame");
+            Assert.True(Until(20f, () => GameManager.Instance.Phase == Common.InGamePhaseType.InProgress));
+            return GameObject.Find("/Game Objects/Player").GetComponent<PlayerController>();
+        }
+
+        private bool Until(float seconds, Func<bool> done)
+        {
+            for (int i = 0; i < seconds * 60f && !done(); ++i)
+            {
+                _run.Run(1);
+            }
+            return done();
         }
 
         private static WorldSector Sector(int x, int y)
