@@ -364,7 +364,7 @@ namespace Player
             animator.AddState(trigger, new AnimationClip(trigger, length, new AnimationEvent(time, "OnAnimationEvent", event_name)), trigger, "Idle");
         }
 
-        // A map item: its trigger is picked up by what drives into it; its name tells the money it counts as.
+        // A map item: its trigger is picked up by what drives into it; its name tells its kind (money, viewers, health, a bomb).
         private static GameObject Item(string id)
         {
             Type controller = id == "FloatingItem_Explosion_01" ? typeof(FloatingItemExplosion) : typeof(FloatingItemController);
