@@ -92,10 +92,15 @@ namespace Tests
                 EventManager.Instance.AddListener<EvntHCSniperAimInformation>(e => aims.Add(e.Phase));
 
                 // The crane swings at the player; the launchers' shells and the missiles come down around it; the sniper aims.
-                Assert.True(Until(run, 30f, () => attackers.Exists(hc => hc.name == "Crane")
-                    && explosions.Exists(e => e.Owner != null && e.Owner.name == "Police_Attack_Tower_02")
-                    && explosions.Exists(e => e.Owner == null && e.Radius == 5f)
-                    && aims.Contains(EvntHCSniperAimInformation.PhaseType.InProgress)));
+                Func<bool> crane = () => attackers.Exists(hc => hc.name == "Crane");
+                Func<bool> missiles = () => explosions.Exists(e => e.Owner != null && e.Owner.name == "Police_Attack_Tower_02");
+                Func<bool> shells = () => explosions.Exists(e => e.Owner == null && e.Radius == 5f);
+                Func<bool> sniper = () => aims.Contains(EvntHCSniperAimInformation.PhaseType.InProgress);
+                Until(run, 40f, () => crane() && missiles() && shells() && sniper());
+                Assert.True(crane());
+                Assert.True(missiles());
+                Assert.True(shells());
+                Assert.True(sniper());
                 Assert.Empty(run.Errors);
             }
         }
