@@ -379,6 +379,7 @@ namespace UnityEngine
         private static readonly List<Collider> _live = new List<Collider>();
         private static readonly List<Bounds> _liveBounds = new List<Bounds>();
         private static bool _inStep;
+        private static readonly List<WheelCollider> _wheels = new List<WheelCollider>();
 
         // The touching pairs of the last step (key: both instance ids), and the pairs told to ignore each other.
         private struct Contact
@@ -469,13 +470,15 @@ namespace UnityEngine
             foreach (KeyValuePair<long, Contact> pair in before)
             {
                 Contact c = pair.Value;
-                if (c.trigger && !_contacts.ContainsKey(pair.Key) && c.a.enabled && c.b.enabled && c.a.gameObject.IsLive && c.b.gameObject.IsLive)
+                if (c.trigger && !_contacts.ContainsKey(pair.Key) && Touchable(c.a) && Touchable(c.b))
                 {
                     Send(c.a, "OnTriggerExit", c.b);
                     Send(c.b, "OnTriggerExit", c.a);
                 }
             }
         }
+
+        private static bool Touchable(Collider c) { return !c._destroyed && c.enabled && c.gameObject.IsLive; }
 
         private static Collision Collide(Collider self, Collider other)
         {
@@ -528,7 +531,8 @@ namespace UnityEngine
 
         // One fixed step: bodies move by velocity and turn by angular velocity (drag slowing them); then the wheels
         // that find ground push their body along their forward (motor torque / radius), brake it, and the steered
-        // ones set its yaw rate to speed * tan(steer) / wheelbase; grounded tyres keep the body moving along its heading.
+        // ones set its yaw rate to speed * tan(steer) / wheelbase; grounded tyres keep the body moving along its heading
+        // and their suspension holds it up (it does not sink into the ground).
         internal static void Simulate(float dt)
         {
             foreach (Rigidbody body in EngineLoop.Bodies())
@@ -550,7 +554,8 @@ namespace UnityEngine
             }
             _live.Clear();
             _liveBounds.Clear();
-            List<WheelCollider> wheels = new List<WheelCollider>();
+            List<WheelCollider> wheels = _wheels;
+            wheels.Clear();
             foreach (Collider c in EngineLoop.Colliders())
             {
                 if (c is WheelCollider)
@@ -611,7 +616,7 @@ namespace UnityEngine
             float speed = Vector3.Dot(v, forward);
             float brake = body._brake * dt / body.mass;
             speed = speed > 0f ? Mathf.Max(0f, speed - brake) : Mathf.Min(0f, speed + brake);
-            float rise = Vector3.Dot(v, up);
+            float rise = Mathf.Max(0f, Vector3.Dot(v, up));
             body.velocity = forward * speed + up * rise;
             Vector3 w = body.angularVelocity;
             float yaw = 0f;
