@@ -61,7 +61,12 @@ namespace Player
             Child(ingame, "Result", typeof(InGameResult));
             Child(ingame, "Pause Screen");
             Child(ingame, "Particles", typeof(RectTransform));
-            Child(canvas, "Input");
+            // The game's input window, shown by UIManager for a run: a full-screen digital steering, left half steers left.
+            GameObject steering = Child(Child(canvas, "Input", typeof(RectTransform)), "Steering", typeof(RectTransform));
+            ((RectTransform)steering.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            Child(steering, "Left", typeof(RectTransform));
+            Child(steering, "Right", typeof(RectTransform));
+            steering.AddComponent<DigitalSteering>().FullscreenSteering = true;
             Child(canvas, "Black Screen", typeof(Image));
             InGameScene.Build(ingame);
 

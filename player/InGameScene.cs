@@ -83,6 +83,30 @@ namespace Player
                 }
             }
 
+            // The result screen: the run's viewers, broadcast time, mileage and the stars and likes it keeps.
+            foreach (string text in new[] { "Viewer Count", "Game Time", "Mileage", "Star/Count", "Like/Count" })
+            {
+                Ui(ingame, "Result/Panel/" + text, typeof(TextMeshProUGUI));
+            }
+
+            // The vehicle tuning panel for testers: friction sliders and what the wheels are doing.
+            GameObject debug = Ui(ingame, "Debug Vehicle Panel");
+            foreach (string slider in new[] { "Normal/FFS", "Normal/SFS", "Drift/FFS", "Drift/SFS" })
+            {
+                Ui(debug, slider + "/Slider", typeof(Slider)).GetComponent<Slider>().maxValue = 10f;
+                Ui(debug, slider + "/Value", typeof(TextMeshProUGUI));
+            }
+            foreach (string info in new[] { "Friction/Value", "Speed", "Steer", "Torque", "Brake L", "Brake R" })
+            {
+                Ui(debug, "Information/" + info, typeof(TextMeshProUGUI));
+            }
+            Ui(debug, "Information/Drift");
+            DebugVehiclePanel debug_panel = debug.AddComponent<DebugVehiclePanel>();
+            debug.transform.Find("Normal/FFS/Slider").GetComponent<Slider>().onValueChanged.AddListener(debug_panel.OnChangedNormalFFS);
+            debug.transform.Find("Normal/SFS/Slider").GetComponent<Slider>().onValueChanged.AddListener(debug_panel.OnChangedNormalSFS);
+            debug.transform.Find("Drift/FFS/Slider").GetComponent<Slider>().onValueChanged.AddListener(debug_panel.OnChangedDriftFFS);
+            debug.transform.Find("Drift/SFS/Slider").GetComponent<Slider>().onValueChanged.AddListener(debug_panel.OnChangedDriftSFS);
+
             GameObject crime = Ui(ingame, "Crime Meter");
             for (int i = 1; i <= 6; ++i)
             {
@@ -162,8 +186,10 @@ namespace Player
             GameObject canvas_3d = GameObject.Find("/Canvas 3D");
             Ui(canvas_3d, "Reversing", typeof(Image), typeof(GUIBlinkEffect), typeof(FloatingObjectFollower))
                 .GetComponent<FloatingObjectFollower>().FollowPlayer = true;
-            Ui(canvas_3d, "Invincible Mark", typeof(FloatingObjectFollower))
-                .GetComponent<FloatingObjectFollower>().FollowPlayer = true;
+            GameObject invincible = Ui(canvas_3d, "Invincible Mark", typeof(FloatingObjectFollower));
+            invincible.GetComponent<FloatingObjectFollower>().FollowPlayer = true;
+            Ui(invincible, "Gauge/Current", typeof(Image));
+            invincible.AddComponent<InGameInvincibleMark>();
             Ui(canvas_3d, "Arrest Indicator/Indicator/Counter", typeof(TextMeshProUGUI));
             Ui(canvas_3d, "Arrest Indicator", typeof(GUIArrestIndicator));
         }

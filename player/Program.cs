@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Globalization;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -9,7 +10,8 @@ namespace Player
 {
     /// <summary>
     /// Starts the game: builds the first scene and runs the frame loop at 60 frames a second until standard input ends.
-    /// Each line typed is a UI click: "<object path>: <handler> [argument]" calls that public handler on the named object.
+    /// Each line typed is a UI click: "<object path>: <handler> [argument]" calls that public handler on the named object;
+    /// a pointer handler gets the pointer's event data: "<object path>: OnPointerDown [x y [pointer id]]".
     /// </summary>
     public static class Program
     {
@@ -78,14 +80,25 @@ namespace Player
                 return;
             }
 
-            if (call.Length > 1)
+            if (call[0].StartsWith("OnPointer", StringComparison.Ordinal))
+            {
+                // A touch on a UI element: the event system hands the handler the pointer's data, with the touch's
+                // screen position and pointer id when the line names them ("x y [id]").
+                PointerEventData data = new PointerEventData(EventSystem.current);
+                string[] touch = call.Length > 1 ? call[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
+                if (touch.Length >= 2)
+                {
+                    data.position = new Vector2(float.Parse(touch[0], CultureInfo.InvariantCulture), float.Parse(touch[1], CultureInfo.InvariantCulture));
+                }
+                if (touch.Length >= 3)
+                {
+                    data.pointerId = int.Parse(touch[2], CultureInfo.InvariantCulture);
+                }
+                target.SendMessage(call[0], data);
+            }
+            else if (call.Length > 1)
             {
                 target.SendMessage(call[0], call[1]);
-            }
-            else if (call[0] == "OnPointerClick")
-            {
-                // A tap on a button or list entry: the event system hands the handler the pointer's data.
-                target.SendMessage(call[0], new PointerEventData(EventSystem.current));
             }
             else
             {

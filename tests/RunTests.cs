@@ -33,7 +33,6 @@ namespace Tests
             {
                 folder = run.SaveFolder;
                 run.Start();
-                VehicleTests.RegisterPlayerVehicle(null);
 
                 List<string> flow = new List<string>();
                 List<EvntGameInGameReadyProcess> ready = new List<EvntGameInGameReadyProcess>();
@@ -128,8 +127,6 @@ namespace Tests
 
                 // Wrecked: the vehicle's health runs out, the run ends and the result shows what it keeps.
                 GameObject result = ingame.Find("Result").gameObject;
-                TextMeshProUGUI star_text = VehicleTests.Child(result, "Panel/Star/Count").AddComponent<TextMeshProUGUI>();
-                TextMeshProUGUI like_text = VehicleTests.Child(result, "Panel/Like/Count").AddComponent<TextMeshProUGUI>();
                 EvntGameTrapDamage damage = EventManager.Instance.GetEvent<EvntGameTrapDamage>();
                 damage.Damage = 10000;
                 EventManager.Instance.QueueEvent(damage);
@@ -141,8 +138,8 @@ namespace Tests
                 // The platform takes its commission (Desert Local TV: 30%) from the stars.
                 kept_star = chat.Count - Mathf.FloorToInt(chat.Count * 0.3f);
                 kept_like = likes;
-                Assert.Equal(kept_star.ToString("N0"), star_text.text);
-                Assert.Equal(kept_like.ToString("N0"), like_text.text);
+                Assert.Equal(kept_star.ToString("N0"), Text(result, "Panel/Star/Count"));
+                Assert.Equal(kept_like.ToString("N0"), Text(result, "Panel/Like/Count"));
                 Assert.Equal(kept_star, CoreManager.Instance.CurrentStar);
                 Assert.Equal(kept_like, CoreManager.Instance.CurrentLike);
                 Assert.False(CoreManager.Instance.IsRedeemProgress);
@@ -196,7 +193,6 @@ namespace Tests
                 GameObject indicator = arrest.transform.Find("Indicator").gameObject;
                 Sprite on = crime.GetComponent<InGameCrimeMeter>().StarIcons[0];
                 Sprite off = crime.GetComponent<InGameCrimeMeter>().StarIcons[1];
-                VehicleTests.RegisterPlayerVehicle(null);
                 CoreManager.Instance.RegisterInitialUserName("Streamer", null);
 
                 // The run starts: every screen is shown and reset.
@@ -293,7 +289,6 @@ namespace Tests
             using (GameRun run = new GameRun())
             {
                 run.Start();
-                VehicleTests.RegisterPlayerVehicle("bw_BumbleBee_Drift");
                 List<EvntGameStarChat> chats = new List<EvntGameStarChat>();
                 List<Common.ActionCategory> absorbed = new List<Common.ActionCategory>();
                 EventManager.Instance.AddListener<EvntGameStarChat>(e => chats.Add(e));
@@ -311,7 +306,7 @@ namespace Tests
                 GameObject skill = InGame("Skill Button");
                 int max_skill = GameLogicUtility.CalculateMaxSkillCount();
                 Assert.Equal("X" + max_skill, Text(skill, "Count/Count"));
-                skill.GetComponent<InGameSkillButton>().OnPointerDown(null);
+                Deliver(run, "/Canvas/InGame/Skill Button: OnPointerDown");
                 run.Seconds(1f);
                 Assert.Equal("X" + (max_skill - 1), Text(skill, "Count/Count"));
                 Assert.InRange(skill.transform.Find("Count/Timer").GetComponent<UnityEngine.UI.Image>().fillAmount, 0.5f, 0.8f);
@@ -349,18 +344,21 @@ namespace Tests
 
                 // A star item placed far off screen gets a mark at the screen's edge, until it is picked up; picked-up marks
                 // leave room for new ones (at most five at once).
+                // The items the world placed while the first run set up have their marks too.
                 Transform navigation = InGame("Navigation").transform;
+                int marks = navigation.childCount;
+                Assert.True(marks > 0);
                 for (int i = 0; i < 6; ++i)
                 {
                     FloatingItemController star = MapItem(Common.ItemType.Star, "mitm_Star_01", vehicle.transform.position + new Vector3(500f, 0f, 500f));
                     star.Identifier = 7 + i;
                     star.OnUsed(null);
                     run.Run(2);
-                    Assert.Equal(1, navigation.childCount);
-                    Assert.True(navigation.GetChild(0).Find("Indicator").gameObject.activeSelf);
+                    Assert.Equal(marks + 1, navigation.childCount);
+                    Assert.True(navigation.GetChild(marks).Find("Indicator").gameObject.activeSelf);
                     star.SendMessage("OnTriggerEnter", body);
                     run.Run(2);
-                    Assert.Equal(0, navigation.childCount);
+                    Assert.Equal(marks, navigation.childCount);
                 }
 
                 // The photo camera: the screens step aside for two seconds at half speed, then come back.
@@ -386,7 +384,6 @@ namespace Tests
             using (GameRun run = new GameRun())
             {
                 run.Start();
-                VehicleTests.RegisterPlayerVehicle(null);
                 List<Common.ActionFeedbackType> feedbacks = new List<Common.ActionFeedbackType>();
                 List<EvntGameObtainMoney> money = new List<EvntGameObtainMoney>();
                 EventManager.Instance.AddListener<EvntGameActionFeedback>(e => feedbacks.Add(e.Type));
@@ -422,7 +419,6 @@ namespace Tests
             using (GameRun run = new GameRun())
             {
                 run.Start();
-                VehicleTests.RegisterPlayerVehicle(null);
                 List<EvntGameArresting.PhaseType> arresting = new List<EvntGameArresting.PhaseType>();
                 EventManager.Instance.AddListener<EvntGameArresting>(e => arresting.Add(e.Phase));
                 VehicleTests.StartRunToOnAir(run);
@@ -444,16 +440,17 @@ namespace Tests
             using (GameRun run = new GameRun())
             {
                 run.Start();
-                VehicleTests.RegisterPlayerVehicle(null);
                 int starts = 0;
                 int returns = 0;
                 EventManager.Instance.AddListener<EvntGameStartProcess>(e => starts++);
                 EventManager.Instance.AddListener<EvntGameReturnToLobbyProcess>(e => returns++);
 
-                // Nothing to return from in the lobby.
-                CoreManager.Instance.ReturnToLobby();
+                // Nothing to return from or pause in the lobby.
+                Deliver(run, "/UIManager: ReturnToLobby");
+                Deliver(run, "/UIManager: PauseGame");
                 run.Run(2);
                 Assert.Equal(0, returns);
+                Assert.Equal(1f, Time.timeScale);
 
                 // A second press while the run is starting, or once it is on, starts nothing more.
                 CoreManager.Instance.StartGame();
@@ -463,11 +460,21 @@ namespace Tests
                 run.Run(5);
                 Assert.Equal(2, starts);
 
-                // No return to the lobby before the game is over.
+                // No return to the lobby before the game is over, nor in its slow motion before the result shows.
                 CoreManager.Instance.ReturnToLobby();
+                run.Run(5);
+                EvntGameTrapDamage damage = EventManager.Instance.GetEvent<EvntGameTrapDamage>();
+                damage.Damage = 10000;
+                EventManager.Instance.QueueEvent(damage);
+                RunUntil(run, () => GameManager.Instance.GameOver, 2f);
+                Deliver(run, "/UIManager: ReturnToLobby");
                 run.Run(5);
                 Assert.Equal(0, returns);
                 Assert.Equal(Common.GamePhaseType.InGame, CoreManager.Instance.Phase);
+                RunUntil(run, () => InGame("Result").activeSelf, 5f);
+                Deliver(run, "/UIManager: ReturnToLobby");
+                RunUntil(run, () => CoreManager.Instance.Phase == Common.GamePhaseType.Lobby, 3f);
+                Assert.Equal(Common.GamePhaseType.Lobby, CoreManager.Instance.Phase);
                 Assert.Empty(run.Errors);
             }
         }
@@ -494,7 +501,6 @@ namespace Tests
                 run.Start();
                 GameObject mission = InGame("Daily Mission");
                 UnityEngine.UI.Image gauge = mission.transform.Find("Normal/Gauge").GetComponent<UnityEngine.UI.Image>();
-                VehicleTests.RegisterPlayerVehicle(null);
 
                 List<Common.DailyMissionInfo> updates = new List<Common.DailyMissionInfo>();
                 EventManager.Instance.AddListener<EvntGameDailyMissionUpdate>(e => updates.Add(e.DailyMission));

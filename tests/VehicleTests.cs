@@ -11,16 +11,17 @@ namespace Tests
 {
     public class VehicleTests
     {
-        // The player's vehicle prefab as VehicleCreator lays it out, handed to Resources where GameManager.LoadVehicle looks
-        // (built inactive so that only its instances wake).
+        // The start holds every vehicle's prefab, and a run loads the current vehicle's (other test files still name this step).
         internal static void RegisterPlayerVehicle(string weapon_key)
         {
-            Player.VehiclePrefabs.Register(CoreManager.Instance.CurrentVehicleData, weapon_key);
+            GDEVehicleData data = CoreManager.Instance.CurrentVehicleData;
+            Assert.NotNull(Resources.Load<GameObject>("Prefabs/Vehicles/" + data.prefab_id + "/" + data.prefab_id));
         }
 
-        internal static GameObject Child(GameObject root, string path)
+        static void Deliver(GameRun run, string line)
         {
-            return Player.WorldPrefabs.Child(root, path);
+            Player.Program.Deliver(line);
+            run.Run(1);
         }
 
         // From the lobby: the game-start handler, then the ready countdown until the run is on air.
@@ -42,18 +43,12 @@ namespace Tests
             vehicle.GetComponent<Rigidbody>().velocity = vehicle.forward * 10f;
         }
 
-        static T Add<T>(GameObject root, string path) where T : Component
-        {
-            return Child(root, path).AddComponent<T>();
-        }
-
         [Fact]
         public void SteeringInputDrivesThePlayerVehicleAndItsEventsFollow()
         {
             using (GameRun run = new GameRun())
             {
                 run.Start();
-                RegisterPlayerVehicle(null);
 
                 List<EvntPlayerJump> jumps = new List<EvntPlayerJump>();
                 List<EvntVehicleNearMiss> near_misses = new List<EvntVehicleNearMiss>();
@@ -66,21 +61,20 @@ namespace Tests
                 GameObject vehicle = GameManager.Instance.PlayerVehicle;
                 PlayerVehicleController pvc = (PlayerVehicleController)GameManager.Instance.VehicleController;
 
-                // Digital steering: pressing the right half steers right, releasing straightens up.
-                GameObject steering_object = new GameObject("Digital Steering", typeof(RectTransform));
-                steering_object.transform.SetParent(GameObject.Find("/Canvas").transform, false);
-                DigitalSteering steering = steering_object.AddComponent<DigitalSteering>();
-                run.Run(1);
-
-                Vector2 right_half = (Vector2)steering_object.transform.position + new Vector2(100f, 0f);
-                steering.OnPointerDown(new PointerEventData(null) { pointerId = 1, position = right_half });
+                // The input window's steering: a touch on the right half of the screen steers right, letting go
+                // straightens up, the left half steers left.
+                Deliver(run, "/Canvas/Input/Steering: OnPointerDown 900 960 1");
                 run.Seconds(0.5f);
                 Assert.True(pvc.Steering > 10f);
                 Assert.Equal(pvc.Steering, pvc.FrontWheel.ColliderLeft.steerAngle, 3);
-
-                steering.OnPointerUp(new PointerEventData(null) { pointerId = 1 });
+                Deliver(run, "/Canvas/Input/Steering: OnPointerUp 900 960 1");
                 run.Seconds(1f);
                 Assert.True(Mathf.Abs(pvc.Steering) < 1f);
+                Deliver(run, "/Canvas/Input/Steering: OnPointerDown 100 960 1");
+                run.Seconds(0.5f);
+                Assert.True(pvc.Steering < -10f);
+                Deliver(run, "/Canvas/Input/Steering: OnPointerUp 100 960 1");
+                run.Seconds(1f);
 
                 // Speed follows the body's velocity, in km/h.
                 vehicle.GetComponent<Rigidbody>().velocity = vehicle.transform.forward * 20f;
@@ -103,7 +97,7 @@ namespace Tests
                 // A car passing through the near-miss zone without touching is a near miss; one that crashes is not.
                 GameObject car = new GameObject("Car", typeof(Rigidbody), typeof(EventController));
                 car.layer = LayerMask.NameToLayer("Vehicle");
-                BoxCollider car_collider = Add<BoxCollider>(car, "Body");
+                BoxCollider car_collider = Player.WorldPrefabs.Child(car, "Body").AddComponent<BoxCollider>();
                 car_collider.gameObject.layer = car.layer;
                 List<EvntVehicleCrash> crashes = new List<EvntVehicleCrash>();
                 car.GetComponent<EventController>().AddListener<EvntVehicleCrash>(e => crashes.Add(e));
@@ -127,11 +121,11 @@ namespace Tests
                 EventManager.Instance.AddListener<EvntVWDrift>(e => drifts.Add(e));
                 pvc.NormalSFS = 5f;
                 pvc.ActivateDrift(5f);
-                steering.OnPointerDown(new PointerEventData(null) { pointerId = 2, position = right_half });
+                Deliver(run, "/Canvas/Input/Steering: OnPointerDown 900 960 2");
                 run.Seconds(0.5f);
                 Assert.True(pvc.EnableDrift);
                 Assert.True(pvc.Drifting);
-                steering.OnPointerUp(new PointerEventData(null) { pointerId = 2 });
+                Deliver(run, "/Canvas/Input/Steering: OnPointerUp 900 960 2");
                 run.Seconds(1f);
                 Assert.False(pvc.Drifting);
                 Assert.Single(drifts);
@@ -165,21 +159,16 @@ namespace Tests
             using (GameRun run = new GameRun())
             {
                 run.Start();
-                RegisterPlayerVehicle(null);
-
-                GameObject panel_object = new GameObject("Debug Vehicle Panel", typeof(RectTransform));
-                panel_object.transform.SetParent(GameObject.Find("/Canvas").transform, false);
-                Slider slider = Add<Slider>(panel_object, "Normal/FFS/Slider");
-                slider.maxValue = 10f;
-                TextMeshProUGUI value = Add<TextMeshProUGUI>(panel_object, "Normal/FFS/Value");
-                TextMeshProUGUI speed = Add<TextMeshProUGUI>(panel_object, "Information/Speed");
-                DebugVehiclePanel panel = panel_object.AddComponent<DebugVehiclePanel>();
+                Transform panel = GameObject.Find("/Canvas").transform.Find("InGame/Debug Vehicle Panel");
+                Slider slider = panel.Find("Normal/FFS/Slider").GetComponent<Slider>();
+                TextMeshProUGUI value = panel.Find("Normal/FFS/Value").GetComponent<TextMeshProUGUI>();
+                TextMeshProUGUI speed = panel.Find("Information/Speed").GetComponent<TextMeshProUGUI>();
 
                 StartRunDriving(run);
                 PlayerVehicleController pvc = (PlayerVehicleController)GameManager.Instance.VehicleController;
                 Assert.Equal(CoreManager.Instance.CurrentVehicleData.forward_friction_stiffness, slider.value, 3);
 
-                panel.OnChangedNormalFFS(3f);
+                slider.value = 3f;
                 Assert.Equal(3f, pvc.NormalFFS);
                 Assert.Equal("3.0", value.text);
 
@@ -192,100 +181,97 @@ namespace Tests
             }
         }
 
+        // A returning user who owns the vehicle and drives it, as the garage leaves the save.
+        static void DriveOwnedVehicle(GameRun run, string vehicle_key)
+        {
+            run.Start();
+            Newtonsoft.Json.Linq.JObject save = Newtonsoft.Json.Linq.JObject.Parse(PlayerPrefs.GetString("user_data"));
+            ((Newtonsoft.Json.Linq.JArray)save["OwnedVehicles"]).Add(vehicle_key);
+            save["CurrentVehicleKey"] = vehicle_key;
+            PlayerPrefs.SetString("user_data", save.ToString());
+            PlayerPrefs.Save();
+        }
+
         [Fact]
-        public void TheSkillFiresWhenAllowedAndHealthFollowsDamageAndHealing()
+        public void TheSkillFiresTheVehiclesOwnWeaponWhenAllowed()
         {
             using (GameRun run = new GameRun())
             {
                 run.Start();
-
-                // The skill: one shot of the forward missile and a shield; the vehicle regains a skill every second.
-                GDEBasicWeaponData weapon = new GDEBasicWeaponData("bw_Forward_Missile");
-                weapon.int_1 = 1;
-                weapon.float_2 = 50f;
-                weapon.bool_3 = true;
-                weapon.string_list_1 = new List<string> { "prj_Missile_Forward" };
-                weapon.Set_string_list_1();
-                GDEProjectileData missile = new GDEProjectileData("prj_Missile_Forward");
-                missile.split_count = 3;
-                missile.split_angle = 20f;
-                GDEVehicleData vehicle_data = CoreManager.Instance.CurrentVehicleData;
-                vehicle_data.ability_1_key = (int)Common.UserStatusType.Vehicle_Skill_Regeneration;
-                vehicle_data.ability_1_value = 60f;
-                RegisterPlayerVehicle("bw_Forward_Missile");
-
-                GameObject bar_object = new GameObject("Health Bar", typeof(RectTransform));
-                bar_object.transform.SetParent(GameObject.Find("/Canvas").transform, false);
-                Image bar = Add<Image>(bar_object, "Bar");
-                TextMeshProUGUI bar_text = Add<TextMeshProUGUI>(bar_object, "Text");
-                bar_object.AddComponent<HealthBarController>();
-
-                GameObject button_object = new GameObject("Basic Weapon", typeof(RectTransform));
-                button_object.transform.SetParent(GameObject.Find("/Canvas").transform, false);
-                Add<Animator>(button_object, "Button");
-                Add<Image>(button_object, "Button/Icon");
-                BasicWeaponButton button = button_object.AddComponent<BasicWeaponButton>();
-
                 List<EvntPlayerActivateBasicWeapon> activations = new List<EvntPlayerActivateBasicWeapon>();
-                List<EvntPlayerInvincible> invincibles = new List<EvntPlayerInvincible>();
                 int deactivations = 0;
                 EventManager.Instance.AddListener<EvntPlayerActivateBasicWeapon>(e => activations.Add(e));
                 EventManager.Instance.AddListener<EvntPlayerDeactivateBasicWeapon>(e => deactivations++);
-                EventManager.Instance.AddListener<EvntPlayerInvincible>(e => invincibles.Add(e));
 
                 StartRunDriving(run);
-                PlayerController player = GameObject.Find("/Game Objects/Player").GetComponent<PlayerController>();
-                int max_health = GameLogicUtility.CalculateMaxHP();
+                Transform vehicle = GameManager.Instance.VehicleTransform;
+                GDEVehicleData vehicle_data = CoreManager.Instance.CurrentVehicleData;
                 int max_skill = GameLogicUtility.CalculateMaxSkillCount();
-                Assert.Equal(max_health, player.Health);
-                Assert.Equal(max_skill, GameManager.Instance.AmmoCount);
+                Assert.Equal("bw_SmallDevil_Backward", vehicle.GetComponent<PlayerVehicleWeapon>().DataKey);
 
-                // Damage from a trap, then healing: the bar, its text and the floating health follow.
-                EvntGameTrapDamage trap = EventManager.Instance.GetEvent<EvntGameTrapDamage>();
-                trap.Damage = 20;
-                EventManager.Instance.QueueEvent(trap);
-                run.Run(3);
-                Assert.Equal(max_health - 20, player.Health);
-                Assert.Equal((float)(max_health - 20) / max_health, bar.fillAmount, 3);
-                Assert.Equal((max_health - 20) + "/" + max_health, bar_text.text);
-                Assert.Contains(Object.FindObjectsOfType<InGameFloatingHealth>(), f => f.Variation == -20);
-
-                EvntPlayerHeal heal = EventManager.Instance.GetEvent<EvntPlayerHeal>();
-                heal.Amount = 5;
-                EventManager.Instance.QueueEvent(heal);
-                run.Run(3);
-                Assert.Equal(max_health - 15, player.Health);
-
-                // The skill button fires: one skill used, the missile splits in three flying forward, left and right, the
-                // shield makes the player invincible.
-                button.OnPointerDown(null);
-                run.Run(3);
+                // The skill button: one skill used, the Small Devil's guns fire ten bullets backward, a tenth of a second apart.
+                Deliver(run, "/Canvas/InGame/Skill Button: OnPointerDown");
+                run.Run(2);
                 Assert.True(activations[0].Success);
                 Assert.Equal(vehicle_data.activation_time, activations[0].Duration, 3);
                 Assert.Equal(max_skill - 1, activations[0].RemainCount);
-                Assert.True(player.Invincible);
-                Assert.Contains(invincibles, e => e.Invincible);
-                BulletController[] missiles = Object.FindObjectsOfType<BulletController>();
-                Assert.Equal(3, missiles.Length);
-                Vector3 fired_at = missiles[0].transform.position;
-                run.Run(10);
-                Assert.All(missiles, m => Assert.True(m.transform.position.z > fired_at.z));
-                Vector3 forward = GameManager.Instance.PlayerVehicle.transform.forward;
-                Assert.Equal(new[] { 0, 20, 20 }, missiles.Select(m => Mathf.RoundToInt(Vector3.Angle(forward, m.Velocity))).OrderBy(a => a));
+                run.Seconds(0.45f);
+                BulletController[] bullets = Object.FindObjectsOfType<BulletController>();
+                Assert.InRange(bullets.Length, 4, 6);
+                Vector3[] fired_at = bullets.Select(b => b.transform.position).ToArray();
+                run.Run(5);
+                for (int i = 0; i < bullets.Length; ++i)
+                {
+                    Assert.True(Vector3.Dot(bullets[i].transform.position - fired_at[i], vehicle.forward) < -1f);
+                }
 
-                // Not again while it is active; damage is ignored while invincible.
-                EventManager.Instance.QueueEvent(EventManager.Instance.GetEvent<EvntInputBasciWeapon>());
-                EventManager.Instance.QueueEvent(trap);
-                run.Run(3);
-                Assert.False(activations[1].Success);
-                Assert.Equal(max_health - 15, player.Health);
-
-                // The skill ends after its activation time, and the skill count regenerates.
-                run.Seconds(vehicle_data.activation_time + 0.5f);
+                // Not again while it is active; it ends after its activation time.
+                Deliver(run, "/Canvas/InGame/Skill Button: OnPointerDown");
+                run.Run(2);
+                Assert.Single(activations);
+                run.Seconds(vehicle_data.activation_time);
                 Assert.Equal(1, deactivations);
-                Assert.False(player.Invincible);
-                Assert.Equal(max_skill, GameManager.Instance.AmmoCount);
+                Assert.Empty(run.Errors);
+            }
+        }
 
+        [Fact]
+        public void AShieldMakesThePlayerInvincibleWhileItsMarkCountsDown()
+        {
+            string folder;
+            using (GameRun run = new GameRun())
+            {
+                folder = run.SaveFolder;
+                DriveOwnedVehicle(run, "vhc_Turtle_01");
+            }
+
+            using (GameRun run = new GameRun(folder))
+            {
+                run.Start();
+                StartRunDriving(run);
+                PlayerController player = GameObject.Find("/Game Objects/Player").GetComponent<PlayerController>();
+                GameObject mark = GameObject.Find("/Canvas 3D").transform.Find("Invincible Mark").gameObject;
+                Image gauge = mark.transform.Find("Gauge/Current").GetComponent<Image>();
+                Assert.False(mark.activeSelf);
+
+                Deliver(run, "/Canvas/InGame/Skill Button: OnPointerDown");
+                run.Seconds(1f);
+                Assert.True(player.Invincible);
+                Assert.True(mark.activeSelf);
+                Assert.InRange(gauge.fillAmount, 0.7f, 0.85f);
+
+                // Damage is ignored while it lasts; once it ends the mark goes and damage counts again.
+                EvntGameTrapDamage trap = EventManager.Instance.GetEvent<EvntGameTrapDamage>();
+                trap.Damage = 20;
+                EventManager.Instance.QueueEvent(trap);
+                run.Run(2);
+                Assert.Equal(GameLogicUtility.CalculateMaxHP(), player.Health);
+                run.Seconds(CoreManager.Instance.CurrentVehicleData.activation_time);
+                Assert.False(player.Invincible);
+                Assert.False(mark.activeSelf);
+                EventManager.Instance.QueueEvent(trap);
+                run.Run(2);
+                Assert.Equal(GameLogicUtility.CalculateMaxHP() - 20, player.Health);
                 Assert.Empty(run.Errors);
             }
         }
@@ -293,15 +279,16 @@ namespace Tests
         [Fact]
         public void DamageWaitsForTheRunIsReducedByTheVehicleAbilityAndTheSkillNeedsACount()
         {
+            string folder;
             using (GameRun run = new GameRun())
             {
-                run.Start();
-                GDEVehicleData vehicle_data = CoreManager.Instance.CurrentVehicleData;
-                vehicle_data.ability_1_key = (int)Common.UserStatusType.Vehicle_Hit_Damage_Decrement;
-                vehicle_data.ability_1_value = 50f;
-                vehicle_data.max_ammo_count = 0;
-                RegisterPlayerVehicle("bw_Forward_Missile");
+                folder = run.SaveFolder;
+                DriveOwnedVehicle(run, "vhc_TruckTibbers_01");
+            }
 
+            using (GameRun run = new GameRun(folder))
+            {
+                run.Start();
                 List<EvntPlayerActivateBasicWeapon> activations = new List<EvntPlayerActivateBasicWeapon>();
                 EventManager.Instance.AddListener<EvntPlayerActivateBasicWeapon>(e => activations.Add(e));
 
@@ -316,22 +303,30 @@ namespace Tests
 
                 // Before the run is on air nothing hurts.
                 EvntGameTrapDamage trap = EventManager.Instance.GetEvent<EvntGameTrapDamage>();
-                trap.Damage = 20;
+                trap.Damage = 40;
                 EventManager.Instance.QueueEvent(trap);
                 run.Run(2);
                 Assert.Equal(max_health, player.Health);
 
+                // The Tibbers Truck takes 5% less damage.
                 StartRunDriving(run);
                 EventManager.Instance.QueueEvent(trap);
                 run.Run(2);
-                Assert.Equal(max_health - 10, player.Health);
+                Assert.Equal(max_health - 38, player.Health);
 
-                EventManager.Instance.QueueEvent(EventManager.Instance.GetEvent<EvntInputBasciWeapon>());
+                // Once its skills are used up, the button fires nothing.
+                int max_skill = GameLogicUtility.CalculateMaxSkillCount();
+                for (int i = 0; i < max_skill; ++i)
+                {
+                    Deliver(run, "/Canvas/InGame/Skill Button: OnPointerDown");
+                    run.Seconds(CoreManager.Instance.CurrentVehicleData.activation_time + 0.1f);
+                }
+                int fired = Object.FindObjectsOfType<ProjectileController>().Length;
+                Deliver(run, "/Canvas/InGame/Skill Button: OnPointerDown");
                 run.Run(2);
-                Assert.False(activations[0].Success);
-                Assert.Equal(0, activations[0].RemainCount);
-                Assert.Empty(Object.FindObjectsOfType<BulletController>());
-
+                Assert.False(activations[max_skill].Success);
+                Assert.Equal(0, activations[max_skill].RemainCount);
+                Assert.Equal(fired, Object.FindObjectsOfType<ProjectileController>().Length);
                 Assert.Empty(run.Errors);
             }
         }

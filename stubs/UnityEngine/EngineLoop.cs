@@ -23,6 +23,7 @@ namespace UnityEngine
         private static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
         private static readonly Dictionary<(Type, string, int), MethodInfo> _methods = new Dictionary<(Type, string, int), MethodInfo>();
         private static int _fixedStep;
+        private static bool _editing;
 
         public static void Reset()
         {
@@ -74,6 +75,20 @@ namespace UnityEngine
             for (int i = 0; i < frames; i++)
             {
                 Tick(deltaTime);
+            }
+        }
+
+        // What the Unity editor does for an editor tool that builds a prefab: the objects are made, their scripts don't run.
+        public static void Edit(Action build)
+        {
+            _editing = true;
+            try
+            {
+                build();
+            }
+            finally
+            {
+                _editing = false;
             }
         }
 
@@ -240,7 +255,7 @@ namespace UnityEngine
         private static void Activate(Component component)
         {
             MonoBehaviour b = component as MonoBehaviour;
-            if (b == null || b._destroyed)
+            if (b == null || b._destroyed || _editing)
             {
                 return;
             }

@@ -18,6 +18,7 @@ public partial class CoreManager
     private LobbyCameraController _lobbyCameraController;
     private Dictionary<int, GDEActionFeedbackData> _actionFeedbacks;
     private bool _runProcess;
+    private bool _runOver;
     private int _redeemFrames;
 
     public GameObject GameCameraObject
@@ -140,7 +141,8 @@ public partial class CoreManager
     //결과 화면에서 로비로 돌아간다.
     public void ReturnToLobby()
     {
-        if (_phase != Common.GamePhaseType.InGame || _runProcess || !GameManager.Instance.GameOver)
+        // 결과 화면은 게임 오버가 알려지고(정산 시작) 나서야 뜬다: 그 전의 슬로 모션 동안은 돌아가지 않는다.
+        if (_phase != Common.GamePhaseType.InGame || _runProcess || !GameManager.Instance.GameOver || !_runOver)
         {
             return;
         }
@@ -151,6 +153,7 @@ public partial class CoreManager
     private IEnumerator GameStartProcess()
     {
         _runProcess = true;
+        _runOver = false;
         EventManager.Instance.AddListener<EvntGameOver>(OnEvent);
 
         SendGameStartProcessEvent(EvntGameStartProcess.PhaseType.Start);
@@ -259,6 +262,7 @@ public partial class CoreManager
 
     private void OnEvent(EvntGameOver e)
     {
+        _runOver = true;
         StartCoroutine(RedeemProcess());
     }
 }

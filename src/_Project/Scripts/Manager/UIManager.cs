@@ -191,6 +191,12 @@ public partial class UIManager : MonoBehaviour
 	//일시 정지
 	public void PauseGame()
 	{
+		//일시 정지 버튼은 진행 중인 게임 화면에만 있다.
+		if (CoreManager.Instance.Phase != Common.GamePhaseType.InGame || GameManager.Instance.GameOver)
+		{
+			return;
+		}
+
 		if (_pauseScreen != null)
 		{
 			_pauseScreen.SetActive(true);

@@ -24,13 +24,7 @@ public class InGameNavigation : MonoBehaviour
     private void Awake()
     {
         _indicators = new List<GameObject>();
-    }
 
-    /// <summary>
-    /// Start this instance.
-    /// </summary>
-    private void Start()
-    {
         // Add event listener.
 
         EventManager.Instance.AddListener<EvntGameCreatedMapItem>(OnEvent);
