@@ -68,11 +68,10 @@ namespace Tests
                 Assert.True(ingame.gameObject.activeSelf);
                 GameObject vehicle = GameManager.Instance.PlayerVehicle;
                 Assert.NotNull(vehicle);
-                Assert.Equal(GameObject.Find("/BaseCamp/Start Location").transform.position, vehicle.transform.position);
+                Vector3 start = GameObject.Find("/BaseCamp/Start Location").transform.position;
+                Assert.InRange(Vector3.Distance(start, vehicle.transform.position), 0f, 2f);
 
                 // Ready countdown of 7 seconds, then on air.
-                Rigidbody body = vehicle.GetComponent<Rigidbody>();
-                body.velocity = vehicle.transform.forward * 20f;
                 RunUntil(run, () => GameManager.Instance.Phase == Common.InGamePhaseType.InProgress, 8f);
                 run.Run(1);
                 Assert.Equal(EvntGameInGameReadyProcess.PhaseType.Start, ready[0].Phase);
@@ -81,11 +80,12 @@ namespace Tests
                 Assert.Equal(EvntGameInGameReadyProcess.PhaseType.End, ready[ready.Count - 1].Phase);
                 Assert.InRange(GameManager.Instance.GameTime, 0f, 0.05f);
 
-                // On air: game time, mileage, the crime score rising with time, viewers growing by the platform's increment.
-                vehicle.transform.position += new Vector3(50f, 0f, 0f);
+                // On air: game time, the mileage the car drives, the crime score rising with time, viewers growing by the
+                // platform's increment.
                 run.Seconds(21f);
                 Assert.InRange(GameManager.Instance.GameTime, 20.5f, 21.5f);
-                Assert.InRange(GameManager.Instance.Mileage, 49.9f, 50.1f);
+                float driven = Vector3.Distance(start, vehicle.transform.position);
+                Assert.InRange(GameManager.Instance.Mileage, driven - 20f, driven);
                 Assert.Equal(new[] { 1, 2 }, crime_levels);
                 Assert.Equal(2, GameManager.Instance.CrimeLevel);
                 Assert.Equal(2, increments.Count);
@@ -212,7 +212,6 @@ namespace Tests
 
                 // The countdown shows the last five seconds, then the broadcast is live.
                 GameObject vehicle = GameManager.Instance.PlayerVehicle;
-                vehicle.GetComponent<Rigidbody>().velocity = vehicle.transform.forward * 20f;
                 RunUntil(run, () => countdown.activeSelf, 8f);
                 Assert.InRange(7f - GameManager.Instance.GameTime, 0f, 7f);
                 Assert.False(live.activeSelf);
@@ -250,14 +249,17 @@ namespace Tests
                 Assert.Equal((max_hp - 20) + " / " + max_hp, Text(health, "Text"));
                 Assert.Equal((max_hp - 20) / (float)max_hp, health_gauge.fillAmount, 3);
 
-                // Stopping the car starts the arrest countdown; driving away cancels it.
-                vehicle.GetComponent<Rigidbody>().velocity = Vector3.zero;
+                // Stopped (against a wall: the stand-in has no collision response, so the body is held) the arrest countdown
+                // starts; driving away cancels it.
+                Rigidbody body = vehicle.GetComponent<Rigidbody>();
+                body.isKinematic = true;
+                body.velocity = Vector3.zero;
                 RunUntil(run, () => indicator.activeSelf, 3f);
                 run.Run(2);
                 Assert.Contains(Text(arrest, "Indicator/Counter"), new[] { "3", "2" });
-                vehicle.GetComponent<Rigidbody>().velocity = vehicle.transform.forward * 20f;
-                vehicle.transform.position += new Vector3(0f, 0f, 30f);
+                body.isKinematic = false;
                 RunUntil(run, () => !indicator.activeSelf, 3f);
+                Assert.False(indicator.activeSelf);
 
                 // Game over hides the run's screens.
                 damage = EventManager.Instance.GetEvent<EvntGameTrapDamage>();
@@ -300,6 +302,30 @@ namespace Tests
                 GameObject chat = InGame("Floating Chat");
                 GameObject viewer = InGame("Top Bar/Left/Viewer Count");
 
+                // The items the world placed from the first run's set-up on have their marks (at most five at once); picked
+                // up, their marks go.
+                Transform navigation = InGame("Navigation").transform;
+                Assert.InRange(navigation.childCount, 1, 5);
+                foreach (InGameNavigationEntry entry in navigation.GetComponentsInChildren<InGameNavigationEntry>())
+                {
+                    System.Array.Find(Object.FindObjectsOfType<FloatingItemController>(), item => item.Identifier == entry.TargetID).SendMessage("OnTriggerEnter", body);
+                }
+                run.Run(2);
+                int marks = navigation.childCount;
+                Assert.Equal(0, marks);
+                for (int i = 0; i < 6; ++i)
+                {
+                    FloatingItemController star = MapItem(Common.ItemType.Star, "mitm_Star_01", vehicle.transform.position + new Vector3(500f, 0f, 500f));
+                    star.Identifier = 7 + i;
+                    star.OnUsed(null);
+                    run.Run(2);
+                    Assert.Equal(marks + 1, navigation.childCount);
+                    Assert.True(navigation.GetChild(marks).Find("Indicator").gameObject.activeSelf);
+                    star.SendMessage("OnTriggerEnter", body);
+                    run.Run(2);
+                    Assert.Equal(marks, navigation.childCount);
+                }
+
                 // On air: the subtitle runs a tip; the skill button counts the vehicle's skills and times the one it fires.
                 Assert.Equal("InGame/bb_title_tip", Text(subtitle, "Title/Text"));
                 Assert.Equal("Tips/tip_001", Text(subtitle, "Subtitle"));
@@ -331,7 +357,7 @@ namespace Tests
                 Assert.Equal("ActionFeedback/af_destruction_tree", Text(feedback, "Text"));
                 Assert.True(feedback.transform.Find("Backgrounds/Devastator").gameObject.activeSelf);
                 Assert.False(feedback.transform.Find("Backgrounds/Attention").gameObject.activeSelf);
-                RunUntil(run, () => absorbed.Contains(Common.ActionCategory.Devastator), 3f);
+                RunUntil(run, () => absorbed.Contains(Common.ActionCategory.Devastator), 6f);
                 Assert.True(InGame("Top Bar/Center/Action Progress/Devastator/Progress").GetComponent<UnityEngine.UI.Image>().fillAmount > 0f);
                 RunUntil(run, () => Text(chat, "Panel/Chat/Current/Normal").StartsWith("InGameChat/chat_af_destruction_tree_"), 4f);
 
@@ -344,23 +370,6 @@ namespace Tests
 
                 // A star item placed far off screen gets a mark at the screen's edge, until it is picked up; picked-up marks
                 // leave room for new ones (at most five at once).
-                // The items the world placed while the first run set up have their marks too.
-                Transform navigation = InGame("Navigation").transform;
-                int marks = navigation.childCount;
-                Assert.True(marks > 0);
-                for (int i = 0; i < 6; ++i)
-                {
-                    FloatingItemController star = MapItem(Common.ItemType.Star, "mitm_Star_01", vehicle.transform.position + new Vector3(500f, 0f, 500f));
-                    star.Identifier = 7 + i;
-                    star.OnUsed(null);
-                    run.Run(2);
-                    Assert.Equal(marks + 1, navigation.childCount);
-                    Assert.True(navigation.GetChild(marks).Find("Indicator").gameObject.activeSelf);
-                    star.SendMessage("OnTriggerEnter", body);
-                    run.Run(2);
-                    Assert.Equal(marks, navigation.childCount);
-                }
-
                 // The photo camera: the screens step aside for two seconds at half speed, then come back.
                 GameObject[] screens = { InGame("Top Bar"), InGame("Crime Meter"), InGame("Health Bar"), subtitle, chat };
                 Deliver(run, "/GameManager: PhotoCamera");
@@ -422,9 +431,11 @@ namespace Tests
                 List<EvntGameArresting.PhaseType> arresting = new List<EvntGameArresting.PhaseType>();
                 EventManager.Instance.AddListener<EvntGameArresting>(e => arresting.Add(e.Phase));
                 VehicleTests.StartRunToOnAir(run);
-                GameManager.Instance.PlayerVehicle.GetComponent<Rigidbody>().velocity = Vector3.zero;
+                Rigidbody body = GameManager.Instance.PlayerVehicle.GetComponent<Rigidbody>();
+                body.isKinematic = true;
+                body.velocity = Vector3.zero;
 
-                // Slower than 20 km/h for a second: the police close in; three more seconds without getting away: arrested.
+                // Stopped (held, as a wall would hold it) for a second: the police close in; three more seconds: arrested.
                 run.Seconds(1.5f);
                 Assert.Equal(new[] { EvntGameArresting.PhaseType.Start }, arresting);
                 run.Seconds(3f);

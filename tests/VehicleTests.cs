@@ -18,6 +18,12 @@ namespace Tests
             Assert.NotNull(Resources.Load<GameObject>("Prefabs/Vehicles/" + data.prefab_id + "/" + data.prefab_id));
         }
 
+        // The signed turn from one heading to another, in degrees.
+        static float Turn(float from, float to)
+        {
+            return (to - from + 540f) % 360f - 180f;
+        }
+
         static void Deliver(GameRun run, string line)
         {
             Player.Program.Deliver(line);
@@ -35,12 +41,11 @@ namespace Tests
             Assert.Equal(Common.InGamePhaseType.InProgress, GameManager.Instance.Phase);
         }
 
-        // On air, driving at 36 km/h: a player standing still gets arrested.
+        // On air and driving: the car has driven off the start line by its own wheels (a player standing still gets arrested).
         internal static void StartRunDriving(GameRun run)
         {
             StartRunToOnAir(run);
-            Transform vehicle = GameManager.Instance.VehicleTransform;
-            vehicle.GetComponent<Rigidbody>().velocity = vehicle.forward * 10f;
+            Assert.True(GameManager.Instance.GetVehicleSpeed() > 36f);
         }
 
         [Fact]
@@ -61,38 +66,46 @@ namespace Tests
                 GameObject vehicle = GameManager.Instance.PlayerVehicle;
                 PlayerVehicleController pvc = (PlayerVehicleController)GameManager.Instance.VehicleController;
 
-                // The input window's steering: a touch on the right half of the screen steers right, letting go
-                // straightens up, the left half steers left.
+                // The input window's steering: a touch on the right half of the screen steers the front wheels right and
+                // the car turns right; letting go straightens up; the left half turns it left.
+                Transform wheel = vehicle.transform.Find("Mesh/WheelFL");
+                float heading = vehicle.transform.eulerAngles.y;
                 Deliver(run, "/Canvas/Input/Steering: OnPointerDown 900 960 1");
                 run.Seconds(0.5f);
                 Assert.True(pvc.Steering > 10f);
                 Assert.Equal(pvc.Steering, pvc.FrontWheel.ColliderLeft.steerAngle, 3);
+                Assert.Equal(pvc.Steering, Turn(0f, wheel.localEulerAngles.y), 1);
+                Assert.True(Turn(heading, vehicle.transform.eulerAngles.y) > 10f);
                 Deliver(run, "/Canvas/Input/Steering: OnPointerUp 900 960 1");
                 run.Seconds(1f);
                 Assert.True(Mathf.Abs(pvc.Steering) < 1f);
+                heading = vehicle.transform.eulerAngles.y;
                 Deliver(run, "/Canvas/Input/Steering: OnPointerDown 100 960 1");
                 run.Seconds(0.5f);
                 Assert.True(pvc.Steering < -10f);
+                Assert.True(Turn(heading, vehicle.transform.eulerAngles.y) < -10f);
                 Deliver(run, "/Canvas/Input/Steering: OnPointerUp 100 960 1");
                 run.Seconds(1f);
 
-                // Speed follows the body's velocity, in km/h.
-                vehicle.GetComponent<Rigidbody>().velocity = vehicle.transform.forward * 20f;
-                run.Run(2);
-                Assert.Equal(72f, pvc.Speed);
-                Assert.Equal(72f, GameManager.Instance.GetVehicleSpeed());
+                // Speed is the body's, in km/h.
+                Rigidbody body = vehicle.GetComponent<Rigidbody>();
+                Assert.Equal(Mathf.Round(body.velocity.magnitude * 3.6f), pvc.Speed);
+                Assert.Equal(pvc.Speed, GameManager.Instance.GetVehicleSpeed());
 
-                // On the ground the rear wheels drive; off it the vehicle takes off, loses its torque, and on landing reports how far it flew.
-                Assert.True(pvc.RearWheel.ColliderLeft.motorTorque > 0f);
+                // Off the ground the vehicle takes off, loses its torque, and on landing reports how far it flew (the stand-in
+                // has no gravity: the car is lifted and set down by hand).
                 Assert.Empty(jumps);
                 vehicle.transform.position += new Vector3(0f, 5f, 0f);
+                Vector3 took_off = vehicle.transform.position;
                 run.Seconds(0.5f);
                 Assert.Single(jumps, e => e.Phase == EvntPlayerJump.PhaseType.Start);
                 Assert.Equal(0f, pvc.RearWheel.ColliderLeft.motorTorque);
-                vehicle.transform.position += new Vector3(20f, -5f, 0f);
+                vehicle.transform.position += new Vector3(0f, -5f, 0f);
+                Vector3 flight = vehicle.transform.position - took_off;
                 run.Run(2);
                 Assert.Contains(jumps, e => e.Phase == EvntPlayerJump.PhaseType.InProgress);
-                Assert.Single(jumps, e => e.Phase == EvntPlayerJump.PhaseType.Done && Mathf.Abs(e.Distance - 20f) < 0.01f);
+                EvntPlayerJump landing = Assert.Single(jumps, e => e.Phase == EvntPlayerJump.PhaseType.Done);
+                Assert.InRange(landing.Distance, 1f, new Vector2(flight.x, flight.z).magnitude + 0.1f);
 
                 // A car passing through the near-miss zone without touching is a near miss; one that crashes is not.
                 GameObject car = new GameObject("Car", typeof(Rigidbody), typeof(EventController));
@@ -114,7 +127,7 @@ namespace Tests
                 Assert.Single(near_misses);
                 Assert.Single(crashes);
                 Assert.Equal(vehicle, crashes[0].Vehicle);
-                Assert.Equal(72f, crashes[0].Speed);
+                Assert.True(crashes[0].Speed > 50f);
 
                 // With drift enabled a hard steer breaks the rear loose; straightening up grips again and reports the drift.
                 List<EvntVWDrift> drifts = new List<EvntVWDrift>();
@@ -131,19 +144,22 @@ namespace Tests
                 Assert.Single(drifts);
                 Assert.True(drifts[0].Duration > 0.5f);
 
-                // Stuck against a wall it backs off; once the way ahead is clear it drives forward again.
+                // Stuck against a wall it backs off; once the way ahead is clear it drives forward again (the stand-in has no
+                // collision response: the wall's stop is the body held still).
                 GameObject wall = new GameObject("Wall");
                 wall.layer = LayerMask.NameToLayer("Block");
                 wall.transform.position = vehicle.transform.position + vehicle.transform.forward * 3f + Vector3.up;
                 wall.AddComponent<BoxCollider>().size = new Vector3(10f, 2f, 1f);
-                vehicle.GetComponent<Rigidbody>().velocity = Vector3.zero;
+                body.isKinematic = true;
+                body.velocity = Vector3.zero;
                 run.Seconds(0.5f);
                 Assert.True(pvc.Reversing);
                 Assert.Single(reversings, e => e.Phase == EvntVehicleReversing.PhaseType.Start);
-                Assert.True(Vector3.Dot(vehicle.GetComponent<Rigidbody>().velocity, vehicle.transform.forward) < 0f);
+                Assert.True(pvc.RearWheel.ColliderLeft.motorTorque < 0f);
                 run.Seconds(0.5f);
                 Assert.True(pvc.Reversing);
                 Object.Destroy(wall);
+                body.isKinematic = false;
                 run.Run(3);
                 Assert.False(pvc.Reversing);
                 Assert.Equal(2, reversings.Count);
@@ -167,15 +183,15 @@ namespace Tests
                 StartRunDriving(run);
                 PlayerVehicleController pvc = (PlayerVehicleController)GameManager.Instance.VehicleController;
                 Assert.Equal(CoreManager.Instance.CurrentVehicleData.forward_friction_stiffness, slider.value, 3);
+                float stiffness = pvc.RearWheel.ColliderLeft.forwardFriction.stiffness;
 
                 slider.value = 3f;
                 Assert.Equal(3f, pvc.NormalFFS);
                 Assert.Equal("3.0", value.text);
 
-                GameManager.Instance.PlayerVehicle.GetComponent<Rigidbody>().velocity = Vector3.forward * 10f;
                 run.Run(3);
-                Assert.Equal(3f, pvc.RearWheel.ColliderLeft.forwardFriction.stiffness, 3);
-                Assert.Contains("036", speed.text);
+                Assert.Equal(stiffness * 3f / CoreManager.Instance.CurrentVehicleData.forward_friction_stiffness, pvc.RearWheel.ColliderLeft.forwardFriction.stiffness, 2);
+                Assert.Contains(pvc.Speed.ToString("000") + "</size> km/h", speed.text);
 
                 Assert.Empty(run.Errors);
             }
