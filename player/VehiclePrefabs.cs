@@ -96,9 +96,18 @@ namespace Player
             root.SetActive(false);
             EngineLoop.RegisterAsset("Prefabs/Vehicles/" + data.prefab_id + "/" + data.prefab_id, root);
 
-            // Finished by hand in the prefab: the body's collider, the weapon's muzzle, an anti-roll bar on each axle.
+            // Finished by hand in the prefab: the body's collider, the near-miss zone around it (a trigger that meets only
+            // other vehicles, PlayerVehicleController's near misses), the weapon's muzzle, an anti-roll bar on each axle.
             Transform colliders = root.transform.Find("Colliders");
             colliders.Find("Body").gameObject.AddComponent<BoxCollider>();
+            GameObject near_miss = WorldPrefabs.Child(colliders.gameObject, "Near Miss", typeof(BoxCollider));
+            near_miss.layer = LayerMask.NameToLayer("Near Miss");
+            near_miss.GetComponent<BoxCollider>().isTrigger = true;
+            near_miss.GetComponent<BoxCollider>().size = new Vector3(5f, 1f, 5f);
+            for (int layer = 0; layer < 32; layer++)
+            {
+                Physics.IgnoreLayerCollision(near_miss.layer, layer, layer != LayerMask.NameToLayer("Vehicle"));
+            }
             root.transform.Find("Weapon").localPosition = new Vector3(0f, 1f, 2f);
             foreach (string axle in new[] { "F", "R" })
             {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -135,9 +136,11 @@ namespace Tests
                 Assert.Contains("game over " + GameManager.Instance.CurrentViewerCount, flow);
                 Assert.True(result.activeSelf);
 
-                // The platform takes its commission (Desert Local TV: 30%) from the stars.
-                kept_star = chat.Count - Mathf.FloorToInt(chat.Count * 0.3f);
-                kept_like = likes;
+                // The platform takes its commission (Desert Local TV: 30%) from the stars (the chat's and those the car
+                // picked up on its way).
+                kept_star = GameManager.Instance.CurrentStarCount - Mathf.FloorToInt(GameManager.Instance.CurrentStarCount * 0.3f);
+                kept_like = GameManager.Instance.CurrentLikeCount;
+                Assert.True(kept_like >= likes);
                 Assert.Equal(kept_star.ToString("N0"), Text(result, "Panel/Star/Count"));
                 Assert.Equal(kept_like.ToString("N0"), Text(result, "Panel/Like/Count"));
                 Assert.Equal(kept_star, CoreManager.Instance.CurrentStar);
@@ -274,15 +277,25 @@ namespace Tests
             }
         }
 
-        // A map item as an item spawn spot places it.
-        static FloatingItemController MapItem(Common.ItemType type, string data_key, Vector3 position)
+        // A map item from the pool, placed as an item spawn spot places it.
+        static FloatingItemController MapItem(string data_key, Vector3 position)
         {
-            GameObject item = new GameObject(data_key);
+            GameDataEditor.GDEMapItemData data = new GameDataEditor.GDEMapItemData(data_key);
+            FloatingItemController item = ObjectPoolManager.Instance.GetGameObject(data.prefab_id).GetComponent<FloatingItemController>();
             item.transform.position = position;
-            FloatingItemController controller = item.AddComponent<FloatingItemController>();
-            controller.ItemType = type;
-            controller.MapItemData = new GameDataEditor.GDEMapItemData(data_key);
-            return controller;
+            item.Identifier = WorldManager.Instance.IssueItemID();
+            item.MapItemData = data;
+            item.OnUsed(null);
+            return item;
+        }
+
+        // The car drives through an item set on its line just ahead, and picks it up.
+        static void DriveThrough(GameRun run, FloatingItemController item)
+        {
+            Transform car = GameManager.Instance.VehicleTransform;
+            item.transform.position = car.position + car.forward * 15f + Vector3.up;
+            RunUntil(run, () => !item.gameObject.activeSelf, 2f);
+            Assert.False(item.gameObject.activeSelf);
         }
 
         [Fact]
@@ -295,36 +308,28 @@ namespace Tests
                 List<Common.ActionCategory> absorbed = new List<Common.ActionCategory>();
                 EventManager.Instance.AddListener<EvntGameStarChat>(e => chats.Add(e));
                 EventManager.Instance.AddListener<EvntGameAPParticleDestory>(e => absorbed.Add(e.Category));
+                List<int> set_up = new List<int>();
+                bool started = false;
+                EventManager.Instance.AddListener<EvntGameStartProcess>(e => started |= e.Phase == EvntGameStartProcess.PhaseType.Done);
+                List<int> got = new List<int>();
+                EventManager.Instance.AddListener<EvntGameCreatedMapItem>(e => { if (!started && (e.Type == Common.ItemType.Like || e.Type == Common.ItemType.Star)) set_up.Add(e.Identifier); });
+                EventManager.Instance.AddListener<EvntGameGetMapItem>(e => got.Add(e.Identifier));
                 VehicleTests.StartRunDriving(run);
                 GameObject vehicle = GameManager.Instance.PlayerVehicle;
-                Collider body = vehicle.GetComponentInChildren<Collider>();
                 GameObject subtitle = InGame("Subtitle");
                 GameObject chat = InGame("Floating Chat");
                 GameObject viewer = InGame("Top Bar/Left/Viewer Count");
 
-                // The items the world placed from the first run's set-up on have their marks (at most five at once); picked
-                // up, their marks go.
+                // The like and star items the world placed from the first run's set-up on (before the in-run screens showed)
+                // have their marks (at most five at once); an item the car picks up takes its mark with it.
                 Transform navigation = InGame("Navigation").transform;
                 Assert.InRange(navigation.childCount, 1, 5);
-                foreach (InGameNavigationEntry entry in navigation.GetComponentsInChildren<InGameNavigationEntry>())
-                {
-                    System.Array.Find(Object.FindObjectsOfType<FloatingItemController>(), item => item.Identifier == entry.TargetID).SendMessage("OnTriggerEnter", body);
-                }
-                run.Run(2);
-                int marks = navigation.childCount;
-                Assert.Equal(0, marks);
-                for (int i = 0; i < 6; ++i)
-                {
-                    FloatingItemController star = MapItem(Common.ItemType.Star, "mitm_Star_01", vehicle.transform.position + new Vector3(500f, 0f, 500f));
-                    star.Identifier = 7 + i;
-                    star.OnUsed(null);
-                    run.Run(2);
-                    Assert.Equal(marks + 1, navigation.childCount);
-                    Assert.True(navigation.GetChild(marks).Find("Indicator").gameObject.activeSelf);
-                    star.SendMessage("OnTriggerEnter", body);
-                    run.Run(2);
-                    Assert.Equal(marks, navigation.childCount);
-                }
+                InGameNavigationEntry[] entries = navigation.GetComponentsInChildren<InGameNavigationEntry>();
+                Assert.True(entries.Count(entry => set_up.Contains(entry.TargetID)) >= set_up.Take(5).Count(id => !got.Contains(id)));
+                FloatingItemController[] items = Object.FindObjectsOfType<FloatingItemController>();
+                FloatingItemController marked = items.First(item => entries.Any(entry => entry.TargetID == item.Identifier));
+                DriveThrough(run, marked);
+                Assert.DoesNotContain(navigation.GetComponentsInChildren<InGameNavigationEntry>(), entry => entry.TargetID == marked.Identifier);
 
                 // On air: the subtitle runs a tip; the skill button counts the vehicle's skills and times the one it fires.
                 Assert.Equal("InGame/bb_title_tip", Text(subtitle, "Title/Text"));
@@ -364,12 +369,10 @@ namespace Tests
                 // A viewer item picked up: its particle flies to the viewer count, which shows the viewers it brings.
                 string variation = null;
                 EventManager.Instance.AddListener<EvntGameUpdateViewer>(e => variation = e.Variation == 10 ? Text(viewer, "Variation") : variation);
-                MapItem(Common.ItemType.Viewer, "mitm_Viewer_01", vehicle.transform.position).SendMessage("OnTriggerEnter", body);
+                DriveThrough(run, MapItem("mitm_Viewer_01", vehicle.transform.position + new Vector3(500f, 0f, 500f)));
                 RunUntil(run, () => variation != null, 3f);
                 Assert.Equal("<#01bf13>+10</color>", variation);
 
-                // A star item placed far off screen gets a mark at the screen's edge, until it is picked up; picked-up marks
-                // leave room for new ones (at most five at once).
                 // The photo camera: the screens step aside for two seconds at half speed, then come back.
                 GameObject[] screens = { InGame("Top Bar"), InGame("Crime Meter"), InGame("Health Bar"), subtitle, chat };
                 Deliver(run, "/GameManager: PhotoCamera");

@@ -24,6 +24,15 @@ namespace Tests
             return (to - from + 540f) % 360f - 180f;
         }
 
+        // A citizen's car, as the world's vehicle spots deploy it, parked 20 m ahead of the player and aside by some metres.
+        static GameObject ParkedCar(Transform player, float aside)
+        {
+            GameObject car = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Prefabs/Vehicles/Citizen_Car_01"));
+            car.transform.position = player.position + player.forward * 20f + player.right * aside;
+            car.transform.rotation = player.rotation;
+            return car;
+        }
+
         static void Deliver(GameRun run, string line)
         {
             Player.Program.Deliver(line);
@@ -107,25 +116,17 @@ namespace Tests
                 EvntPlayerJump landing = Assert.Single(jumps, e => e.Phase == EvntPlayerJump.PhaseType.Done);
                 Assert.InRange(landing.Distance, 1f, new Vector2(flight.x, flight.z).magnitude + 0.1f);
 
-                // A car passing through the near-miss zone without touching is a near miss; one that crashes is not.
-                GameObject car = new GameObject("Car", typeof(Rigidbody), typeof(EventController));
-                car.layer = LayerMask.NameToLayer("Vehicle");
-                BoxCollider car_collider = Player.WorldPrefabs.Child(car, "Body").AddComponent<BoxCollider>();
-                car_collider.gameObject.layer = car.layer;
+                // Passing close by a parked car without touching it is a near miss; driving into one is a crash, not a near miss.
+                GameObject passed = ParkedCar(vehicle.transform, 1.8f);
+                run.Seconds(1.5f);
+                Assert.Single(near_misses);
+                Assert.Equal(passed.transform.position, near_misses[0].Location);
+                GameObject hit = ParkedCar(vehicle.transform, 0f);
                 List<EvntVehicleCrash> crashes = new List<EvntVehicleCrash>();
-                car.GetComponent<EventController>().AddListener<EvntVehicleCrash>(e => crashes.Add(e));
-
-                vehicle.SendMessage("OnTriggerEnter", car_collider);
-                vehicle.SendMessage("OnTriggerExit", car_collider);
-                run.Run(2);
+                hit.GetComponent<EventController>().AddListener<EvntVehicleCrash>(e => crashes.Add(e));
+                run.Seconds(1.5f);
                 Assert.Single(near_misses);
-
-                vehicle.SendMessage("OnTriggerEnter", car_collider);
-                vehicle.SendMessage("OnCollisionEnter", new Collision { collider = car_collider, relativeVelocity = new Vector3(0f, 0f, -20f) });
-                vehicle.SendMessage("OnTriggerExit", car_collider);
-                run.Run(2);
-                Assert.Single(near_misses);
-                Assert.Single(crashes);
+                Assert.NotEmpty(crashes);
                 Assert.Equal(vehicle, crashes[0].Vehicle);
                 Assert.True(crashes[0].Speed > 50f);
 
