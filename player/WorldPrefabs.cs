@@ -78,7 +78,7 @@ namespace Player
                     }
                     Child(sector, "Buildings", typeof(DeployController));
                     Child(sector, "Props/Traps", typeof(DeployController));
-                    Child(sector, "Floors", typeof(Rigidbody)).GetComponent<Rigidbody>().isKinematic = true;
+                    Child(sector, "Floors");
                     return sector;
                 case "Citizen_Group":
                     return Root(id, typeof(CitizenGroupController));
@@ -100,10 +100,12 @@ namespace Player
             return null;
         }
 
-        // A tile's floor: its top just under the ground line, within reach of the wheels (they cast down from their centre).
+        // A tile's floor: its top just under the ground line, within reach of the wheels (they cast down from their centre);
+        // its own body is the ground a wheel stands on, named by the tile's concept.
         private static GameObject Ground(GameObject tile)
         {
             tile.layer = LayerMask.NameToLayer("Floor");
+            tile.AddComponent<Rigidbody>().isKinematic = true;
             BoxCollider floor = tile.AddComponent<BoxCollider>();
             floor.size = new Vector3(Common.Globals.TileWidth, 1f, Common.Globals.TileHeight);
             floor.center = new Vector3(0f, -0.6f, 0f);
@@ -116,9 +118,13 @@ namespace Player
             GameObject obj = Root(id);
             bool building = id.Contains("House");
             obj.layer = LayerMask.NameToLayer(building ? "Block" : "City Object");
-            BoxCollider body = obj.AddComponent<BoxCollider>();
-            body.size = building ? new Vector3(10f, 8f, 10f) : new Vector3(2f, 2f, 2f);
-            body.center = new Vector3(0f, body.size.y * 0.5f, 0f);
+            // The grinders' parts are their colliders.
+            BoxCollider body = id.Contains("Grinder") ? null : obj.AddComponent<BoxCollider>();
+            if (body != null)
+            {
+                body.size = building ? new Vector3(10f, 8f, 10f) : new Vector3(2f, 2f, 2f);
+                body.center = new Vector3(0f, body.size.y * 0.5f, 0f);
+            }
 
             switch (id)
             {
@@ -127,32 +133,47 @@ namespace Player
                 case "CT_GasPipe_01": return Trap<TrapExplosiveController>(obj, "trap_GasPipe_01");
                 case "CT_GasCanister_01": return Trap<TrapExplosiveController>(obj, "trap_GasCanister_01");
                 case "CT_Grinder_03":
+                    // The blade sweeps between the edges; its trigger reports to the trap through the root's body.
+                    obj.AddComponent<Rigidbody>().isKinematic = true;
                     Child(obj, "Left Edge").transform.localPosition = new Vector3(-5f, 0f, 0f);
                     Child(obj, "Right Edge").transform.localPosition = new Vector3(5f, 0f, 0f);
-                    Child(obj, "Grinder");
+                    Trigger(Child(obj, "Grinder"), new Vector3(2f, 2f, 2f), new Vector3(0f, 1f, 0f));
                     return Trap<TrapGrinderController>(obj, "trap_Grinder_03");
                 case "CT_Rising_Bollard_01":
-                    Child(obj, "Mesh/Body", typeof(Animator));
+                    Animator bars = Child(obj, "Mesh/Body", typeof(Animator)).GetComponent<Animator>();
+                    bars.AddState("Idle", new AnimationClip("Idle", 1f));
+                    bars.AddState("Rise", new AnimationClip("Rise", 0.5f), "Activate");
+                    bars.AddState("Sink", new AnimationClip("Sink", 0.5f), "Deactivate", "Idle");
                     foreach (string part in new[] { "Mesh/Body/Aspalt_TrapBar", "Mesh/Signal/Green", "Mesh/Signal/Yellow", "Mesh/Signal/Red" })
                     {
                         Child(obj, part);
                     }
                     return Trap<TrapRisingBollard>(obj, "trap_RisingBollard_01");
-                case "D_Ring_Sun_01": return Ring(obj, "trap_Desert_RingSun_01", "Sun");
-                case "Junkyard_Ring_Tire_01": return Ring(obj, "trap_Junkyard_RingTire_01", "Tire");
+                case "D_Ring_Sun_01": return Ring(obj, body, "trap_Desert_RingSun_01", "Sun");
+                case "Junkyard_Ring_Tire_01": return Ring(obj, body, "trap_Junkyard_RingTire_01", "Tire");
                 case "Junkyard_Grinder_01":
-                    foreach (string area in new[] { "Colliders/Active Area", "Colliders/Point 1", "Colliders/Point 2" })
-                    {
-                        Child(obj, area, typeof(CollisionEventDispatcher));
-                    }
-                    Child(obj, "Mesh/Grinders/1/Grinder");
-                    Child(obj, "Mesh/Grinders/1", typeof(JYGrinderChildController), typeof(CollisionEventDispatcher));
+                    // A tunnel along z: in through one point, past the grinder sweeping across it, out through the other.
+                    Trigger(Child(obj, "Colliders/Active Area", typeof(CollisionEventDispatcher)), new Vector3(16f, 4f, 26f), new Vector3(0f, 2f, 0f));
+                    Trigger(Child(obj, "Colliders/Point 1", typeof(CollisionEventDispatcher)), new Vector3(14f, 4f, 2f), new Vector3(0f, 2f, -10f));
+                    Trigger(Child(obj, "Colliders/Point 2", typeof(CollisionEventDispatcher)), new Vector3(14f, 4f, 2f), new Vector3(0f, 2f, 10f));
+                    Trigger(Child(obj, "Mesh/Grinders/1/Grinder"), new Vector3(2f, 2f, 2f), new Vector3(0f, 1f, 0f));
+                    Child(obj, "Mesh/Grinders/1", typeof(Rigidbody), typeof(JYGrinderChildController), typeof(CollisionEventDispatcher))
+                        .GetComponent<Rigidbody>().isKinematic = true;
                     return Trap<JYGrinderController>(obj, "trap_Junkyard_Grinder_01");
                 case "Junkyard_MagneticCrane_01":
                     Child(obj, "Mesh/Rope", typeof(Rigidbody));
                     obj.AddComponent<EventController>();
                     obj.AddComponent<JYMagneticCraneController>();
                     return obj;
+                case "D_Well_01":
+                    // The bucket hangs from the rope's end on a hinge.
+                    Child(obj, "Mesh/Rope", typeof(Rigidbody)).GetComponent<Rigidbody>().isKinematic = true;
+                    Child(obj, "Joint Position").transform.localPosition = new Vector3(0f, 9.5f, 0f);
+                    obj.AddComponent<DesertWellController>();
+                    return obj;
+                case "D_Well_Bucket_01":
+                    obj.AddComponent<Rigidbody>();
+                    break;
             }
             obj.AddComponent<ObjectPoolEntry>();
             return obj;
@@ -160,17 +181,41 @@ namespace Player
 
         private static GameObject Trap<T>(GameObject obj, string data_key) where T : TrapController
         {
-            obj.GetComponent<BoxCollider>().isTrigger = typeof(T) == typeof(TrapExplosiveController) || typeof(T) == typeof(TrapGrinderController);
+            BoxCollider body = obj.GetComponent<BoxCollider>();
+            if (body != null)
+            {
+                body.isTrigger = typeof(T) == typeof(TrapExplosiveController);
+            }
             obj.AddComponent<EventController>();
             obj.AddComponent<T>().DataKey = data_key;
             return obj;
         }
 
-        private static GameObject Ring(GameObject obj, string data_key, string ring_name)
+        private static void Trigger(GameObject obj, Vector3 size, Vector3 center)
         {
+            BoxCollider area = obj.AddComponent<BoxCollider>();
+            area.isTrigger = true;
+            area.size = size;
+            area.center = center;
+        }
+
+        // A hoop turning about its upright: its frame (posts and bar) stops the car, the zones either side count the pass.
+        private static GameObject Ring(GameObject obj, BoxCollider bar, string data_key, string ring_name)
+        {
+            bar.size = new Vector3(8f, 1f, 1f);
+            bar.center = new Vector3(0f, 6.5f, 0f);
+            obj.AddComponent<Rigidbody>().isKinematic = true;
+            foreach (float x in new[] { -3.5f, 3.5f })
+            {
+                BoxCollider post = Child(obj, x < 0f ? "Mesh/Left" : "Mesh/Right", typeof(BoxCollider)).GetComponent<BoxCollider>();
+                post.size = new Vector3(1f, 7f, 1f);
+                post.center = new Vector3(x, 3.5f, 0f);
+            }
             for (int i = 0; i < 2; ++i)
             {
-                Child(obj, "Zone " + i, typeof(TrapRingChildController)).GetComponent<TrapRingChildController>().Index = i;
+                GameObject zone = Child(obj, "Zone " + i, typeof(TrapRingChildController));
+                zone.GetComponent<TrapRingChildController>().Index = i;
+                Trigger(zone, new Vector3(6f, 4f, 3f), new Vector3(0f, 2f, i == 0 ? -2f : 2f));
             }
             Child(obj, "Effects/Normal");
             Child(obj, "Effects/Success");
@@ -186,7 +231,7 @@ namespace Player
             citizen.GetComponent<CapsuleCollider>().isTrigger = true;
             if (id.StartsWith("PC_Gunman", StringComparison.Ordinal) || id == "PC_Wizard_01")
             {
-                Child(citizen, "Mesh", typeof(Animator));
+                Clips(Child(citizen, "Mesh", typeof(Animator), typeof(AnimationEventReceiver)), "Attack", 0.6f, "Shoot", 0.2f);
                 Child(citizen, "FireHole").transform.localPosition = new Vector3(0f, 1.5f, 0.5f);
                 citizen.AddComponent<PCGunManController>().DataKey = "custom_" + id;
             }
@@ -206,17 +251,18 @@ namespace Player
                 Child(hc, "Effects/Siren");
                 if (id == "Police_Debuff_01")
                 {
+                    // The crane's swing reaches in front of the car.
                     GameObject damage_point = Child(hc, "Crane/Damage Point", typeof(BoxCollider));
+                    damage_point.transform.localPosition = new Vector3(0f, 1f, 5f);
+                    damage_point.GetComponent<BoxCollider>().size = new Vector3(4f, 3f, 6f);
                     damage_point.GetComponent<BoxCollider>().isTrigger = true;
                     damage_point.SetActive(false);
-                    GameObject crane = Child(hc, "Crane");
+                    GameObject crane = Child(hc, "Crane", typeof(Animator), typeof(AnimationEventReceiver));
+                    Clips(crane, "Attack", 1f, "End_Damage_Check", 0.7f);
                     crane.AddComponent<Rigidbody>().isKinematic = true;
                     crane.AddComponent<HCCraneAttack>().RateOfFire = 3f;
                 }
-                BehaviorTree tree = hc.GetComponent<BehaviorTree>();
-                tree.AddTask(new SeekPlayer());
-                tree.AddTask(new CanAttack());
-                tree.AddTask(new HCActionAttack());
+                Tree(hc.GetComponent<BehaviorTree>(), hc.GetComponent<PatrolCarController>(), id);
                 return hc;
             }
 
@@ -225,6 +271,8 @@ namespace Player
             hc.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 4f);
             if (data.type == 2)
             {
+                hc.GetComponent<BoxCollider>().size = new Vector3(4f, 12f, 4f);
+                hc.GetComponent<BoxCollider>().center = new Vector3(0f, 6f, 0f);
                 if (id == "Police_Attack_Tower_02")
                 {
                     Child(hc, "Fire Hole").transform.localPosition = new Vector3(0f, 2f, 0f);
@@ -237,8 +285,8 @@ namespace Player
                 }
                 else
                 {
-                    Child(hc, "Weapon").transform.localPosition = new Vector3(0f, 2f, 0f);
-                    hc.AddComponent<HCGrenadeLauncher>().DataKey = "bw_HC_Grenade_Launcher";
+                    // The launcher is mounted on the tower's top, above the height its data fires from.
+                    Launcher(hc, new Vector3(0f, 12f, 0f));
                 }
                 return hc;
             }
@@ -253,6 +301,10 @@ namespace Player
             flight.VelocityDampingSpeed = 5f;
             flight.ActivationTime = 60f;
             flight.Sensor = new SensorInfo();
+            if (id == "Police_Helicopter_01")
+            {
+                Launcher(hc, new Vector3(0f, -1f, 0f));
+            }
             if (id == "Police_Helicopter_02")
             {
                 Child(hc, "Mesh/Helicopter/Gun/Fire Hole");
@@ -267,7 +319,52 @@ namespace Player
             return hc;
         }
 
-        // A map item: its trigger is picked up by what drives into it; its name tells the money it counts as.
+        // A police car's tree, by what its kind does: the patrol car rams, the hummer blocks the player's way, the crane car
+        // swings its crane, the bulldozer runs down a player ahead of it; each seeks the player first.
+        private static void Tree(BehaviorTree tree, PatrolCarController car, string id)
+        {
+            tree.AddTask(new SeekPlayer());
+            switch (id)
+            {
+                case "Police_Patrol_Car_01":
+                    tree.AddTask(new CanSeePlayer { FieldOfViewDistance = car.FieldOfViewDistance, FieldOfViewAngle = car.FieldOfViewAngle });
+                    tree.AddTask(new ChasePlayer());
+                    break;
+                case "Police_Hummer_01":
+                    SharedVector3 destination = new SharedVector3 { Name = "Destination" };
+                    tree.AddTask(new CanObstruct { ObstructDistance = car.ObstructDistance, ObstructFrontAngle = car.FieldOfViewAngle, Destination = destination });
+                    tree.AddTask(new Obstruct { Destination = new SharedVector3 { Name = "Destination" } });
+                    break;
+                case "Police_Debuff_01":
+                    tree.AddTask(new CanAttack());
+                    tree.AddTask(new HCActionAttack());
+                    break;
+                default:
+                    tree.AddTask(new PlayerIsInsideArc { Radius = car.ObstructDistance, Angle = car.FieldOfViewAngle });
+                    tree.AddTask(new ChasePlayer());
+                    break;
+            }
+        }
+
+        // The grenade launcher on its mount: it lobs its data's shells from its fire hole when its clip's Shoot event comes.
+        private static void Launcher(GameObject hc, Vector3 mount)
+        {
+            GameObject launcher = Child(hc, "Launcher", typeof(Animator), typeof(AnimationEventReceiver));
+            launcher.transform.localPosition = mount;
+            Clips(launcher, "Shoot", 0.5f, "Shoot", 0.3f);
+            Child(launcher, "Weapon").transform.localPosition = new Vector3(0f, 1f, 1f);
+            launcher.AddComponent<HCGrenadeLauncher>().DataKey = "bw_HC_Grenade_Launcher";
+        }
+
+        // An animator that idles until its trigger plays the clip whose event the code waits for, then idles again.
+        private static void Clips(GameObject obj, string trigger, float length, string event_name, float time)
+        {
+            Animator animator = obj.GetComponent<Animator>();
+            animator.AddState("Idle", new AnimationClip("Idle", 1f));
+            animator.AddState(trigger, new AnimationClip(trigger, length, new AnimationEvent(time, "OnAnimationEvent", event_name)), trigger, "Idle");
+        }
+
+        // A map item: its trigger is picked up by what drives into it; its name tells its kind (money, viewers, health, a bomb).
         private static GameObject Item(string id)
         {
             Type controller = id == "FloatingItem_Explosion_01" ? typeof(FloatingItemExplosion) : typeof(FloatingItemController);
