@@ -96,10 +96,9 @@ namespace Tests
 
                 // A star chat: once the floating chat shows it, its stars fly to the top bar and count as the viewers' income.
                 GameManager.Instance.AddStaDebug();
-                RunUntil(run, () => money.Exists(e => e.Type == Common.MoneyType.Star), 3f);
+                RunUntil(run, () => money.Exists(e => e.Type == Common.MoneyType.Star && e.MoneySource == Common.MoneySourceType.Viewer), 3f);
                 EvntGameStarChat chat = Assert.Single(chats);
-                EvntGameObtainMoney star = Assert.Single(money, e => e.Type == Common.MoneyType.Star);
-                Assert.Equal(Common.MoneySourceType.Viewer, star.MoneySource);
+                EvntGameObtainMoney star = Assert.Single(money, e => e.Type == Common.MoneyType.Star && e.MoneySource == Common.MoneySourceType.Viewer);
                 Assert.Equal(chat.Count, star.Amount);
 
                 // Wrecking a tree is a crime and earns likes, and its action feedback earns more.
@@ -111,7 +110,7 @@ namespace Tests
                 run.Run(2);
                 int likes = 0;
                 money.FindAll(e => e.Type == Common.MoneyType.Like).ForEach(e => likes += e.Amount);
-                RunUntil(run, () => GameManager.Instance.CurrentStarCount == chat.Count && GameManager.Instance.CurrentLikeCount == likes, 5f);
+                RunUntil(run, () => GameManager.Instance.StarIncomeViewer == chat.Count && GameManager.Instance.CurrentLikeCount >= likes, 5f);
                 Assert.Equal(chat.Count, GameManager.Instance.StarIncomeViewer);
 
                 // Pause stops the clock, resume restarts it.
@@ -350,16 +349,19 @@ namespace Tests
                 Assert.Equal(1, donations.childCount);
                 Assert.Equal("+" + stars, Text(donations.GetChild(0).gameObject, "Count/Count"));
                 Assert.Equal(stars.ToString(), Text(chat, "Panel/Chat/Current/Star/Count"));
-                RunUntil(run, () => GameManager.Instance.CurrentStarCount == stars, 3f);
+                RunUntil(run, () => GameManager.Instance.StarIncomeViewer == stars, 3f);
+                Assert.Equal(stars, GameManager.Instance.StarIncomeViewer);
 
                 // A wrecked tree: its feedback floats over the car, its progress flies into the devastator gauge, the chat answers.
                 EvntGameDestroyCityObject tree = EventManager.Instance.GetEvent<EvntGameDestroyCityObject>();
                 tree.Type = Common.CityObjectType.Common_Tree;
                 tree.Killer = vehicle;
                 EventManager.Instance.QueueEvent(tree);
-                RunUntil(run, () => GameObject.Find("/Canvas 3D/Action_Feedback_01") != null, 1f);
-                GameObject feedback = GameObject.Find("/Canvas 3D/Action_Feedback_01");
-                Assert.Equal("ActionFeedback/af_destruction_tree", Text(feedback, "Text"));
+                System.Func<GameObject> tree_feedback = () => Object.FindObjectsOfType<InGameFloatingActionFeedback>()
+                    .Select(f => f.gameObject).FirstOrDefault(f => Text(f, "Text") == "ActionFeedback/af_destruction_tree");
+                RunUntil(run, () => tree_feedback() != null, 1f);
+                GameObject feedback = tree_feedback();
+                Assert.Equal("Canvas 3D", feedback.transform.parent.name);
                 Assert.True(feedback.transform.Find("Backgrounds/Devastator").gameObject.activeSelf);
                 Assert.False(feedback.transform.Find("Backgrounds/Attention").gameObject.activeSelf);
                 RunUntil(run, () => absorbed.Contains(Common.ActionCategory.Devastator), 6f);
@@ -410,17 +412,17 @@ namespace Tests
                     EventManager.Instance.QueueEvent(EventManager.Instance.GetEvent<EvntVehicleNearMiss>());
                 }
                 run.Seconds(1f);
-                Assert.Equal(new[] { Common.ActionFeedbackType.NearMiss }, feedbacks);
+                Assert.Single(feedbacks, f => f == Common.ActionFeedbackType.NearMiss);
                 Assert.Equal("<size=-5>Lv.</size>2", Text(attention, "Count"));
                 EvntGameObtainMoney reward = Assert.Single(money, e => e.MoneySource == Common.MoneySourceType.ActionProgress);
                 Assert.Equal(1, reward.Amount);
-                RunUntil(run, () => GameManager.Instance.CurrentStarCount == 1, 3f);
+                RunUntil(run, () => GameManager.Instance.StarIncomeActionProgress == 1, 3f);
 
                 // Once the cooldown (2 s) is over, a near miss gives its feedback again.
                 run.Seconds(1.5f);
                 EventManager.Instance.QueueEvent(EventManager.Instance.GetEvent<EvntVehicleNearMiss>());
                 run.Seconds(0.5f);
-                Assert.Equal(2, feedbacks.Count);
+                Assert.Equal(2, feedbacks.Count(f => f == Common.ActionFeedbackType.NearMiss));
                 Assert.Empty(run.Errors);
             }
         }

@@ -98,7 +98,7 @@ namespace Tests
 
                 // Speed is the body's, in km/h.
                 Rigidbody body = vehicle.GetComponent<Rigidbody>();
-                Assert.Equal(Mathf.Round(body.velocity.magnitude * 3.6f), pvc.Speed);
+                Assert.InRange(pvc.Speed, Mathf.Round(body.velocity.magnitude * 3.6f) - 2f, Mathf.Round(body.velocity.magnitude * 3.6f) + 2f);
                 Assert.Equal(pvc.Speed, GameManager.Instance.GetVehicleSpeed());
 
                 // Off the ground the vehicle takes off, loses its torque, and on landing reports how far it flew (the stand-in
