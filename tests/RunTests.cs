@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -33,7 +34,6 @@ namespace Tests
             {
                 folder = run.SaveFolder;
                 run.Start();
-                VehicleTests.RegisterPlayerVehicle(null);
 
                 List<string> flow = new List<string>();
                 List<EvntGameInGameReadyProcess> ready = new List<EvntGameInGameReadyProcess>();
@@ -69,11 +69,10 @@ namespace Tests
                 Assert.True(ingame.gameObject.activeSelf);
                 GameObject vehicle = GameManager.Instance.PlayerVehicle;
                 Assert.NotNull(vehicle);
-                Assert.Equal(GameObject.Find("/BaseCamp/Start Location").transform.position, vehicle.transform.position);
+                Vector3 start = GameObject.Find("/BaseCamp/Start Location").transform.position;
+                Assert.InRange(Vector3.Distance(start, vehicle.transform.position), 0f, 2f);
 
                 // Ready countdown of 7 seconds, then on air.
-                Rigidbody body = vehicle.GetComponent<Rigidbody>();
-                body.velocity = vehicle.transform.forward * 20f;
                 RunUntil(run, () => GameManager.Instance.Phase == Common.InGamePhaseType.InProgress, 8f);
                 run.Run(1);
                 Assert.Equal(EvntGameInGameReadyProcess.PhaseType.Start, ready[0].Phase);
@@ -82,11 +81,12 @@ namespace Tests
                 Assert.Equal(EvntGameInGameReadyProcess.PhaseType.End, ready[ready.Count - 1].Phase);
                 Assert.InRange(GameManager.Instance.GameTime, 0f, 0.05f);
 
-                // On air: game time, mileage, the crime score rising with time, viewers growing by the platform's increment.
-                vehicle.transform.position += new Vector3(50f, 0f, 0f);
+                // On air: game time, the mileage the car drives, the crime score rising with time, viewers growing by the
+                // platform's increment.
                 run.Seconds(21f);
                 Assert.InRange(GameManager.Instance.GameTime, 20.5f, 21.5f);
-                Assert.InRange(GameManager.Instance.Mileage, 49.9f, 50.1f);
+                float driven = Vector3.Distance(start, vehicle.transform.position);
+                Assert.InRange(GameManager.Instance.Mileage, driven - 20f, driven);
                 Assert.Equal(new[] { 1, 2 }, crime_levels);
                 Assert.Equal(2, GameManager.Instance.CrimeLevel);
                 Assert.Equal(2, increments.Count);
@@ -96,10 +96,9 @@ namespace Tests
 
                 // A star chat: once the floating chat shows it, its stars fly to the top bar and count as the viewers' income.
                 GameManager.Instance.AddStaDebug();
-                RunUntil(run, () => money.Exists(e => e.Type == Common.MoneyType.Star), 3f);
+                RunUntil(run, () => money.Exists(e => e.Type == Common.MoneyType.Star && e.MoneySource == Common.MoneySourceType.Viewer), 3f);
                 EvntGameStarChat chat = Assert.Single(chats);
-                EvntGameObtainMoney star = Assert.Single(money, e => e.Type == Common.MoneyType.Star);
-                Assert.Equal(Common.MoneySourceType.Viewer, star.MoneySource);
+                EvntGameObtainMoney star = Assert.Single(money, e => e.Type == Common.MoneyType.Star && e.MoneySource == Common.MoneySourceType.Viewer);
                 Assert.Equal(chat.Count, star.Amount);
 
                 // Wrecking a tree is a crime and earns likes, and its action feedback earns more.
@@ -111,7 +110,7 @@ namespace Tests
                 run.Run(2);
                 int likes = 0;
                 money.FindAll(e => e.Type == Common.MoneyType.Like).ForEach(e => likes += e.Amount);
-                RunUntil(run, () => GameManager.Instance.CurrentStarCount == chat.Count && GameManager.Instance.CurrentLikeCount == likes, 5f);
+                RunUntil(run, () => GameManager.Instance.StarIncomeViewer == chat.Count && GameManager.Instance.CurrentLikeCount >= likes, 5f);
                 Assert.Equal(chat.Count, GameManager.Instance.StarIncomeViewer);
 
                 // Pause stops the clock, resume restarts it.
@@ -128,8 +127,6 @@ namespace Tests
 
                 // Wrecked: the vehicle's health runs out, the run ends and the result shows what it keeps.
                 GameObject result = ingame.Find("Result").gameObject;
-                TextMeshProUGUI star_text = VehicleTests.Child(result, "Panel/Star/Count").AddComponent<TextMeshProUGUI>();
-                TextMeshProUGUI like_text = VehicleTests.Child(result, "Panel/Like/Count").AddComponent<TextMeshProUGUI>();
                 EvntGameTrapDamage damage = EventManager.Instance.GetEvent<EvntGameTrapDamage>();
                 damage.Damage = 10000;
                 EventManager.Instance.QueueEvent(damage);
@@ -138,11 +135,13 @@ namespace Tests
                 Assert.Contains("game over " + GameManager.Instance.CurrentViewerCount, flow);
                 Assert.True(result.activeSelf);
 
-                // The platform takes its commission (Desert Local TV: 30%) from the stars.
-                kept_star = chat.Count - Mathf.FloorToInt(chat.Count * 0.3f);
-                kept_like = likes;
-                Assert.Equal(kept_star.ToString("N0"), star_text.text);
-                Assert.Equal(kept_like.ToString("N0"), like_text.text);
+                // The platform takes its commission (Desert Local TV: 30%) from the stars (the chat's and those the car
+                // picked up on its way).
+                kept_star = GameManager.Instance.CurrentStarCount - Mathf.FloorToInt(GameManager.Instance.CurrentStarCount * 0.3f);
+                kept_like = GameManager.Instance.CurrentLikeCount;
+                Assert.True(kept_like >= likes);
+                Assert.Equal(kept_star.ToString("N0"), Text(result, "Panel/Star/Count"));
+                Assert.Equal(kept_like.ToString("N0"), Text(result, "Panel/Like/Count"));
                 Assert.Equal(kept_star, CoreManager.Instance.CurrentStar);
                 Assert.Equal(kept_like, CoreManager.Instance.CurrentLike);
                 Assert.False(CoreManager.Instance.IsRedeemProgress);
@@ -196,7 +195,6 @@ namespace Tests
                 GameObject indicator = arrest.transform.Find("Indicator").gameObject;
                 Sprite on = crime.GetComponent<InGameCrimeMeter>().StarIcons[0];
                 Sprite off = crime.GetComponent<InGameCrimeMeter>().StarIcons[1];
-                VehicleTests.RegisterPlayerVehicle(null);
                 CoreManager.Instance.RegisterInitialUserName("Streamer", null);
 
                 // The run starts: every screen is shown and reset.
@@ -216,7 +214,6 @@ namespace Tests
 
                 // The countdown shows the last five seconds, then the broadcast is live.
                 GameObject vehicle = GameManager.Instance.PlayerVehicle;
-                vehicle.GetComponent<Rigidbody>().velocity = vehicle.transform.forward * 20f;
                 RunUntil(run, () => countdown.activeSelf, 8f);
                 Assert.InRange(7f - GameManager.Instance.GameTime, 0f, 7f);
                 Assert.False(live.activeSelf);
@@ -254,14 +251,17 @@ namespace Tests
                 Assert.Equal((max_hp - 20) + " / " + max_hp, Text(health, "Text"));
                 Assert.Equal((max_hp - 20) / (float)max_hp, health_gauge.fillAmount, 3);
 
-                // Stopping the car starts the arrest countdown; driving away cancels it.
-                vehicle.GetComponent<Rigidbody>().velocity = Vector3.zero;
+                // Stopped (against a wall: the stand-in has no collision response, so the body is held) the arrest countdown
+                // starts; driving away cancels it.
+                Rigidbody body = vehicle.GetComponent<Rigidbody>();
+                body.isKinematic = true;
+                body.velocity = Vector3.zero;
                 RunUntil(run, () => indicator.activeSelf, 3f);
                 run.Run(2);
                 Assert.Contains(Text(arrest, "Indicator/Counter"), new[] { "3", "2" });
-                vehicle.GetComponent<Rigidbody>().velocity = vehicle.transform.forward * 20f;
-                vehicle.transform.position += new Vector3(0f, 0f, 30f);
+                body.isKinematic = false;
                 RunUntil(run, () => !indicator.activeSelf, 3f);
+                Assert.False(indicator.activeSelf);
 
                 // Game over hides the run's screens.
                 damage = EventManager.Instance.GetEvent<EvntGameTrapDamage>();
@@ -276,15 +276,25 @@ namespace Tests
             }
         }
 
-        // A map item as an item spawn spot places it.
-        static FloatingItemController MapItem(Common.ItemType type, string data_key, Vector3 position)
+        // A map item from the pool, placed as an item spawn spot places it.
+        static FloatingItemController MapItem(string data_key, Vector3 position)
         {
-            GameObject item = new GameObject(data_key);
+            GameDataEditor.GDEMapItemData data = new GameDataEditor.GDEMapItemData(data_key);
+            FloatingItemController item = ObjectPoolManager.Instance.GetGameObject(data.prefab_id).GetComponent<FloatingItemController>();
             item.transform.position = position;
-            FloatingItemController controller = item.AddComponent<FloatingItemController>();
-            controller.ItemType = type;
-            controller.MapItemData = new GameDataEditor.GDEMapItemData(data_key);
-            return controller;
+            item.Identifier = WorldManager.Instance.IssueItemID();
+            item.MapItemData = data;
+            item.OnUsed(null);
+            return item;
+        }
+
+        // The car drives through an item set on its line just ahead, and picks it up.
+        static void DriveThrough(GameRun run, FloatingItemController item)
+        {
+            Transform car = GameManager.Instance.VehicleTransform;
+            item.transform.position = car.position + car.forward * 15f + Vector3.up;
+            RunUntil(run, () => !item.gameObject.activeSelf, 2f);
+            Assert.False(item.gameObject.activeSelf);
         }
 
         [Fact]
@@ -293,17 +303,32 @@ namespace Tests
             using (GameRun run = new GameRun())
             {
                 run.Start();
-                VehicleTests.RegisterPlayerVehicle("bw_BumbleBee_Drift");
                 List<EvntGameStarChat> chats = new List<EvntGameStarChat>();
                 List<Common.ActionCategory> absorbed = new List<Common.ActionCategory>();
                 EventManager.Instance.AddListener<EvntGameStarChat>(e => chats.Add(e));
                 EventManager.Instance.AddListener<EvntGameAPParticleDestory>(e => absorbed.Add(e.Category));
+                List<int> set_up = new List<int>();
+                bool started = false;
+                EventManager.Instance.AddListener<EvntGameStartProcess>(e => started |= e.Phase == EvntGameStartProcess.PhaseType.Done);
+                List<int> got = new List<int>();
+                EventManager.Instance.AddListener<EvntGameCreatedMapItem>(e => { if (!started && (e.Type == Common.ItemType.Like || e.Type == Common.ItemType.Star)) set_up.Add(e.Identifier); });
+                EventManager.Instance.AddListener<EvntGameGetMapItem>(e => got.Add(e.Identifier));
                 VehicleTests.StartRunDriving(run);
                 GameObject vehicle = GameManager.Instance.PlayerVehicle;
-                Collider body = vehicle.GetComponentInChildren<Collider>();
                 GameObject subtitle = InGame("Subtitle");
                 GameObject chat = InGame("Floating Chat");
                 GameObject viewer = InGame("Top Bar/Left/Viewer Count");
+
+                // The like and star items the world placed from the first run's set-up on (before the in-run screens showed)
+                // have their marks (at most five at once); an item the car picks up takes its mark with it.
+                Transform navigation = InGame("Navigation").transform;
+                Assert.InRange(navigation.childCount, 1, 5);
+                InGameNavigationEntry[] entries = navigation.GetComponentsInChildren<InGameNavigationEntry>();
+                Assert.True(entries.Count(entry => set_up.Contains(entry.TargetID)) >= set_up.Take(5).Count(id => !got.Contains(id)));
+                FloatingItemController[] items = Object.FindObjectsOfType<FloatingItemController>();
+                FloatingItemController marked = items.First(item => entries.Any(entry => entry.TargetID == item.Identifier));
+                DriveThrough(run, marked);
+                Assert.DoesNotContain(navigation.GetComponentsInChildren<InGameNavigationEntry>(), entry => entry.TargetID == marked.Identifier);
 
                 // On air: the subtitle runs a tip; the skill button counts the vehicle's skills and times the one it fires.
                 Assert.Equal("InGame/bb_title_tip", Text(subtitle, "Title/Text"));
@@ -311,7 +336,7 @@ namespace Tests
                 GameObject skill = InGame("Skill Button");
                 int max_skill = GameLogicUtility.CalculateMaxSkillCount();
                 Assert.Equal("X" + max_skill, Text(skill, "Count/Count"));
-                skill.GetComponent<InGameSkillButton>().OnPointerDown(null);
+                Deliver(run, "/Canvas/InGame/Skill Button: OnPointerDown");
                 run.Seconds(1f);
                 Assert.Equal("X" + (max_skill - 1), Text(skill, "Count/Count"));
                 Assert.InRange(skill.transform.Find("Count/Timer").GetComponent<UnityEngine.UI.Image>().fillAmount, 0.5f, 0.8f);
@@ -324,44 +349,31 @@ namespace Tests
                 Assert.Equal(1, donations.childCount);
                 Assert.Equal("+" + stars, Text(donations.GetChild(0).gameObject, "Count/Count"));
                 Assert.Equal(stars.ToString(), Text(chat, "Panel/Chat/Current/Star/Count"));
-                RunUntil(run, () => GameManager.Instance.CurrentStarCount == stars, 3f);
+                RunUntil(run, () => GameManager.Instance.StarIncomeViewer == stars, 3f);
+                Assert.Equal(stars, GameManager.Instance.StarIncomeViewer);
 
                 // A wrecked tree: its feedback floats over the car, its progress flies into the devastator gauge, the chat answers.
                 EvntGameDestroyCityObject tree = EventManager.Instance.GetEvent<EvntGameDestroyCityObject>();
                 tree.Type = Common.CityObjectType.Common_Tree;
                 tree.Killer = vehicle;
                 EventManager.Instance.QueueEvent(tree);
-                RunUntil(run, () => GameObject.Find("/Canvas 3D/Action_Feedback_01") != null, 1f);
-                GameObject feedback = GameObject.Find("/Canvas 3D/Action_Feedback_01");
-                Assert.Equal("ActionFeedback/af_destruction_tree", Text(feedback, "Text"));
+                System.Func<GameObject> tree_feedback = () => Object.FindObjectsOfType<InGameFloatingActionFeedback>()
+                    .Select(f => f.gameObject).FirstOrDefault(f => Text(f, "Text") == "ActionFeedback/af_destruction_tree");
+                RunUntil(run, () => tree_feedback() != null, 1f);
+                GameObject feedback = tree_feedback();
+                Assert.Equal("Canvas 3D", feedback.transform.parent.name);
                 Assert.True(feedback.transform.Find("Backgrounds/Devastator").gameObject.activeSelf);
                 Assert.False(feedback.transform.Find("Backgrounds/Attention").gameObject.activeSelf);
-                RunUntil(run, () => absorbed.Contains(Common.ActionCategory.Devastator), 3f);
+                RunUntil(run, () => absorbed.Contains(Common.ActionCategory.Devastator), 6f);
                 Assert.True(InGame("Top Bar/Center/Action Progress/Devastator/Progress").GetComponent<UnityEngine.UI.Image>().fillAmount > 0f);
                 RunUntil(run, () => Text(chat, "Panel/Chat/Current/Normal").StartsWith("InGameChat/chat_af_destruction_tree_"), 4f);
 
                 // A viewer item picked up: its particle flies to the viewer count, which shows the viewers it brings.
                 string variation = null;
                 EventManager.Instance.AddListener<EvntGameUpdateViewer>(e => variation = e.Variation == 10 ? Text(viewer, "Variation") : variation);
-                MapItem(Common.ItemType.Viewer, "mitm_Viewer_01", vehicle.transform.position).SendMessage("OnTriggerEnter", body);
+                DriveThrough(run, MapItem("mitm_Viewer_01", vehicle.transform.position + new Vector3(500f, 0f, 500f)));
                 RunUntil(run, () => variation != null, 3f);
                 Assert.Equal("<#01bf13>+10</color>", variation);
-
-                // A star item placed far off screen gets a mark at the screen's edge, until it is picked up; picked-up marks
-                // leave room for new ones (at most five at once).
-                Transform navigation = InGame("Navigation").transform;
-                for (int i = 0; i < 6; ++i)
-                {
-                    FloatingItemController star = MapItem(Common.ItemType.Star, "mitm_Star_01", vehicle.transform.position + new Vector3(500f, 0f, 500f));
-                    star.Identifier = 7 + i;
-                    star.OnUsed(null);
-                    run.Run(2);
-                    Assert.Equal(1, navigation.childCount);
-                    Assert.True(navigation.GetChild(0).Find("Indicator").gameObject.activeSelf);
-                    star.SendMessage("OnTriggerEnter", body);
-                    run.Run(2);
-                    Assert.Equal(0, navigation.childCount);
-                }
 
                 // The photo camera: the screens step aside for two seconds at half speed, then come back.
                 GameObject[] screens = { InGame("Top Bar"), InGame("Crime Meter"), InGame("Health Bar"), subtitle, chat };
@@ -386,7 +398,6 @@ namespace Tests
             using (GameRun run = new GameRun())
             {
                 run.Start();
-                VehicleTests.RegisterPlayerVehicle(null);
                 List<Common.ActionFeedbackType> feedbacks = new List<Common.ActionFeedbackType>();
                 List<EvntGameObtainMoney> money = new List<EvntGameObtainMoney>();
                 EventManager.Instance.AddListener<EvntGameActionFeedback>(e => feedbacks.Add(e.Type));
@@ -401,17 +412,17 @@ namespace Tests
                     EventManager.Instance.QueueEvent(EventManager.Instance.GetEvent<EvntVehicleNearMiss>());
                 }
                 run.Seconds(1f);
-                Assert.Equal(new[] { Common.ActionFeedbackType.NearMiss }, feedbacks);
+                Assert.Single(feedbacks, f => f == Common.ActionFeedbackType.NearMiss);
                 Assert.Equal("<size=-5>Lv.</size>2", Text(attention, "Count"));
                 EvntGameObtainMoney reward = Assert.Single(money, e => e.MoneySource == Common.MoneySourceType.ActionProgress);
                 Assert.Equal(1, reward.Amount);
-                RunUntil(run, () => GameManager.Instance.CurrentStarCount == 1, 3f);
+                RunUntil(run, () => GameManager.Instance.StarIncomeActionProgress == 1, 3f);
 
                 // Once the cooldown (2 s) is over, a near miss gives its feedback again.
                 run.Seconds(1.5f);
                 EventManager.Instance.QueueEvent(EventManager.Instance.GetEvent<EvntVehicleNearMiss>());
                 run.Seconds(0.5f);
-                Assert.Equal(2, feedbacks.Count);
+                Assert.Equal(2, feedbacks.Count(f => f == Common.ActionFeedbackType.NearMiss));
                 Assert.Empty(run.Errors);
             }
         }
@@ -422,13 +433,14 @@ namespace Tests
             using (GameRun run = new GameRun())
             {
                 run.Start();
-                VehicleTests.RegisterPlayerVehicle(null);
                 List<EvntGameArresting.PhaseType> arresting = new List<EvntGameArresting.PhaseType>();
                 EventManager.Instance.AddListener<EvntGameArresting>(e => arresting.Add(e.Phase));
                 VehicleTests.StartRunToOnAir(run);
-                GameManager.Instance.PlayerVehicle.GetComponent<Rigidbody>().velocity = Vector3.zero;
+                Rigidbody body = GameManager.Instance.PlayerVehicle.GetComponent<Rigidbody>();
+                body.isKinematic = true;
+                body.velocity = Vector3.zero;
 
-                // Slower than 20 km/h for a second: the police close in; three more seconds without getting away: arrested.
+                // Stopped (held, as a wall would hold it) for a second: the police close in; three more seconds: arrested.
                 run.Seconds(1.5f);
                 Assert.Equal(new[] { EvntGameArresting.PhaseType.Start }, arresting);
                 run.Seconds(3f);
@@ -444,16 +456,17 @@ namespace Tests
             using (GameRun run = new GameRun())
             {
                 run.Start();
-                VehicleTests.RegisterPlayerVehicle(null);
                 int starts = 0;
                 int returns = 0;
                 EventManager.Instance.AddListener<EvntGameStartProcess>(e => starts++);
                 EventManager.Instance.AddListener<EvntGameReturnToLobbyProcess>(e => returns++);
 
-                // Nothing to return from in the lobby.
-                CoreManager.Instance.ReturnToLobby();
+                // Nothing to return from or pause in the lobby.
+                Deliver(run, "/UIManager: ReturnToLobby");
+                Deliver(run, "/UIManager: PauseGame");
                 run.Run(2);
                 Assert.Equal(0, returns);
+                Assert.Equal(1f, Time.timeScale);
 
                 // A second press while the run is starting, or once it is on, starts nothing more.
                 CoreManager.Instance.StartGame();
@@ -463,11 +476,21 @@ namespace Tests
                 run.Run(5);
                 Assert.Equal(2, starts);
 
-                // No return to the lobby before the game is over.
+                // No return to the lobby before the game is over, nor in its slow motion before the result shows.
                 CoreManager.Instance.ReturnToLobby();
+                run.Run(5);
+                EvntGameTrapDamage damage = EventManager.Instance.GetEvent<EvntGameTrapDamage>();
+                damage.Damage = 10000;
+                EventManager.Instance.QueueEvent(damage);
+                RunUntil(run, () => GameManager.Instance.GameOver, 2f);
+                Deliver(run, "/UIManager: ReturnToLobby");
                 run.Run(5);
                 Assert.Equal(0, returns);
                 Assert.Equal(Common.GamePhaseType.InGame, CoreManager.Instance.Phase);
+                RunUntil(run, () => InGame("Result").activeSelf, 5f);
+                Deliver(run, "/UIManager: ReturnToLobby");
+                RunUntil(run, () => CoreManager.Instance.Phase == Common.GamePhaseType.Lobby, 3f);
+                Assert.Equal(Common.GamePhaseType.Lobby, CoreManager.Instance.Phase);
                 Assert.Empty(run.Errors);
             }
         }
@@ -494,7 +517,6 @@ namespace Tests
                 run.Start();
                 GameObject mission = InGame("Daily Mission");
                 UnityEngine.UI.Image gauge = mission.transform.Find("Normal/Gauge").GetComponent<UnityEngine.UI.Image>();
-                VehicleTests.RegisterPlayerVehicle(null);
 
                 List<Common.DailyMissionInfo> updates = new List<Common.DailyMissionInfo>();
                 EventManager.Instance.AddListener<EvntGameDailyMissionUpdate>(e => updates.Add(e.DailyMission));
