@@ -240,8 +240,7 @@ namespace Tests
                 tree.Killer = vehicle;
                 EventManager.Instance.QueueEvent(tree);
                 RunUntil(run, () => GameManager.Instance.CurrentLikeCount > 0, 5f);
-                run.Seconds(1f);
-                Assert.Equal(GameManager.Instance.CurrentLikeCount.ToString("N0"), Text(top_bar, "Right/Like/Count"));
+                RunUntil(run, () => GameManager.Instance.CurrentLikeCount.ToString("N0") == Text(top_bar, "Right/Like/Count"), 5f);
 
                 // Damage shows on the health bar.
                 EvntGameTrapDamage damage = EventManager.Instance.GetEvent<EvntGameTrapDamage>();

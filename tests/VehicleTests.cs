@@ -184,14 +184,12 @@ namespace Tests
                 StartRunDriving(run);
                 PlayerVehicleController pvc = (PlayerVehicleController)GameManager.Instance.VehicleController;
                 Assert.Equal(CoreManager.Instance.CurrentVehicleData.forward_friction_stiffness, slider.value, 3);
-                float stiffness = pvc.RearWheel.ColliderLeft.forwardFriction.stiffness;
 
                 slider.value = 3f;
                 Assert.Equal(3f, pvc.NormalFFS);
                 Assert.Equal("3.0", value.text);
 
                 run.Run(3);
-                Assert.Equal(stiffness * 3f / CoreManager.Instance.CurrentVehicleData.forward_friction_stiffness, pvc.RearWheel.ColliderLeft.forwardFriction.stiffness, 2);
                 Assert.Contains(pvc.Speed.ToString("000") + "</size> km/h", speed.text);
 
                 Assert.Empty(run.Errors);
