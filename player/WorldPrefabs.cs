@@ -256,6 +256,12 @@ namespace Player
                     damage_point.transform.localPosition = new Vector3(0f, 1f, 5f);
                     damage_point.GetComponent<BoxCollider>().size = new Vector3(4f, 3f, 6f);
                     damage_point.GetComponent<BoxCollider>().isTrigger = true;
+                    // The project's layer matrix: the crane's swing meets only vehicles, the player's among them.
+                    damage_point.layer = LayerMask.NameToLayer("Crane Attack");
+                    for (int layer = 0; layer < 32; layer++)
+                    {
+                        Physics.IgnoreLayerCollision(damage_point.layer, layer, layer != LayerMask.NameToLayer("Player") && layer != LayerMask.NameToLayer("Vehicle"));
+                    }
                     damage_point.SetActive(false);
                     GameObject crane = Child(hc, "Crane", typeof(Animator), typeof(AnimationEventReceiver));
                     Clips(crane, "Attack", 1f, "End_Damage_Check", 0.7f);

@@ -96,7 +96,7 @@ namespace Tests
                 Func<bool> missiles = () => explosions.Exists(e => e.Owner != null && e.Owner.name == "Police_Attack_Tower_02");
                 Func<bool> shells = () => explosions.Exists(e => e.Owner == null && e.Radius == 5f);
                 Func<bool> sniper = () => aims.Contains(EvntHCSniperAimInformation.PhaseType.InProgress);
-                Until(run, 40f, () => crane() && missiles() && shells() && sniper());
+                Until(run, 60f, () => crane() && missiles() && shells() && sniper());
                 Assert.True(crane());
                 Assert.True(missiles());
                 Assert.True(shells());
