@@ -26,6 +26,8 @@ namespace Tests
             Directory.CreateDirectory(SaveFolder);
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", SaveFolder);
             EngineLoop.Reset();
+            // Each test's run draws the same random numbers, on every machine.
+            UnityEngine.Random.InitState(1);
             Application.logMessageReceived += OnLog;
         }
 

@@ -96,6 +96,13 @@ namespace Tests
                 Func<bool> missiles = () => explosions.Exists(e => e.Owner != null && e.Owner.name == "Police_Attack_Tower_02");
                 Func<bool> shells = () => explosions.Exists(e => e.Owner == null && e.Radius == 5f);
                 Func<bool> sniper = () => aims.Contains(EvntHCSniperAimInformation.PhaseType.InProgress);
+
+                // The missile tower fires at a car before its face; spawned up to 40° off the road, it may never have one.
+                // This one stands by the road the car has just passed, facing the way it drives.
+                Transform tower = Spawned(run, "Police_Attack_Tower_02").transform;
+                Vector3 ahead = GameManager.Instance.GetVehicleForwardDirection();
+                tower.position = GameManager.Instance.GetVehiclePosition() - ahead * 20f + Vector3.Cross(Vector3.up, ahead) * 5f;
+                tower.rotation = Quaternion.LookRotation(ahead);
                 Until(run, 60f, () => crane() && missiles() && shells() && sniper());
                 Assert.True(crane());
                 Assert.True(missiles());
@@ -255,9 +262,10 @@ namespace Tests
                 int identifier = tower.Identifier;
 
                 // The car drives past it; 150 m behind, it and its health bar go back to the pool.
+                // The pool may hand the same object to the next tower at once: it then carries a new identifier.
                 Assert.True(Until(run, 15f, () => gone.Contains(identifier)));
-                Assert.False(tower.gameObject.activeInHierarchy);
-                Assert.DoesNotContain(tower.gameObject, GameManager.Instance.HostileCitizens);
+                Assert.False(tower.gameObject.activeInHierarchy && tower.Identifier == identifier);
+                Assert.DoesNotContain(GameManager.Instance.HostileCitizens, hc => hc.GetComponent<HostileCitizen>().Identifier == identifier);
                 Assert.Equal(GameManager.Instance.HostileCitizens.Count, UnityEngine.Object.FindObjectsOfType<FloatingHealthBar>().Length);
                 Assert.Empty(run.Errors);
             }

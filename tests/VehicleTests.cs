@@ -101,17 +101,19 @@ namespace Tests
                 Assert.InRange(pvc.Speed, Mathf.Round(body.velocity.magnitude * 3.6f) - 2f, Mathf.Round(body.velocity.magnitude * 3.6f) + 2f);
                 Assert.Equal(pvc.Speed, GameManager.Instance.GetVehicleSpeed());
 
-                // Off the ground the vehicle takes off, loses its torque, and on landing reports how far it flew (the stand-in
-                // has no gravity: the car is lifted and set down by hand).
+                // Off the ground the vehicle takes off, loses its torque, falls back, and on landing reports how far it flew
+                // (the car is lifted by hand, as by a bump).
                 Assert.Empty(jumps);
                 vehicle.transform.position += new Vector3(0f, 5f, 0f);
                 Vector3 took_off = vehicle.transform.position;
                 run.Seconds(0.5f);
                 Assert.Single(jumps, e => e.Phase == EvntPlayerJump.PhaseType.Start);
                 Assert.Equal(0f, pvc.RearWheel.ColliderLeft.motorTorque);
-                vehicle.transform.position += new Vector3(0f, -5f, 0f);
+                for (int i = 0; i < 120 && !jumps.Exists(e => e.Phase == EvntPlayerJump.PhaseType.Done); ++i)
+                {
+                    run.Run(1);
+                }
                 Vector3 flight = vehicle.transform.position - took_off;
-                run.Run(2);
                 Assert.Contains(jumps, e => e.Phase == EvntPlayerJump.PhaseType.InProgress);
                 EvntPlayerJump landing = Assert.Single(jumps, e => e.Phase == EvntPlayerJump.PhaseType.Done);
                 Assert.InRange(landing.Distance, 1f, new Vector2(flight.x, flight.z).magnitude + 0.1f);

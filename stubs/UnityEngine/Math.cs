@@ -645,7 +645,9 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static readonly System.Random _random = new System.Random();
+        private static System.Random _random = new System.Random();
+
+        public static void InitState(int seed) { _random = new System.Random(seed); }
 
         public static float value { get { return (float)_random.NextDouble(); } }
         public static int Range(int min, int max) { return max > min ? _random.Next(min, max) : min; }

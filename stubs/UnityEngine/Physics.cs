@@ -1,6 +1,7 @@
 // Stand-in for Unity's physics (not the engine): queries test against box and sphere colliders; each fixed step moves the
-// non-kinematic bodies by their velocities, grounded wheels push, brake and steer them (no gravity, no collision response),
-// and colliders that start or stop overlapping get Unity's trigger and collision messages.
+// non-kinematic bodies by their velocities, grounded wheels push, brake, steer and hold up their body, a wheeled body with no
+// ground under its wheels falls (gravity acts on nothing else; no collision response), and colliders that start or stop
+// overlapping get Unity's trigger and collision messages.
 using System;
 using System.Collections.Generic;
 
@@ -276,6 +277,7 @@ namespace UnityEngine
 
         // What this step's grounded wheels add up to (Physics.Simulate).
         [NonSerialized] internal bool _grounded;
+        [NonSerialized] internal bool _wheeled;
         [NonSerialized] internal Vector3 _push;
         [NonSerialized] internal float _brake;
         [NonSerialized] internal float _steer;
@@ -374,6 +376,8 @@ namespace UnityEngine
 
         // A car's wheelbase, for wheels placed at their body's centre.
         private const float kWheelbase = 2.5f;
+
+        private static readonly Vector3 kGravity = new Vector3(0f, -9.81f, 0f);
 
         // During the step the scene's enabled colliders and their bounds are taken once, after the bodies moved.
         private static readonly List<Collider> _live = new List<Collider>();
@@ -537,7 +541,7 @@ namespace UnityEngine
         {
             foreach (Rigidbody body in EngineLoop.Bodies())
             {
-                body._grounded = false;
+                body._grounded = body._wheeled = false;
                 if (body.isKinematic)
                 {
                     continue;
@@ -573,7 +577,12 @@ namespace UnityEngine
             {
                 WheelHit hit;
                 Rigidbody body = wheel != null ? wheel.attachedRigidbody : null;
-                if (body == null || body.isKinematic || !wheel.GetGroundHit(out hit))
+                if (body == null || body.isKinematic)
+                {
+                    continue;
+                }
+                body._wheeled = true;
+                if (!wheel.GetGroundHit(out hit))
                 {
                     continue;
                 }
@@ -602,6 +611,10 @@ namespace UnityEngine
                 if (body._grounded)
                 {
                     Drive(body, dt);
+                }
+                else if (body._wheeled)
+                {
+                    body.velocity += kGravity * dt;
                 }
             }
             Touch();
