@@ -1,6 +1,6 @@
 // Stand-in for Unity's physics (not the engine): queries test against box and sphere colliders; each fixed step moves the
-// non-kinematic bodies by their velocities, grounded wheels push, brake, steer and hold up their body, a wheeled body with no
-// ground under its wheels falls (gravity acts on nothing else; no collision response), and colliders that start or stop
+// non-kinematic bodies by their velocities, grounded wheels push, brake, steer and hold up their body, a body whose enabled
+// wheels have no ground under them falls (gravity acts on nothing else; no collision response), and colliders that start or stop
 // overlapping get Unity's trigger and collision messages.
 using System;
 using System.Collections.Generic;
@@ -577,7 +577,7 @@ namespace UnityEngine
             {
                 WheelHit hit;
                 Rigidbody body = wheel != null ? wheel.attachedRigidbody : null;
-                if (body == null || body.isKinematic)
+                if (body == null || body.isKinematic || !wheel.enabled)
                 {
                     continue;
                 }
