@@ -101,13 +101,9 @@ namespace Player
             Transform colliders = root.transform.Find("Colliders");
             colliders.Find("Body").gameObject.AddComponent<BoxCollider>();
             GameObject near_miss = WorldPrefabs.Child(colliders.gameObject, "Near Miss", typeof(BoxCollider));
-            near_miss.layer = LayerMask.NameToLayer("Near Miss");
+            WorldPrefabs.MeetOnly(near_miss, "Near Miss", "Vehicle");
             near_miss.GetComponent<BoxCollider>().isTrigger = true;
             near_miss.GetComponent<BoxCollider>().size = new Vector3(5f, 1f, 5f);
-            for (int layer = 0; layer < 32; layer++)
-            {
-                Physics.IgnoreLayerCollision(near_miss.layer, layer, layer != LayerMask.NameToLayer("Vehicle"));
-            }
             root.transform.Find("Weapon").localPosition = new Vector3(0f, 1f, 2f);
             foreach (string axle in new[] { "F", "R" })
             {

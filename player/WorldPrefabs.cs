@@ -257,11 +257,7 @@ namespace Player
                     damage_point.GetComponent<BoxCollider>().size = new Vector3(4f, 3f, 6f);
                     damage_point.GetComponent<BoxCollider>().isTrigger = true;
                     // The project's layer matrix: the crane's swing meets only vehicles, the player's among them.
-                    damage_point.layer = LayerMask.NameToLayer("Crane Attack");
-                    for (int layer = 0; layer < 32; layer++)
-                    {
-                        Physics.IgnoreLayerCollision(damage_point.layer, layer, layer != LayerMask.NameToLayer("Player") && layer != LayerMask.NameToLayer("Vehicle"));
-                    }
+                    MeetOnly(damage_point, "Crane Attack", "Player", "Vehicle");
                     damage_point.SetActive(false);
                     GameObject crane = Child(hc, "Crane", typeof(Animator), typeof(AnimationEventReceiver));
                     Clips(crane, "Attack", 1f, "End_Damage_Check", 0.7f);
@@ -377,11 +373,7 @@ namespace Player
             GameObject item = Root(id, typeof(SphereCollider), controller);
             item.GetComponent<SphereCollider>().isTrigger = true;
             // The project's layer matrix: map items meet only the player's vehicle.
-            item.layer = LayerMask.NameToLayer("Item");
-            for (int layer = 0; layer < 32; layer++)
-            {
-                Physics.IgnoreLayerCollision(item.layer, layer, layer != LayerMask.NameToLayer("Player"));
-            }
+            MeetOnly(item, "Item", "Player");
             Common.ItemType type;
             Enum.TryParse(id.Split('_')[1], out type);
             item.GetComponent<FloatingItemController>().ItemType = type;
@@ -546,6 +538,16 @@ namespace Player
                 parent.gameObject.AddComponent(type);
             }
             return parent.gameObject;
+        }
+
+        // Puts obj on its layer and, in the layer collision matrix, lets that layer meet only the layers named.
+        public static void MeetOnly(GameObject obj, string layer_name, params string[] meets)
+        {
+            obj.layer = LayerMask.NameToLayer(layer_name);
+            for (int layer = 0; layer < 32; layer++)
+            {
+                Physics.IgnoreLayerCollision(obj.layer, layer, !Array.Exists(meets, name => LayerMask.NameToLayer(name) == layer));
+            }
         }
     }
 }
