@@ -1,7 +1,7 @@
 // Stand-in for Unity's physics (not the engine): queries test against box and sphere colliders; each fixed step moves the
-// non-kinematic bodies by their velocities, grounded wheels push, brake, steer and hold up their body, a body whose enabled
-// wheels have no ground under them falls (gravity acts on nothing else; no collision response), and colliders that start or stop
-// overlapping get Unity's trigger and collision messages.
+// non-kinematic bodies by their velocities, grounded wheels push, brake, steer and hold up their body, a body whose
+// enabled wheels have no ground under them falls (gravity acts on nothing else; no collision response), and colliders
+// that start or stop overlapping get Unity's trigger and collision messages.
 using System;
 using System.Collections.Generic;
 
