@@ -9,7 +9,7 @@ using UnityEngine.EventSystems;
 namespace Player
 {
     /// <summary>
-    /// Starts the game: builds the first scene and runs the frame loop at 60 frames a second until standard input ends.
+    /// Starts the game: builds the first scene and runs the frame loop (up to 60 frames a second) until standard input ends.
     /// Each line typed is a UI click: "<object path>: <handler> [argument]" calls that public handler on the named object;
     /// a pointer handler gets the pointer's event data: "<object path>: OnPointerDown [x y [pointer id]]".
     /// </summary>
@@ -40,8 +40,10 @@ namespace Player
             GameScene.Build();
             reader.Start();
 
+            // Like Unity, each frame is handed the time that really passed since the last one (the engine caps it at
+            // Time.maximumDeltaTime); a frame done early waits for the next sixtieth of a second.
             Stopwatch clock = Stopwatch.StartNew();
-            long frame = 0;
+            double last = -kFrameTime;
             while (!lines.IsCompleted)
             {
                 string line;
@@ -50,10 +52,11 @@ namespace Player
                     Deliver(line);
                 }
 
-                EngineLoop.Tick(kFrameTime);
-                ++frame;
+                double now = clock.Elapsed.TotalSeconds;
+                EngineLoop.Tick((float)(now - last));
+                last = now;
 
-                int wait = (int)(frame * kFrameTime * 1000 - clock.ElapsedMilliseconds);
+                int wait = (int)((now + kFrameTime - clock.Elapsed.TotalSeconds) * 1000);
                 if (wait > 0)
                 {
                     Thread.Sleep(wait);

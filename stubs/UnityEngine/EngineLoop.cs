@@ -113,6 +113,7 @@ namespace UnityEngine
             if (go != null)
             {
                 go._isAsset = true;
+                GameObject.HierarchyChanged();
             }
             _assets[path] = asset;
         }
@@ -277,10 +278,12 @@ namespace UnityEngine
             {
                 child._parent = t;
                 t._children.Add(child);
+                child.Changed();
             }
             go._components.Remove(old);
             old._destroyed = true;
             go.Attach(t);
+            GameObject.HierarchyChanged();
             return t;
         }
 
@@ -412,6 +415,7 @@ namespace UnityEngine
                 }
                 tree[i]._gameObject._destroyed = true;
             }
+            GameObject.HierarchyChanged();
             if (go._transform._parent != null)
             {
                 go._transform._parent._children.Remove(go._transform);
@@ -493,6 +497,7 @@ namespace UnityEngine
             go.tag = source.tag;
             go.layer = source.layer;
             go._activeSelf = source._activeSelf;
+            GameObject.HierarchyChanged();
             map[source] = go;
             foreach (Component c in source._components)
             {

@@ -472,120 +472,102 @@ namespace UnityEngine
 
     internal struct Matrix4x4
     {
-        private float[] _m;
-
-        private float[] M { get { return _m ?? (_m = new float[16]); } }
+        private float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
 
         public float this[int row, int column]
         {
-            get { return M[row * 4 + column]; }
-            set { M[row * 4 + column] = value; }
+            get
+            {
+                switch (row * 4 + column)
+                {
+                    case 0: return m00; case 1: return m01; case 2: return m02; case 3: return m03;
+                    case 4: return m10; case 5: return m11; case 6: return m12; case 7: return m13;
+                    case 8: return m20; case 9: return m21; case 10: return m22; case 11: return m23;
+                    case 12: return m30; case 13: return m31; case 14: return m32; case 15: return m33;
+                    default: throw new IndexOutOfRangeException();
+                }
+            }
         }
 
         public static Matrix4x4 identity
         {
-            get
-            {
-                Matrix4x4 r = new Matrix4x4();
-                r[0, 0] = 1f; r[1, 1] = 1f; r[2, 2] = 1f; r[3, 3] = 1f;
-                return r;
-            }
+            get { return new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f }; }
         }
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
-            Matrix4x4 r = identity;
             Vector3 cx = q * new Vector3(s.x, 0f, 0f);
             Vector3 cy = q * new Vector3(0f, s.y, 0f);
             Vector3 cz = q * new Vector3(0f, 0f, s.z);
-            for (int i = 0; i < 3; i++)
+            return new Matrix4x4
             {
-                r[i, 0] = cx[i];
-                r[i, 1] = cy[i];
-                r[i, 2] = cz[i];
-                r[i, 3] = pos[i];
-            }
-            return r;
+                m00 = cx.x, m01 = cy.x, m02 = cz.x, m03 = pos.x,
+                m10 = cx.y, m11 = cy.y, m12 = cz.y, m13 = pos.y,
+                m20 = cx.z, m21 = cy.z, m22 = cz.z, m23 = pos.z,
+                m33 = 1f
+            };
         }
 
+        // Products and inverses of placements (the last row stays 0 0 0 1).
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
-            Matrix4x4 r = new Matrix4x4();
-            for (int i = 0; i < 4; i++)
+            return new Matrix4x4
             {
-                for (int j = 0; j < 4; j++)
-                {
-                    float sum = 0f;
-                    for (int k = 0; k < 4; k++)
-                    {
-                        sum += a[i, k] * b[k, j];
-                    }
-                    r[i, j] = sum;
-                }
-            }
-            return r;
+                m00 = a.m00 * b.m00 + a.m01 * b.m10 + a.m02 * b.m20,
+                m01 = a.m00 * b.m01 + a.m01 * b.m11 + a.m02 * b.m21,
+                m02 = a.m00 * b.m02 + a.m01 * b.m12 + a.m02 * b.m22,
+                m03 = a.m00 * b.m03 + a.m01 * b.m13 + a.m02 * b.m23 + a.m03,
+                m10 = a.m10 * b.m00 + a.m11 * b.m10 + a.m12 * b.m20,
+                m11 = a.m10 * b.m01 + a.m11 * b.m11 + a.m12 * b.m21,
+                m12 = a.m10 * b.m02 + a.m11 * b.m12 + a.m12 * b.m22,
+                m13 = a.m10 * b.m03 + a.m11 * b.m13 + a.m12 * b.m23 + a.m13,
+                m20 = a.m20 * b.m00 + a.m21 * b.m10 + a.m22 * b.m20,
+                m21 = a.m20 * b.m01 + a.m21 * b.m11 + a.m22 * b.m21,
+                m22 = a.m20 * b.m02 + a.m21 * b.m12 + a.m22 * b.m22,
+                m23 = a.m20 * b.m03 + a.m21 * b.m13 + a.m22 * b.m23 + a.m23,
+                m33 = 1f
+            };
         }
 
         public Matrix4x4 inverse
         {
             get
             {
-                float[] a = new float[16];
-                float[] inv = identity.M;
-                Array.Copy(M, a, 16);
-                for (int c = 0; c < 4; c++)
+                float c00 = m11 * m22 - m12 * m21, c01 = m12 * m20 - m10 * m22, c02 = m10 * m21 - m11 * m20;
+                float det = m00 * c00 + m01 * c01 + m02 * c02;
+                if (Math.Abs(det) < 1E-12f)
                 {
-                    int pivot = c;
-                    for (int r = c + 1; r < 4; r++)
-                    {
-                        if (Math.Abs(a[r * 4 + c]) > Math.Abs(a[pivot * 4 + c])) pivot = r;
-                    }
-                    if (Math.Abs(a[pivot * 4 + c]) < 1E-12f)
-                    {
-                        return new Matrix4x4();
-                    }
-                    for (int k = 0; k < 4; k++)
-                    {
-                        float t = a[c * 4 + k]; a[c * 4 + k] = a[pivot * 4 + k]; a[pivot * 4 + k] = t;
-                        t = inv[c * 4 + k]; inv[c * 4 + k] = inv[pivot * 4 + k]; inv[pivot * 4 + k] = t;
-                    }
-                    float d = a[c * 4 + c];
-                    for (int k = 0; k < 4; k++)
-                    {
-                        a[c * 4 + k] /= d;
-                        inv[c * 4 + k] /= d;
-                    }
-                    for (int r = 0; r < 4; r++)
-                    {
-                        if (r == c) continue;
-                        float f = a[r * 4 + c];
-                        for (int k = 0; k < 4; k++)
-                        {
-                            a[r * 4 + k] -= f * a[c * 4 + k];
-                            inv[r * 4 + k] -= f * inv[c * 4 + k];
-                        }
-                    }
+                    return new Matrix4x4();
                 }
-                Matrix4x4 result = new Matrix4x4();
-                result._m = inv;
-                return result;
+                float k = 1f / det;
+                Matrix4x4 r = new Matrix4x4
+                {
+                    m00 = c00 * k, m01 = (m02 * m21 - m01 * m22) * k, m02 = (m01 * m12 - m02 * m11) * k,
+                    m10 = c01 * k, m11 = (m00 * m22 - m02 * m20) * k, m12 = (m02 * m10 - m00 * m12) * k,
+                    m20 = c02 * k, m21 = (m01 * m20 - m00 * m21) * k, m22 = (m00 * m11 - m01 * m10) * k,
+                    m33 = 1f
+                };
+                r.m03 = -(r.m00 * m03 + r.m01 * m13 + r.m02 * m23);
+                r.m13 = -(r.m10 * m03 + r.m11 * m13 + r.m12 * m23);
+                r.m23 = -(r.m20 * m03 + r.m21 * m13 + r.m22 * m23);
+                return r;
             }
         }
 
         public Vector3 MultiplyPoint3x4(Vector3 p)
         {
             return new Vector3(
-                this[0, 0] * p.x + this[0, 1] * p.y + this[0, 2] * p.z + this[0, 3],
-                this[1, 0] * p.x + this[1, 1] * p.y + this[1, 2] * p.z + this[1, 3],
-                this[2, 0] * p.x + this[2, 1] * p.y + this[2, 2] * p.z + this[2, 3]);
+                m00 * p.x + m01 * p.y + m02 * p.z + m03,
+                m10 * p.x + m11 * p.y + m12 * p.z + m13,
+                m20 * p.x + m21 * p.y + m22 * p.z + m23);
         }
 
         public Vector3 MultiplyVector(Vector3 v)
         {
             return new Vector3(
-                this[0, 0] * v.x + this[0, 1] * v.y + this[0, 2] * v.z,
-                this[1, 0] * v.x + this[1, 1] * v.y + this[1, 2] * v.z,
-                this[2, 0] * v.x + this[2, 1] * v.y + this[2, 2] * v.z);
+                m00 * v.x + m01 * v.y + m02 * v.z,
+                m10 * v.x + m11 * v.y + m12 * v.z,
+                m20 * v.x + m21 * v.y + m22 * v.z);
         }
     }
 

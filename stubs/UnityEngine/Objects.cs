@@ -156,6 +156,10 @@ namespace UnityEngine
             {
                 EngineLoop.Register((Rigidbody)component);
             }
+            else if (component is Camera)
+            {
+                Camera.Register((Camera)component);
+            }
         }
 
         public GameObject gameObject { get { return this; } }
@@ -164,12 +168,27 @@ namespace UnityEngine
         public int layer { get; set; }
         public bool activeSelf { get { return _activeSelf; } }
 
-        internal bool ActiveInTree
+        // Whether the object is active in its tree and in the scene, kept until the scene's hierarchy changes.
+        private static int _hierarchyVersion;
+        private int _stateVersion = -1;
+        private bool _activeInTree;
+        private bool _inScene;
+
+        internal static void HierarchyChanged() { _hierarchyVersion++; }
+
+        private void RefreshState()
         {
-            get { return _activeSelf && (_transform._parent == null || _transform._parent._gameObject.ActiveInTree); }
+            if (_stateVersion != _hierarchyVersion)
+            {
+                _activeInTree = _activeSelf && (_transform._parent == null || _transform._parent._gameObject.ActiveInTree);
+                _inScene = !_destroyed && !_transform.root._gameObject._isAsset;
+                _stateVersion = _hierarchyVersion;
+            }
         }
 
-        internal bool InScene { get { return !_destroyed && !_transform.root._gameObject._isAsset; } }
+        internal bool ActiveInTree { get { RefreshState(); return _activeInTree; } }
+
+        internal bool InScene { get { RefreshState(); return _inScene; } }
 
         internal bool IsLive { get { return ActiveInTree && InScene; } }
 
@@ -183,6 +202,7 @@ namespace UnityEngine
             }
             bool before = IsLive;
             _activeSelf = value;
+            HierarchyChanged();
             if (before != IsLive)
             {
                 EngineLoop.ActiveChanged(this, !before);

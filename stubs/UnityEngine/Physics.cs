@@ -88,7 +88,28 @@ namespace UnityEngine
         public bool enabled { get { return _enabled; } set { _enabled = value; } }
         public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+        [NonSerialized] private Bounds _bounds;
+        [NonSerialized] private int _boundsVersion = -1;
+
+        // The world bounds, kept until the transform moves or the shape changes.
+        public Bounds bounds
+        {
+            get
+            {
+                Transform t = transform;
+                Matrix4x4 world = t.LocalToWorld;
+                if (_boundsVersion != t._version)
+                {
+                    _bounds = ComputeBounds();
+                    _boundsVersion = t._version;
+                }
+                return _bounds;
+            }
+        }
+
+        internal void ShapeChanged() { _boundsVersion = -1; }
+
+        internal virtual Bounds ComputeBounds() { return new Bounds(transform.position, Vector3.zero); }
         public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
 
         internal virtual bool Cast(Vector3 origin, Vector3 direction, float maxDistance, Vector3 grow, out RaycastHit hit)
@@ -100,28 +121,28 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
+        private Vector3 _center;
+        private Vector3 _size = Vector3.one;
 
-        public override Bounds bounds
+        public Vector3 center { get { return _center; } set { _center = value; ShapeChanged(); } }
+        public Vector3 size { get { return _size; } set { _size = value; ShapeChanged(); } }
+
+        internal override Bounds ComputeBounds()
         {
-            get
+            Matrix4x4 m = transform.LocalToWorld;
+            Vector3 half = size * 0.5f;
+            Vector3 extents = Vector3.zero;
+            for (int r = 0; r < 3; r++)
             {
-                Matrix4x4 m = transform.LocalToWorld;
-                Vector3 half = size * 0.5f;
-                Vector3 extents = Vector3.zero;
-                for (int r = 0; r < 3; r++)
-                {
-                    extents[r] = Mathf.Abs(m[r, 0] * half.x) + Mathf.Abs(m[r, 1] * half.y) + Mathf.Abs(m[r, 2] * half.z);
-                }
-                return new Bounds(m.MultiplyPoint3x4(center), extents * 2f);
+                extents[r] = Mathf.Abs(m[r, 0] * half.x) + Mathf.Abs(m[r, 1] * half.y) + Mathf.Abs(m[r, 2] * half.z);
             }
+            return new Bounds(m.MultiplyPoint3x4(center), extents * 2f);
         }
 
         internal override bool Cast(Vector3 origin, Vector3 direction, float maxDistance, Vector3 grow, out RaycastHit hit)
         {
             hit = new RaycastHit();
-            Matrix4x4 toLocal = transform.LocalToWorld.inverse;
+            Matrix4x4 toLocal = transform.WorldToLocal;
             Vector3 o = toLocal.MultiplyPoint3x4(origin) - center;
             Vector3 d = toLocal.MultiplyVector(direction);
             Vector3 half = size * 0.5f + grow;
@@ -164,15 +185,18 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
+        private Vector3 _center;
+        private float _radius = 0.5f;
+
+        public Vector3 center { get { return _center; } set { _center = value; ShapeChanged(); } }
+        public float radius { get { return _radius; } set { _radius = value; ShapeChanged(); } }
 
         private float WorldRadius
         {
             get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z))); }
         }
 
-        public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.one * WorldRadius * 2f); } }
+        internal override Bounds ComputeBounds() { return new Bounds(transform.TransformPoint(center), Vector3.one * WorldRadius * 2f); }
 
         internal override bool Cast(Vector3 origin, Vector3 direction, float maxDistance, Vector3 grow, out RaycastHit hit)
         {
@@ -199,18 +223,19 @@ namespace UnityEngine
 
     public class CapsuleCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
+        private Vector3 _center;
+        private float _radius = 0.5f;
+        private float _height = 2f;
 
-        public override Bounds bounds
+        public Vector3 center { get { return _center; } set { _center = value; ShapeChanged(); } }
+        public float radius { get { return _radius; } set { _radius = value; ShapeChanged(); } }
+        public float height { get { return _height; } set { _height = value; ShapeChanged(); } }
+
+        internal override Bounds ComputeBounds()
         {
-            get
-            {
-                Vector3 s = transform.lossyScale;
-                float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.z));
-                return new Bounds(transform.TransformPoint(center), new Vector3(r * 2f, Mathf.Max(height * Mathf.Abs(s.y), r * 2f), r * 2f));
-            }
+            Vector3 s = transform.lossyScale;
+            float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.z));
+            return new Bounds(transform.TransformPoint(center), new Vector3(r * 2f, Mathf.Max(height * Mathf.Abs(s.y), r * 2f), r * 2f));
         }
     }
 
@@ -662,7 +687,7 @@ namespace UnityEngine
             foreach (Collider c in EngineLoop.Colliders())
             {
                 RaycastHit hit;
-                if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && c.Cast(origin, direction, maxDistance, grow, out hit))
+                if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && Reaches(c.bounds, origin, direction, maxDistance, grow) && c.Cast(origin, direction, maxDistance, grow, out hit))
                 {
                     hits.Add(hit);
                 }

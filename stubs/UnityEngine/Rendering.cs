@@ -78,14 +78,19 @@ namespace UnityEngine
         public int pixelHeight { get { return Screen.height; } }
         public float aspect { get { return (float)pixelWidth / pixelHeight; } }
 
+        // The cameras made so far, in the order they were made (destroyed ones are dropped as they are met).
+        private static readonly List<Camera> _cameras = new List<Camera>();
+
+        internal static void Register(Camera camera) { _cameras.Add(camera); }
+
         public static Camera main
         {
             get
             {
-                foreach (Object o in EngineLoop.FindObjects(typeof(Camera)))
+                _cameras.RemoveAll(c => c._destroyed);
+                foreach (Camera camera in _cameras)
                 {
-                    Camera camera = (Camera)o;
-                    if (camera.enabled && camera.CompareTag("MainCamera"))
+                    if (camera.enabled && camera.gameObject.ActiveInTree && camera.gameObject.InScene && camera.CompareTag("MainCamera"))
                     {
                         return camera;
                     }

@@ -29,10 +29,13 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get { return (float)_unscaledTime; } }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float maximumDeltaTime { get; set; } = 1f / 3f;
         public static int frameCount { get; private set; }
 
+        // A frame is handed the time that passed since the last one, at most maximumDeltaTime.
         internal static void BeginFrame(float deltaTime)
         {
+            deltaTime = Math.Min(deltaTime, maximumDeltaTime);
             frameCount++;
             unscaledDeltaTime = deltaTime;
             _deltaTime = deltaTime * timeScale;
@@ -51,6 +54,7 @@ namespace UnityEngine
             frameCount = 0;
             timeScale = 1f;
             fixedDeltaTime = 0.02f;
+            maximumDeltaTime = 1f / 3f;
         }
     }
 
@@ -234,6 +238,7 @@ namespace UnityEngine
             {
                 GameObject go = new GameObject(name);
                 go._isAsset = true;
+                GameObject.HierarchyChanged();
                 asset = type == typeof(GameObject) ? go : (Object)go.AddComponent(type);
             }
             else if (typeof(ScriptableObject).IsAssignableFrom(type))

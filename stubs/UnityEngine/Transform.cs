@@ -21,28 +21,84 @@ namespace UnityEngine
 
         internal Transform() { }
 
-        public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
-        public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value.normalized; } }
-        public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
+        // The world placement, kept until this transform or one above it changes (a changed transform marks its subtree;
+        // a dirty transform's children are always dirty too, so marking stops where it finds one).
+        [NonSerialized] private bool _dirty = true;
+        [NonSerialized] private bool _inverseDirty = true;
+        [NonSerialized] private Matrix4x4 _world;
+        [NonSerialized] private Matrix4x4 _worldInverse;
+        [NonSerialized] private Quaternion _worldRotation;
+        [NonSerialized] internal int _version;
+        private static int _versions;
+
+        internal void Changed()
+        {
+            if (_dirty)
+            {
+                return;
+            }
+            _dirty = true;
+            for (int i = 0; i < _children.Count; i++)
+            {
+                _children[i].Changed();
+            }
+        }
+
+        public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; Changed(); } }
+        public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value.normalized; Changed(); } }
+        public Vector3 localScale { get { return _localScale; } set { _localScale = value; Changed(); } }
 
         internal Matrix4x4 LocalToWorld
         {
             get
             {
-                Matrix4x4 local = Matrix4x4.TRS(_localPosition, _localRotation, _localScale);
-                return _parent == null ? local : _parent.LocalToWorld * local;
+                if (_dirty)
+                {
+                    Matrix4x4 local = Matrix4x4.TRS(_localPosition, _localRotation, _localScale);
+                    _world = _parent == null ? local : _parent.LocalToWorld * local;
+                    _worldRotation = _parent == null ? _localRotation : _parent.rotation * _localRotation;
+                    _dirty = false;
+                    _inverseDirty = true;
+                    _version = ++_versions;
+                }
+                return _world;
+            }
+        }
+
+        internal Matrix4x4 WorldToLocal
+        {
+            get
+            {
+                Matrix4x4 world = LocalToWorld;
+                if (_inverseDirty)
+                {
+                    _worldInverse = world.inverse;
+                    _inverseDirty = false;
+                }
+                return _worldInverse;
             }
         }
 
         public Vector3 position
         {
-            get { return _parent == null ? _localPosition : _parent.LocalToWorld.MultiplyPoint3x4(_localPosition); }
-            set { localPosition = _parent == null ? value : _parent.LocalToWorld.inverse.MultiplyPoint3x4(value); }
+            get { return _parent == null ? _localPosition : LocalToWorld.MultiplyPoint3x4(Vector3.zero); }
+            set { localPosition = _parent == null ? value : _parent.WorldToLocal.MultiplyPoint3x4(value); }
         }
 
         public Quaternion rotation
         {
-            get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
+            get
+            {
+                if (_parent == null)
+                {
+                    return _localRotation;
+                }
+                if (_dirty)
+                {
+                    Matrix4x4 world = LocalToWorld;
+                }
+                return _worldRotation;
+            }
             set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
         }
 
@@ -59,7 +115,7 @@ namespace UnityEngine
         public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
 
         public Vector3 TransformPoint(Vector3 position) { return LocalToWorld.MultiplyPoint3x4(position); }
-        public Vector3 InverseTransformPoint(Vector3 position) { return LocalToWorld.inverse.MultiplyPoint3x4(position); }
+        public Vector3 InverseTransformPoint(Vector3 position) { return WorldToLocal.MultiplyPoint3x4(position); }
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
         public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
 
@@ -167,6 +223,8 @@ namespace UnityEngine
             {
                 parent._children.Add(this);
             }
+            Changed();
+            GameObject.HierarchyChanged();
         }
 
         public Transform GetChild(int index) { return _children[index]; }
