@@ -96,10 +96,11 @@ namespace Player
             root.SetActive(false);
             EngineLoop.RegisterAsset("Prefabs/Vehicles/" + data.prefab_id + "/" + data.prefab_id, root);
 
-            // Finished by hand in the prefab: the body's collider, the near-miss zone around it (a trigger that meets only
-            // other vehicles, PlayerVehicleController's near misses), the weapon's muzzle, an anti-roll bar on each axle.
+            // Finished by hand in the prefab: the body's collider above the wheels' ground, the near-miss zone around it (a
+            // trigger that meets only other vehicles, PlayerVehicleController's near misses), the weapon's muzzle, an
+            // anti-roll bar on each axle.
             Transform colliders = root.transform.Find("Colliders");
-            colliders.Find("Body").gameObject.AddComponent<BoxCollider>();
+            WorldPrefabs.CarBody(colliders.Find("Body").gameObject.AddComponent<BoxCollider>());
             GameObject near_miss = WorldPrefabs.Child(colliders.gameObject, "Near Miss", typeof(BoxCollider));
             WorldPrefabs.MeetOnly(near_miss, "Near Miss", "Vehicle");
             near_miss.GetComponent<BoxCollider>().isTrigger = true;

@@ -501,10 +501,18 @@ namespace Player
                 Child(root, "Colliders/" + wheel, typeof(WheelCollider));
             }
             Child(root, "Colliders/Body", typeof(BoxCollider)).layer = root.layer;
+            CarBody(root.transform.Find("Colliders/Body").GetComponent<BoxCollider>());
             Child(root, "CoM");
             Child(root, "Effects/Damage Smoke");
             ((VehicleController)root.AddComponent(controller)).DataKey = data_key;
             return root;
+        }
+
+        // A car's body collider: the car's size, above the ground its wheels stand on (the body never meets its ground).
+        internal static void CarBody(BoxCollider body)
+        {
+            body.size = new Vector3(1.6f, 1f, 4f);
+            body.center = new Vector3(0f, 1f, 0f);
         }
 
         // A prefab root, saved inactive, with its components.

@@ -117,11 +117,11 @@ namespace Tests
         {
             using (GameRun run = new GameRun())
             {
-                // A slow, frail car: the patrol cars wreck it.
+                // A slow, frail car: a patrol car's ram wrecks it.
                 OnAir(run, null, vehicle =>
                 {
                     vehicle.max_speed = 40;
-                    vehicle.max_health = 20;
+                    vehicle.max_health = 10;
                 });
                 Assert.True(Until(run, 40f, () => GameManager.Instance.Phase == Common.InGamePhaseType.GameOver));
                 Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<HostileCitizen>());

@@ -250,15 +250,12 @@ namespace Tests
                 Assert.Equal((max_hp - 20) + " / " + max_hp, Text(health, "Text"));
                 Assert.Equal((max_hp - 20) / (float)max_hp, health_gauge.fillAmount, 3);
 
-                // Stopped (against a wall: the stand-in has no collision response, so the body is held) the arrest countdown
-                // starts; driving away cancels it.
-                Rigidbody body = vehicle.GetComponent<Rigidbody>();
-                body.isKinematic = true;
-                body.velocity = Vector3.zero;
-                RunUntil(run, () => indicator.activeSelf, 3f);
+                // Stopped against a house on its line, the arrest countdown starts; with the way clear, driving away cancels it.
+                GameObject house = VehicleTests.HouseAhead(vehicle.transform, 20f);
+                RunUntil(run, () => indicator.activeSelf, 5f);
                 run.Run(2);
                 Assert.Contains(Text(arrest, "Indicator/Counter"), new[] { "3", "2" });
-                body.isKinematic = false;
+                ObjectPoolManager.Instance.ReturnGameObject(house);
                 RunUntil(run, () => !indicator.activeSelf, 3f);
                 Assert.False(indicator.activeSelf);
 
@@ -434,15 +431,15 @@ namespace Tests
                 run.Start();
                 List<EvntGameArresting.PhaseType> arresting = new List<EvntGameArresting.PhaseType>();
                 EventManager.Instance.AddListener<EvntGameArresting>(e => arresting.Add(e.Phase));
-                VehicleTests.StartRunToOnAir(run);
-                Rigidbody body = GameManager.Instance.PlayerVehicle.GetComponent<Rigidbody>();
-                body.isKinematic = true;
-                body.velocity = Vector3.zero;
+                VehicleTests.StartRunDriving(run);
 
-                // Stopped (held, as a wall would hold it) for a second: the police close in; three more seconds: arrested.
-                run.Seconds(1.5f);
+                // Driven into a house, the car stops against its wall; stopped for a second: the police close in; three
+                // more seconds: arrested.
+                GameObject house = VehicleTests.HouseAhead(GameManager.Instance.VehicleTransform, 20f);
+                RunUntil(run, () => arresting.Count > 0, 5f);
                 Assert.Equal(new[] { EvntGameArresting.PhaseType.Start }, arresting);
-                run.Seconds(3f);
+                Assert.InRange(house.transform.position.z - GameManager.Instance.GetVehiclePosition().z, 6.9f, 15f);
+                run.Seconds(3.5f);
                 Assert.Equal(new[] { EvntGameArresting.PhaseType.Start, EvntGameArresting.PhaseType.Arrested }, arresting);
                 Assert.Equal(Common.InGamePhaseType.GameOver, GameManager.Instance.Phase);
                 Assert.Empty(run.Errors);

@@ -1,7 +1,7 @@
 // Stand-in for Unity's physics (not the engine): queries test against box and sphere colliders; each fixed step moves the
 // non-kinematic bodies by their velocities, grounded wheels push, brake, steer and hold up their body, a body whose
-// enabled wheels have no ground under them falls (gravity acts on nothing else; no collision response), and colliders
-// that start or stop overlapping get Unity's trigger and collision messages.
+// enabled wheels have no ground under them falls (gravity acts on nothing else), solid colliders that meet are pushed
+// apart (a plain inelastic hit), and colliders that start or stop overlapping get Unity's trigger and collision messages.
 using System;
 using System.Collections.Generic;
 
@@ -404,10 +404,15 @@ namespace UnityEngine
 
         private static readonly Vector3 kGravity = new Vector3(0f, -9.81f, 0f);
 
+        // How near two solid colliders pushed apart stay in touch.
+        private const float kSkin = 0.01f;
+
         // During the step the scene's enabled colliders and their bounds are taken once, after the bodies moved.
         private static readonly List<Collider> _live = new List<Collider>();
         private static readonly List<Bounds> _liveBounds = new List<Bounds>();
+        private static readonly List<Rigidbody> _liveBodies = new List<Rigidbody>();
         private static bool _inStep;
+        private static float _dt;
         private static readonly List<WheelCollider> _wheels = new List<WheelCollider>();
 
         // The touching pairs of the last step (key: both instance ids), and the pairs told to ignore each other.
@@ -418,6 +423,16 @@ namespace UnityEngine
             public bool trigger;
         }
 
+        // A message of the step, sent once every solid pair is apart.
+        private struct Message
+        {
+            public Collider self;
+            public bool trigger;
+            public object value;
+        }
+
+        private static readonly List<Message> _messages = new List<Message>();
+        private static readonly List<int> _order = new List<int>();
         private static Dictionary<long, Contact> _contacts = new Dictionary<long, Contact>();
         private static Dictionary<long, Contact> _touching = new Dictionary<long, Contact>();
         private static readonly HashSet<long> _ignored = new HashSet<long>();
@@ -437,6 +452,8 @@ namespace UnityEngine
             Array.Clear(_layerIgnores, 0, 32);
         }
 
+        private static Bounds Grown(Bounds b) { return new Bounds(b.center, b.size + Vector3.one * (kSkin * 2f)); }
+
         private static bool Overlap(Bounds p, Bounds q)
         {
             Vector3 a = p.min, b = p.max, c = q.min, d = q.max;
@@ -444,57 +461,58 @@ namespace UnityEngine
         }
 
         // Contacts, as Unity finds them: a collider on a non-kinematic body, or a trigger on any body, against the
-        // scene's colliders (not its own body's); pairs that begin touching get OnTriggerEnter (either is a trigger)
-        // or OnCollisionEnter, pairs that part get OnTriggerExit.
+        // scene's colliders (not its own body's); the pairs whose bounds overlap are found by a sweep along x. Solid
+        // pairs are pushed apart (Separate); then pairs that begin touching get OnTriggerEnter (either is a trigger) or
+        // OnCollisionEnter (with the velocities they met at), and pairs that part get OnTriggerExit.
         private static void Touch()
         {
             _touching.Clear();
+            _order.Clear();
             for (int i = 0; i < _live.Count; i++)
             {
-                Collider a = _live[i];
-                Rigidbody ra = a.attachedRigidbody;
-                if (ra == null || (ra.isKinematic && !a.isTrigger))
+                _order.Add(i);
+            }
+            _order.Sort((p, q) => _liveBounds[p].min.x.CompareTo(_liveBounds[q].min.x));
+            for (int s = 0; s < _order.Count; s++)
+            {
+                int i = _order[s];
+                float right = _liveBounds[i].max.x + kSkin;
+                for (int u = s + 1; u < _order.Count && _liveBounds[_order[u]].min.x <= right; u++)
                 {
-                    continue;
-                }
-                for (int j = 0; j < _live.Count; j++)
-                {
-                    Collider b = _live[j];
-                    if (i == j || !Overlap(_liveBounds[i], _liveBounds[j]))
+                    int j = _order[u];
+                    if (Overlap(_liveBounds[i], _liveBounds[j]))
                     {
-                        continue;
+                        Pair(Math.Min(i, j), Math.Max(i, j), false);
                     }
-                    Rigidbody rb = b.attachedRigidbody;
-                    if (rb == ra || (j < i && rb != null && (!rb.isKinematic || b.isTrigger)))
+                    else if (Overlap(Grown(_liveBounds[i]), _liveBounds[j]))
                     {
-                        continue;
-                    }
-                    long key = Key(a, b);
-                    if (!_ignored.Contains(key) && GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer) == false)
-                    {
-                        _touching[key] = new Contact { a = a, b = b, trigger = a.isTrigger || b.isTrigger };
+                        Pair(Math.Min(i, j), Math.Max(i, j), true);
                     }
                 }
             }
             Dictionary<long, Contact> before = _contacts;
             _contacts = _touching;
             _touching = before;
+            _messages.Clear();
             foreach (KeyValuePair<long, Contact> pair in _contacts)
             {
                 if (!before.ContainsKey(pair.Key))
                 {
                     Contact c = pair.Value;
-                    if (c.trigger)
-                    {
-                        Send(c.a, "OnTriggerEnter", c.b);
-                        Send(c.b, "OnTriggerEnter", c.a);
-                    }
-                    else
-                    {
-                        Send(c.a, "OnCollisionEnter", Collide(c.a, c.b));
-                        Send(c.b, "OnCollisionEnter", Collide(c.b, c.a));
-                    }
+                    _messages.Add(new Message { self = c.a, trigger = c.trigger, value = c.trigger ? (object)c.b : Collide(c.a, c.b) });
+                    _messages.Add(new Message { self = c.b, trigger = c.trigger, value = c.trigger ? (object)c.a : Collide(c.b, c.a) });
                 }
+            }
+            foreach (Contact c in _contacts.Values)
+            {
+                if (!c.trigger)
+                {
+                    Separate(c.a, c.b);
+                }
+            }
+            foreach (Message m in _messages)
+            {
+                Send(m.self, m.trigger ? "OnTriggerEnter" : "OnCollisionEnter", m.value);
             }
             foreach (KeyValuePair<long, Contact> pair in before)
             {
@@ -503,6 +521,91 @@ namespace UnityEngine
                 {
                     Send(c.a, "OnTriggerExit", c.b);
                     Send(c.b, "OnTriggerExit", c.a);
+                }
+            }
+        }
+
+        // Two overlapping colliders (i < j) touch when one of them is a collider on a non-kinematic body or a trigger on
+        // a body; that one comes first (the lower index when both are), and its own body's colliders are not met. Solid
+        // colliders that were pushed apart last step still touch while they are within the skin of each other.
+        private static void Pair(int i, int j, bool withinSkin)
+        {
+            Collider a = _live[i], b = _live[j];
+            Rigidbody ra = _liveBodies[i], rb = _liveBodies[j];
+            if (ra == rb)
+            {
+                return;
+            }
+            if (ra == null || (ra.isKinematic && !a.isTrigger))
+            {
+                if (rb == null || (rb.isKinematic && !b.isTrigger))
+                {
+                    return;
+                }
+                Collider t = a; a = b; b = t;
+            }
+            long key = Key(a, b);
+            if (withinSkin && (a.isTrigger || b.isTrigger || !_contacts.ContainsKey(key)))
+            {
+                return;
+            }
+            if (!_ignored.Contains(key) && GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer) == false)
+            {
+                _touching[key] = new Contact { a = a, b = b, trigger = a.isTrigger || b.isTrigger };
+            }
+        }
+
+        // Two solid colliders don't stay inside each other: the moving body is pushed back out (the way it came in) and loses
+        // its velocity into the other; two non-kinematic bodies share the push and the velocity by mass (a plain inelastic
+        // hit). A kinematic body or a collider with no body doesn't move. a is on a non-kinematic body (Pair).
+        private static void Separate(Collider a, Collider b)
+        {
+            if (!Touchable(a) || !Touchable(b))
+            {
+                return;
+            }
+            Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+            if (rb != null && rb.isKinematic)
+            {
+                rb = null;
+            }
+            Bounds p = a.bounds, q = b.bounds;
+            Vector3 depth = Vector3.Min(p.max, q.max) - Vector3.Max(p.min, q.min);
+            Vector3 closing = (ra.velocity - (rb == null ? Vector3.zero : rb.velocity)) * _dt;
+            int axis = -1;
+            for (int k = 0; k < 3; k++)
+            {
+                // The shallowest way among those they came in by this step (a fast car enters deep), else the shallowest.
+                if (depth[k] <= Mathf.Abs(closing[k]) + kSkin && (axis < 0 || depth[k] < depth[axis]))
+                {
+                    axis = k;
+                }
+            }
+            if (axis < 0)
+            {
+                axis = depth.x <= depth.y && depth.x <= depth.z ? 0 : depth.y <= depth.z ? 1 : 2;
+            }
+            if (depth[axis] <= 0f)
+            {
+                return;
+            }
+            Vector3 normal = Vector3.zero;
+            normal[axis] = p.center[axis] < q.center[axis] ? -1f : 1f;
+            float share = rb == null ? 1f : rb.mass / (ra.mass + rb.mass);
+            ra.transform.position += normal * (depth[axis] * share);
+            float va = Vector3.Dot(ra.velocity, normal);
+            float vb = rb == null ? 0f : Vector3.Dot(rb.velocity, normal);
+            if (rb != null)
+            {
+                rb.transform.position -= normal * (depth[axis] * (1f - share));
+            }
+            if (va < vb)
+            {
+                float common = rb == null ? 0f : (ra.mass * va + rb.mass * vb) / (ra.mass + rb.mass);
+                ra.velocity += normal * (common - va);
+                if (rb != null)
+                {
+                    rb.velocity += normal * (common - vb);
                 }
             }
         }
@@ -564,6 +667,7 @@ namespace UnityEngine
         // and their suspension holds it up (it does not sink into the ground).
         internal static void Simulate(float dt)
         {
+            _dt = dt;
             foreach (Rigidbody body in EngineLoop.Bodies())
             {
                 body._grounded = body._wheeled = false;
@@ -583,6 +687,7 @@ namespace UnityEngine
             }
             _live.Clear();
             _liveBounds.Clear();
+            _liveBodies.Clear();
             List<WheelCollider> wheels = _wheels;
             wheels.Clear();
             foreach (Collider c in EngineLoop.Colliders())
@@ -595,6 +700,7 @@ namespace UnityEngine
                 {
                     _live.Add(c);
                     _liveBounds.Add(c.bounds);
+                    _liveBodies.Add(c.attachedRigidbody);
                 }
             }
             _inStep = true;
