@@ -575,7 +575,8 @@ namespace UnityEngine
             int axis = -1;
             for (int k = 0; k < 3; k++)
             {
-                // The shallowest way among those they came in by this step (a fast car enters deep), else the shallowest.
+                // The shallowest way among those they came in by this step (a fast car enters deep), else the shallowest
+                // level way.
                 if (depth[k] <= Mathf.Abs(closing[k]) + kSkin && (axis < 0 || depth[k] < depth[axis]))
                 {
                     axis = k;
@@ -583,7 +584,7 @@ namespace UnityEngine
             }
             if (axis < 0)
             {
-                axis = depth.x <= depth.y && depth.x <= depth.z ? 0 : depth.y <= depth.z ? 1 : 2;
+                axis = depth.x <= depth.z ? 0 : 2;
             }
             if (depth[axis] <= 0f)
             {
@@ -591,7 +592,8 @@ namespace UnityEngine
             }
             Vector3 normal = Vector3.zero;
             normal[axis] = p.center[axis] < q.center[axis] ? -1f : 1f;
-            float share = rb == null ? 1f : rb.mass / (ra.mass + rb.mass);
+            // Met from above or below, only the upper body moves (nothing is pushed down into its ground).
+            float share = rb == null ? 1f : axis == 1 ? (normal.y > 0f ? 1f : 0f) : rb.mass / (ra.mass + rb.mass);
             ra.transform.position += normal * (depth[axis] * share);
             float va = Vector3.Dot(ra.velocity, normal);
             float vb = rb == null ? 0f : Vector3.Dot(rb.velocity, normal);
