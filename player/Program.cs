@@ -91,11 +91,24 @@ namespace Player
                 string[] touch = call.Length > 1 ? call[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
                 if (touch.Length >= 2)
                 {
-                    data.position = new Vector2(float.Parse(touch[0], CultureInfo.InvariantCulture), float.Parse(touch[1], CultureInfo.InvariantCulture));
+                    float x, y;
+                    if (!float.TryParse(touch[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out x)
+                        || !float.TryParse(touch[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out y))
+                    {
+                        UnityEngine.Debug.LogWarningFormat("Not a touch position: {0}", line);
+                        return;
+                    }
+                    data.position = new Vector2(x, y);
                 }
                 if (touch.Length >= 3)
                 {
-                    data.pointerId = int.Parse(touch[2], CultureInfo.InvariantCulture);
+                    int id;
+                    if (!int.TryParse(touch[2], NumberStyles.Integer, CultureInfo.InvariantCulture, out id))
+                    {
+                        UnityEngine.Debug.LogWarningFormat("Not a pointer id: {0}", line);
+                        return;
+                    }
+                    data.pointerId = id;
                 }
                 target.SendMessage(call[0], data);
             }

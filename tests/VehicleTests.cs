@@ -101,6 +101,8 @@ namespace Tests
                 }
                 Transform wheel = vehicle.transform.Find("Mesh/WheelFL");
                 float heading = vehicle.transform.eulerAngles.y;
+                // A mistyped touch is passed over with a warning, and the player goes on.
+                Player.Program.Deliver("/Canvas/Input/Steering: OnPointerDown 9OO 960 1");
                 Deliver(run, "/Canvas/Input/Steering: OnPointerDown 900 960 1");
                 run.Seconds(0.5f);
                 Assert.True(pvc.Steering > 10f);
