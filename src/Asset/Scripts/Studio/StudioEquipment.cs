@@ -139,7 +139,7 @@ public class StudioEquipment : DeliveryReward
         float destination = 0.0f;    
         Vector3 pos = _transform.localPosition;
 
-        while (Mathf.Abs(_transform.position.y - destination) > 0.05f)
+        while (Mathf.Abs(_transform.localPosition.y - destination) > 0.05f)
         {
             pos = _transform.localPosition;
 
