@@ -109,6 +109,18 @@ namespace Tests
             List<GameObject> alive = new List<GameObject>();
             WorldManager.Instance.GetCitizensInRadius(GameManager.Instance.GetVehiclePosition(), 60f, ref alive);
             Assert.DoesNotContain(citizens[0], alive);
+
+            // Two tick damages that each kill in the same frame: the citizen dies once.
+            Citizen burnt = citizens[1].GetComponent<Citizen>();
+            EventController burnt_ec = burnt.GetComponent<EventController>();
+            foreach (Common.HealthType type in new[] { Common.HealthType.Damage_Flame, Common.HealthType.Damage_Poison })
+            {
+                EvntGameTickDamage tick = burnt_ec.GetEvent<EvntGameTickDamage>();
+                tick.Info = new Common.TickDamageInfo { DamageType = type, Duration = 1f, Tick = 0.01f, MinDamage = 1000, MaxDamage = 1000 };
+                burnt_ec.Raise(tick);
+            }
+            _run.Run(2);
+            Assert.Single(deaths, id => id == burnt.Identifier);
             Assert.Empty(_run.Errors);
         }
 

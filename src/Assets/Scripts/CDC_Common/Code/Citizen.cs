@@ -117,7 +117,7 @@ public abstract class Citizen : ObjectPoolEntry
 		if (_tickDamages.Count <= 0)
 			return;
 
-		for (int i = _tickDamages.Count - 1; i >= 0; --i)
+		for (int i = _tickDamages.Count - 1; i >= 0 && _alive; --i)
 		{
 			var info = _tickDamages[i];
               
