@@ -229,7 +229,8 @@ public class GUIRewardDialogue : MonoBehaviour
         RewardQueueInfo info = new RewardQueueInfo(type, category, int_1, string_1);
 
         // 화면이 활성화 된 상태에서는 큐에 우선 저장한다.
-        if (this._rewardDialogue != null && this._rewardDialogue.activeSelf == true)
+        if ((this._rewardDialogue != null && this._rewardDialogue.activeSelf == true) ||
+            (this._singleLineDialogue != null && this._singleLineDialogue.activeSelf == true))
         {
             this._rewardQueue?.Add(info);
         }
