@@ -44,6 +44,15 @@ public class InGameCrimeMeter : InGameBase
         EventManager.Instance.AddListener<EvntGameCrimeLevel>(OnEvent);
     }
 
+    private void OnDestroy()
+    {
+        EventManager em = EventManager.Instance;
+        if (em != null)
+        {
+            em.RemoveListener<EvntGameCrimeLevel>(OnEvent);
+        }
+    }
+
     protected override void Register()
     {
         Common.InGameGUIInfo info = new Common.InGameGUIInfo(gameObject, this);
