@@ -32,6 +32,17 @@ public class BasicWeaponButton : MonoBehaviour, IPointerDownHandler
         EventManager.Instance.AddListener<EvntPlayerDeactivateBasicWeapon>(OnEvent);
     }
 
+    void OnDestroy()
+    {
+        EventManager em = EventManager.Instance;
+        if (em != null)
+        {
+            em.RemoveListener<EvntGameSelectVehicle>(OnEvent);
+            em.RemoveListener<EvntPlayerActivateBasicWeapon>(OnEvent);
+            em.RemoveListener<EvntPlayerDeactivateBasicWeapon>(OnEvent);
+        }
+    }
+
     void Update()
     {
     }
