@@ -230,7 +230,7 @@ public class LobbyBroadcasting : LobbyMenu
     // Assign ability bubble
     if (_bubbleCategory.Equals(Common.StudioEquipmentType.None) == false)
     {
-      string seqKey = CoreManager.Instance.GetActiveSingleSEQ(_currentCategory);
+      string seqKey = CoreManager.Instance.GetActiveSingleSEQ(_bubbleCategory);
 
       GameDataEditor.GDEStudioEquipmentData data = CoreManager.Instance.GetSEQData(seqKey);
       UpdateAbilityBubble(data);
