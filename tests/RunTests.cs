@@ -382,9 +382,9 @@ namespace Tests
                 Assert.Equal(1f, Time.timeScale);
                 Assert.All(screens, screen => Assert.True(screen.activeSelf, screen.name));
 
-                // Meanwhile the viewer updates reached the hidden viewer count: Unity refuses an inactive object a coroutine
-                // and logs it, as the stand-in does.
-                Assert.All(run.Errors, e => Assert.StartsWith("Coroutine couldn't be started because the the game object 'Viewer Count'", e));
+                // Meanwhile the viewer updates reached the hidden viewer count, and a hostile's shot the hidden health bar: Unity
+                // refuses an inactive object a coroutine and logs it, as the stand-in does.
+                Assert.All(run.Errors, e => Assert.Matches("^Coroutine couldn't be started because the the game object '(Viewer Count|Health Bar)'", e));
             }
         }
 

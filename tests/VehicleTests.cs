@@ -107,7 +107,8 @@ namespace Tests
                 run.Seconds(0.5f);
                 Assert.True(pvc.Steering > 10f);
                 Assert.Equal(pvc.Steering, pvc.FrontWheel.ColliderLeft.steerAngle, 3);
-                Assert.Equal(pvc.Steering, Turn(0f, wheel.localEulerAngles.y), 1);
+                // The wheel's spin can turn its angles over (y and z by half a turn): its steer is y less z, as the car sets it.
+                Assert.Equal(pvc.Steering, Turn(0f, wheel.localEulerAngles.y - wheel.localEulerAngles.z), 1);
                 Assert.True(Turn(heading, vehicle.transform.eulerAngles.y) > 10f);
                 Deliver(run, "/Canvas/Input/Steering: OnPointerUp 900 960 1");
                 run.Seconds(1f);
@@ -130,9 +131,10 @@ namespace Tests
                 // Off the ground the vehicle takes off, loses its torque, falls back, and on landing reports how far it flew
                 // (the car is lifted by hand, as by a bump).
                 Assert.Empty(jumps);
-                for (int i = 0; i < 300 && Mathf.Repeat(vehicle.transform.position.z, Common.Globals.TileHeight) < 20f; ++i)
+                for (int i = 0; i < 300 && Mathf.Abs(Mathf.Repeat(vehicle.transform.position.z, Common.Globals.TileHeight) - 35f) > 15f; ++i)
                 {
-                    // It takes off past the ring that a desert tile stands on the road, 10 m into the tile.
+                    // It takes off 20 to 50 m into a tile: past the ring that a desert tile stands on the road, 10 m into the
+                    // tile, and short of the next tile's.
                     run.Run(1);
                 }
                 vehicle.transform.position += new Vector3(0f, 5f, 0f);

@@ -1039,6 +1039,14 @@ public abstract class VehicleController : MonoBehaviour {
     #region 타이어의 파티클 관련
 
     private void ProcessTireEffect(string floor_name) {
+        if (floor_name.Contains("Desert")) {
+            _currentFloorType = Common.FloorType.Desert;
+        } else if (floor_name.Contains("Grass")) {
+            _currentFloorType = Common.FloorType.Grassland;
+        } else if (floor_name.Contains("Road")) {
+            _currentFloorType = Common.FloorType.Road;
+        }
+
         if (_reversing) {
             return ;
         }
