@@ -38,6 +38,7 @@ public class WorldManager : MonoBehaviour
     //
     private Dictionary<int, GameObject> _sectors;
     private bool _clearingSector;
+    private GameObject _removingSector;
 
     // [Cache]
     private List<int> _integerCache;
@@ -372,6 +373,13 @@ public class WorldManager : MonoBehaviour
         _clearingSector = true;
         StopAllCoroutines();
 
+        if (_removingSector != null)
+        {
+            GameObject pending = _removingSector;
+            _removingSector = null;
+            yield return StartCoroutine(RemoveSector(pending));
+        }
+
         foreach (KeyValuePair<int, GameObject> elem in _sectors)
         {
             GameObject sector = elem.Value;
@@ -419,7 +427,9 @@ public class WorldManager : MonoBehaviour
             }
 
             _sectors.Remove(_tileClearCache[i]);
+            _removingSector = sector;
             yield return StartCoroutine(RemoveSector(sector));
+            _removingSector = null;
         }
     }
     private void InitializeSectorsLookup()
