@@ -22,10 +22,10 @@ public class DMDamage : DailyMission
         switch (_subCategory)
         {
             case 1:
-                AddCount(-e.Variation);
+                if (e.Variation < 0) AddCount(-e.Variation);
                 break;
             case 2:
-                AddCount(e.Variation);
+                if (e.Variation > 0) AddCount(e.Variation);
                 break;
             case 3:
                 AddDamage(e, Common.HealthType.Damage_Crash);
