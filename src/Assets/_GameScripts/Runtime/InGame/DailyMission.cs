@@ -35,6 +35,10 @@ public abstract class DailyMission
     // 기록형: 이번 판의 기록이 지금까지의 수치보다 크면 그만큼 올린다.
     protected void RecordCount(int value)
     {
-        AddCount(value - CoreManager.Instance.GetDailyMissionInfo().CurrentCount);
+        int diff = value - CoreManager.Instance.GetDailyMissionInfo().CurrentCount;
+        if (diff > 0)
+        {
+            AddCount(diff);
+        }
     }
 }
