@@ -27,6 +27,7 @@ public class GUIModalDialogue : MonoBehaviour
         public UnityAction YesAction;
         public UnityAction NoAction;
         public UnityAction OKAction;
+        public bool IsOK;
     }
 
     #region Public Methods
@@ -125,7 +126,8 @@ public class GUIModalDialogue : MonoBehaviour
                 Message = question,
                 YesAction = null,
                 NoAction = null,
-                OKAction = ok_action
+                OKAction = ok_action,
+                IsOK = true
             };
 
             if (this._dialogueQueue != null)
@@ -188,7 +190,7 @@ public class GUIModalDialogue : MonoBehaviour
             DialogueInfo info = this._dialogueQueue[0];
             this._dialogueQueue.RemoveAt(0);
 
-            if(info.OKAction != null)
+            if(info.IsOK)
             {
                 this.ShowDialogue(info.Message, info.OKAction);
             }
