@@ -103,10 +103,11 @@ public class GUIProgressReward : MonoBehaviour
             float height = this._rttrProgressGauge.sizeDelta.y;
             this._rttrProgressGauge.sizeDelta = new Vector2(width, height);
 
-            if (this.CheckExceedProgressThreshold(data, next_reward_index, current_viewer))
+            while (this.CheckExceedProgressThreshold(data, next_reward_index, current_viewer))
             {
                 // 보상 획득 표시하기!
                 this.MarkAchieved(next_reward_index - 1);
+                next_reward_index++;
             }
 
             yield return null;
