@@ -77,6 +77,7 @@ public class HCSniperController : MonoBehaviour
                     {
                         _fireTimer = 0.0f;
                         _coolDownTimer = CoolDownTime;
+                        _onTarget = false;
 
                         // Remove line.
                         if (_line != null)

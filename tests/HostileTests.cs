@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using GameDataEditor;
 using UnityEngine;
 using Xunit;
@@ -95,7 +96,9 @@ namespace Tests
                 Func<bool> crane = () => attackers.Exists(hc => hc.name == "Crane");
                 Func<bool> missiles = () => explosions.Exists(e => e.Owner != null && e.Owner.name == "Police_Attack_Tower_02");
                 Func<bool> shells = () => explosions.Exists(e => e.Owner == null && e.Radius == 5f);
-                Func<bool> sniper = () => aims.Contains(EvntHCSniperAimInformation.PhaseType.InProgress);
+                // The sniper aims, fires and, cooled down, starts a new aim.
+                Func<bool> sniper = () => aims.Where((phase, i) => i > 0 && phase == EvntHCSniperAimInformation.PhaseType.Start
+                    && aims[i - 1] == EvntHCSniperAimInformation.PhaseType.InProgress).Any();
 
                 // The missile tower fires at a car before its face; spawned up to 40° off the road, it may never have one.
                 // This one stands by the road the car has just passed, facing the way it drives.
