@@ -122,7 +122,10 @@ public class ItemSpawnSpotController : ObjectPoolEntry
     {
         GameDataEditor.GDEMapItemData data = ChooseItem();
         if (data == null)
+        {
+            _deployed = true;
             return;
+        }
 
         // Height check.
         float floorHeight = 0.0f;
