@@ -332,6 +332,7 @@ public class BaseCampController : MonoBehaviour
         {
             ObjectPoolManager.Instance.ReturnGameObject( _garageBrandBooth );
             _garageBrandBooth = null;
+            _garageBoothID = string.Empty;
         }
         
         GameObject shopBooth = ObjectPoolManager.Instance.GetGameObject( "Brand_Booth_Rental_Shop" );
@@ -633,6 +634,11 @@ public class BaseCampController : MonoBehaviour
         {
             ObjectPoolManager.Instance.ReturnGameObject( so );
             _seqs[category] = null;
+        }
+        if( category == StudioEquipmentType.Speaker && _seqRightSpeaker != null )
+        {
+            ObjectPoolManager.Instance.ReturnGameObject( _seqRightSpeaker );
+            _seqRightSpeaker = null;
         }
     }
 
@@ -2174,7 +2180,7 @@ public class BaseCampController : MonoBehaviour
             _deliveryFireworksEffect.SetActive( true );
         }
         // Spot Light Effect를 이동시킵니다.
-        if( _trDeliveryGetSpotLight != null )
+        if( _trDeliveryGetSpotLight != null && slot_info.RewardModel != null )
         {
             Vector3 my      = _trDeliveryGetSpotLight.position;
             Vector3 target  = slot_info.RewardModel.transform.position;
