@@ -125,7 +125,8 @@ namespace Tests
                 Assert.True(GameManager.Instance.IsPlaying);
                 Assert.True(GameManager.Instance.GameTime > paused_at);
 
-                // Wrecked: the vehicle's health runs out, the run ends and the result shows what it keeps.
+                // Wrecked: the vehicle's health runs out, the run ends (the map items' marks all go) and the result shows what
+                // it keeps.
                 GameObject result = ingame.Find("Result").gameObject;
                 EvntGameTrapDamage damage = EventManager.Instance.GetEvent<EvntGameTrapDamage>();
                 damage.Damage = 10000;
@@ -134,6 +135,7 @@ namespace Tests
                 Assert.Equal(Common.InGamePhaseType.GameOver, GameManager.Instance.Phase);
                 Assert.Contains("game over " + GameManager.Instance.CurrentViewerCount, flow);
                 Assert.True(result.activeSelf);
+                Assert.Empty(InGame("Navigation").GetComponentsInChildren<InGameNavigationEntry>());
 
                 // The platform takes its commission (Desert Local TV: 30%) from the stars (the chat's and those the car
                 // picked up on its way).

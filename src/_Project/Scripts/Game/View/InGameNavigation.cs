@@ -124,7 +124,7 @@ public class InGameNavigation : MonoBehaviour
             return;
         }
 
-        for (int i = 0; i < _indicators.Count; ++i)
+        for (int i = _indicators.Count - 1; i >= 0; --i)
         {
             if (_indicators[i] != null)
             {
