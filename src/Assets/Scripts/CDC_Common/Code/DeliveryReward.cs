@@ -167,7 +167,7 @@ public class DeliveryReward : ObjectPoolEntry
 
         // 회전 연출로 인해 transform.position.y를 추측하기 쉽지 않다. transform.localPosition을 사용하자.
         Vector3 pos = _transform.localPosition;
-        while (Mathf.Abs(_transform.position.y - destination) > 0.05f)
+        while (Mathf.Abs(_transform.localPosition.y - destination) > 0.05f)
         {
             pos = _transform.localPosition;
             float amount = 8.0f * Time.deltaTime;
