@@ -251,10 +251,10 @@ public class AIVehicleController : VehicleController
             DrawSensorLine(pos, _transform.forward, Sensor.FrontLength);
         }
 
-        Vector3 left = Quaternion.AngleAxis(Sensor.FrontAngle, _transform.up) * _transform.forward;
+        Vector3 rightFront = Quaternion.AngleAxis(Sensor.FrontAngle, _transform.up) * _transform.forward;
 
         Array.Clear(_raycastCache, 0, _raycastCache.Length);
-        count = Physics.RaycastNonAlloc(pos, left, _raycastCache, Sensor.FrontLength, mask);
+        count = Physics.RaycastNonAlloc(pos, rightFront, _raycastCache, Sensor.FrontLength, mask);
 
         // right-front
         if (count > 0)
@@ -264,7 +264,7 @@ public class AIVehicleController : VehicleController
         }
         else
         {
-            DrawSensorLine(pos, left, Sensor.FrontLength);
+            DrawSensorLine(pos, rightFront, Sensor.FrontLength);
         }
 
         // left side
@@ -286,10 +286,10 @@ public class AIVehicleController : VehicleController
             DrawSensorLine(pos, _transform.forward, Sensor.FrontLength);
         }
 
-        Vector3 right = Quaternion.AngleAxis(-Sensor.FrontAngle, _transform.up) * _transform.forward;
+        Vector3 leftFront = Quaternion.AngleAxis(-Sensor.FrontAngle, _transform.up) * _transform.forward;
 
         Array.Clear(_raycastCache, 0, _raycastCache.Length);
-        count = Physics.RaycastNonAlloc(pos, right, _raycastCache, Sensor.FrontLength, mask);
+        count = Physics.RaycastNonAlloc(pos, leftFront, _raycastCache, Sensor.FrontLength, mask);
 
         // left-front
         if (count > 0)
@@ -299,7 +299,7 @@ public class AIVehicleController : VehicleController
         }
         else
         {
-            DrawSensorLine(pos, right, Sensor.FrontLength);
+            DrawSensorLine(pos, leftFront, Sensor.FrontLength);
         }
 
         pos = _transform.position;
