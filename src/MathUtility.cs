@@ -35,7 +35,7 @@ public class MathUtility {
 	}
 
 	public static float AdjustRotation(float angle_degree) {
-		float new_angle = (float)(angle_degree % 360);
+		float new_angle = angle_degree % 360;
 		if (new_angle > 180.0f) {
 			new_angle -= 360.0f;
 		}
@@ -47,9 +47,9 @@ public class MathUtility {
 
 	public static Vector3 AdjustRotation(Vector3 euler_angle) {
 		Vector3 new_angle = euler_angle;
-		new_angle.x = (float)(new_angle.x % 360);
-		new_angle.y = (float)(new_angle.y % 360);
-		new_angle.z = (float)(new_angle.z % 360);
+		new_angle.x = new_angle.x % 360;
+		new_angle.y = new_angle.y % 360;
+		new_angle.z = new_angle.z % 360;
 
 		if (new_angle.x > 180.0f) {
 			new_angle.x -= 360.0f;

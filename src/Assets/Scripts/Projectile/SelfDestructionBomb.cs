@@ -185,7 +185,7 @@ public class SelfDestructionBomb : ProjectileController
 		float maxDistanceDelta = Mathf.Max(_kJumpMoveSpeed, _kApproachMaxSpeed) * Time.deltaTime;
 		Vector3 vector = Vector3.MoveTowards(position, position2, maxDistanceDelta);
 		float t = Mathf.Clamp01(_jumpTimer / _kJumpDuration);
-		float f = _kMaxJumpSinAngle * t * ((float)Mathf.PI / 180f);
+		float f = _kMaxJumpSinAngle * t * (Mathf.PI / 180f);
 		vector.y = Mathf.Sin(f) * _kJumpHeight;
 		_transform.position = vector;
 		if (_jumpTimer > _kJumpDuration)

@@ -291,7 +291,7 @@ public class InGameMoneyParticle : ObjectPoolEntry
 
             if (Mode3D)
             {
-                _rttr.localPosition = (Vector2)CalculateInitialPosition();
+                _rttr.localPosition = CalculateInitialPosition();
             }
             else
             {
