@@ -78,9 +78,9 @@ public class PatrolCarController : AIVehicleController
 
 		Vector3 size = new Vector3 (_bounds.extents.x + 0.5f, 0.3f, 0.2f);
 		Vector3 direction = _transform.forward;
-		int size1 = Physics.BoxCastNonAlloc (position, size, direction, _raycastCache,
+		int count = Physics.BoxCastNonAlloc (position, size, direction, _raycastCache,
 			                        Quaternion.identity, distance, layerMask);
-		if (size1 > 0) {
+		if (count > 0) {
 			return false;
 		}
 

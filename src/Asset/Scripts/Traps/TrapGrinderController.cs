@@ -64,27 +64,27 @@ public class TrapGrinderController : TrapController
         if (other == null) return;
         if (other.attachedRigidbody == null) return;
 
-        GameObject temp = other.attachedRigidbody.gameObject;
-        if (temp == null) return;
+        GameObject target = other.attachedRigidbody.gameObject;
+        if (target == null) return;
 
         int layer = other.gameObject.layer;
 
         if (layer == LayerMask.NameToLayer("Player"))
         {
-            if (!IsExistVictim(temp))
+            if (!IsExistVictim(target))
             {
                 SendPlayerDamageEvent();
-                SendSpeedModificationEvent(temp);
-                AddVictim(temp);
+                SendSpeedModificationEvent(target);
+                AddVictim(target);
             }
         }
         else if (layer == LayerMask.NameToLayer("Vehicle"))
         {
-            if (!IsExistVictim(temp))
+            if (!IsExistVictim(target))
             {
-                SendCitizenDamageEvent(temp);
-                SendSpeedModificationEvent(temp);
-                AddVictim(temp);
+                SendCitizenDamageEvent(target);
+                SendSpeedModificationEvent(target);
+                AddVictim(target);
             }
         }
     }

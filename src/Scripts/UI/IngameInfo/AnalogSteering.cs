@@ -71,15 +71,15 @@ public class AnalogSteering : Steering, IPointerEnterHandler, IPointerUpHandler,
         anchored_position.x = Mathf.Clamp(anchored_position.x + _accumulatedSteering, -_clampWidth, _clampWidth);
         _rttrController.anchoredPosition = anchored_position;
 
-        var square_root = Mathf.Clamp(anchored_position.x / _clampWidth, -1f, 1f);
-        var angle = -45f * square_root;
+        var steer_ratio = Mathf.Clamp(anchored_position.x / _clampWidth, -1f, 1f);
+        var angle = -45f * steer_ratio;
         _rttrSteering.eulerAngles = new Vector3(0f, 0f, angle);
 
         var e = EventManager.Instance.GetEvent<EvntInputSteering>();
         if (e != null)
         {
             e.Phase = EvntInputSteering.PhaseType.InProgress;
-            e.SteerRatio = square_root;
+            e.SteerRatio = steer_ratio;
             EventManager.Instance.QueueEvent(e);
         }
 

@@ -652,8 +652,8 @@ public class WorldManager : MonoBehaviour
             _sectorCache.Add(keyvalue.Value);
         }
 
-        int test = MathUtility.RandomWeighted(_integerCache);
-        if ((_integerCache.Count<=0) || (_sectorCache.Count<=0) || (_sectorCache.Count<=test))
+        int index = MathUtility.RandomWeighted(_integerCache);
+        if ((_integerCache.Count<=0) || (_sectorCache.Count<=0) || (_sectorCache.Count<=index))
         {
             WorldSectorModel temp;
             if (_sectorsLookup.TryGetValue("Tile_Desert_L01_None_001".GetHashCode(), out temp))
@@ -667,7 +667,7 @@ public class WorldManager : MonoBehaviour
             return null;
         }
 
-        return _sectorCache[test];
+        return _sectorCache[index];
     }
     private IEnumerator RemoveSector(GameObject sector)
     {
@@ -986,8 +986,7 @@ public class WorldManager : MonoBehaviour
                 return WorldSectorCreator.RoleType.None;
         }
 
-        int test = MathUtility.RandomWeighted(_integerCache);
-        return (WorldSectorCreator.RoleType)test;
+        return (WorldSectorCreator.RoleType)MathUtility.RandomWeighted(_integerCache);
     }
 
     private void LoadBuildings(Transform parent, List<WorldObjectModel> container)

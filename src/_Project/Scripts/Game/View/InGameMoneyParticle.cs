@@ -236,14 +236,14 @@ public class InGameMoneyParticle : ObjectPoolEntry
 
                     _deceleration += 80.0f * Time.deltaTime;
 
-                    float oldSpeed = _acceleration;
-                    float newSpeed = Mathf.Max(0.0f, 200.0f - _deceleration);
+                    float trackSpeed = _acceleration;
+                    float spreadSpeed = Mathf.Max(0.0f, 200.0f - _deceleration);
 
-                    float oldMagnitude = (oldSpeed + 0.0f) * Time.deltaTime;
-                    float newMagnitude = (newSpeed + 0.0f) * Time.deltaTime;
+                    float trackMagnitude = (trackSpeed + 0.0f) * Time.deltaTime;
+                    float spreadMagnitude = (spreadSpeed + 0.0f) * Time.deltaTime;
 
-                    Vector2 spread = SpredDirection.normalized * newMagnitude;
-                    Vector2 track = (_destination - currentPosition).normalized * oldMagnitude;
+                    Vector2 spread = SpredDirection.normalized * spreadMagnitude;
+                    Vector2 track = (_destination - currentPosition).normalized * trackMagnitude;
 
                     float remainLength = (_destination - currentPosition).magnitude;
 

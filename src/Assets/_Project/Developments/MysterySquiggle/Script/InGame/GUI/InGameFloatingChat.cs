@@ -1169,8 +1169,8 @@ public class InGameFloatingChat : InGameBase
 	// others ////////////////////////////////////////////////////////////////////////////////
 	private void SendStarChatEvent(int identifier)
 	{
-		EvntGameStarChatDisplayed type = EventManager.Instance.GetEvent<EvntGameStarChatDisplayed>();
-		if (type == null)
+		EvntGameStarChatDisplayed e = EventManager.Instance.GetEvent<EvntGameStarChatDisplayed>();
+		if (e == null)
 		{
 			return;
 		}
@@ -1183,9 +1183,9 @@ public class InGameFloatingChat : InGameBase
 
 		Vector2 source_location = MathUtility.ConvertAnchoredPosition(rttr_src, rttr_dest);
 
-		type.Identifier = identifier;
-		type.SourceLocation = source_location;
-		EventManager.Instance.QueueEvent(type);
+		e.Identifier = identifier;
+		e.SourceLocation = source_location;
+		EventManager.Instance.QueueEvent(e);
 	}
 
 	// event handler /////////////////////////////////////////////////////////////////////////
