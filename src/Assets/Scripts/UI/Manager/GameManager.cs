@@ -795,8 +795,7 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public void CalculateInitialViewerIncrement() {
-		float viewer_increment = CoreManager.Instance.GetUserStatus(Common.UserStatusType.Viewer_Initial_Increment);
-		_viewerIncrement = viewer_increment;
+		_viewerIncrement = CoreManager.Instance.GetUserStatus(Common.UserStatusType.Viewer_Initial_Increment);
 	}
 
 	void UpdateViewer() {
@@ -1670,9 +1669,8 @@ public class GameManager : MonoBehaviour {
 
 	public int CalculateActionProgressMax(int level) {
 		float level_related = Mathf.Pow(_kActionProgressFactorA * level, 2.0f);
-		float fixed_amont = _kActionProgressFactorB;
 		
-		return Mathf.RoundToInt(level_related + fixed_amont);
+		return Mathf.RoundToInt(level_related + _kActionProgressFactorB);
 	}
 
 	public void InitiateActionProgress() {
