@@ -109,18 +109,18 @@ public class PCGunManController : MonoBehaviour
 	private void UpdateForActivation ()
 	{
 		Vector3 position = GameManager.Instance.GetVehiclePosition ();
-		Quaternion right = _transform.rotation;
+		Quaternion current = _transform.rotation;
 		Quaternion look = Quaternion.LookRotation (position - _transform.position);
 		float speed = _kActivationAngularSpeed * Time.deltaTime;
-		_transform.rotation = Quaternion.RotateTowards (right, look, speed);
+		_transform.rotation = Quaternion.RotateTowards (current, look, speed);
 	}
 	
 	private void UpdateForFiring ()
 	{
-		Quaternion right = _transform.rotation;
+		Quaternion current = _transform.rotation;
 		Quaternion look = Quaternion.LookRotation (_fireDestination - _transform.position);
 		float speed = _kActivationAngularSpeed * Time.deltaTime;
-		_transform.rotation = Quaternion.RotateTowards (right, look, speed);
+		_transform.rotation = Quaternion.RotateTowards (current, look, speed);
 	}
 	
 	private IEnumerator AttackProcess ()

@@ -474,7 +474,7 @@ public class InGameDailyMission : InGameBase
     IEnumerator PanelExitProcess()
     {
         float kAceleration = 1000f;
-        float kDeceleration = 400f;
+        float kStartSpeed = 400f;
 
         float acceleration = 0f;
         Vector2 position = ExitPosition;
@@ -484,7 +484,7 @@ public class InGameDailyMission : InGameBase
         while (Mathf.Abs(EnterPosition.x - position.x) > 0.1f)
         {
             acceleration += kAceleration * Time.deltaTime;
-            float amount = (kDeceleration + acceleration) * Time.deltaTime;
+            float amount = (kStartSpeed + acceleration) * Time.deltaTime;
 
             position.x = Mathf.Clamp(position.x + amount, ExitPosition.x, EnterPosition.x);
             _rttrNotification.anchoredPosition = position;

@@ -38,8 +38,8 @@ public class JYMagneticCraneController : ObjectPoolEntry
         if((go.layer == LayerMask.NameToLayer("Player") ||
             go.layer == LayerMask.NameToLayer("Vehicle")))
         {
-            VehicleController collider = go.GetComponent<VehicleController>();
-            if(collider != null && collider.Speed > 40.0f)
+            VehicleController vehicle = go.GetComponent<VehicleController>();
+            if(vehicle != null && vehicle.Speed > 40.0f)
             {
                 // 충돌 당시 자동차 진행 방향과 속력으로 크레인에 충격량 가한다.
                 if(_rbRope != null)
@@ -47,7 +47,7 @@ public class JYMagneticCraneController : ObjectPoolEntry
                     Vector3 v = go.transform.forward;
 
                     Vector3 forceCenter = _rbRope.worldCenterOfMass;
-                    Vector3 forceIntensity = new Vector3(v.x * collider.Speed * 0.5f, 0, v.z * collider.Speed * 0.5f);
+                    Vector3 forceIntensity = new Vector3(v.x * vehicle.Speed * 0.5f, 0, v.z * vehicle.Speed * 0.5f);
                     Vector3 forceApplied = forceCenter + new Vector3(0, -3, 0); // 지렛대 원리처럼 로프 위치에서 중심축을 조금 변위시킨다.
 
                     _rbRope.AddForceAtPosition(forceIntensity, forceApplied, ForceMode.VelocityChange);
