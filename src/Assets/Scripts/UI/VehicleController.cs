@@ -1072,15 +1072,11 @@ public abstract class VehicleController : MonoBehaviour {
         _tireEffectMileage = game_mileage;
 
         if (floor_name.Contains("Desert")) {
-            _currentFloorType = Common.FloorType.Desert;
             Vector3 position = _transform.position + (_transform.forward * -_bounds.extents.z);
             GameManager.Instance.CreateEffect(position, "Vehicle_Dust_01");
         } else if (floor_name.Contains("Grass")) {
-            _currentFloorType = Common.FloorType.Grassland;
             Vector3 position = _transform.position + (_transform.forward * -_bounds.extents.z);
             GameManager.Instance.CreateEffect(position, "Vehicle_Grass_01");
-        } else if (floor_name.Contains("Road")) {
-            _currentFloorType = Common.FloorType.Road;
         }
     }
     #endregion
