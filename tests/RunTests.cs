@@ -403,6 +403,18 @@ namespace Tests
                 VehicleTests.StartRunDriving(run);
                 GameObject attention = InGame("Top Bar/Center/Action Progress/Attention");
 
+                // The run's first wreck, a tree beside the car: its progress particle starts where the tree stands on screen.
+                EvntGameDestroyCityObject tree = EventManager.Instance.GetEvent<EvntGameDestroyCityObject>();
+                tree.Type = Common.CityObjectType.Common_Tree;
+                tree.Killer = GameManager.Instance.PlayerVehicle;
+                tree.Position = GameManager.Instance.GetVehiclePosition() + new Vector3(8f, 0f, 3f);
+                Vector2 tree_on_screen = Camera.main.WorldToScreenPoint(tree.Position);
+                EventManager.Instance.QueueEvent(tree);
+                run.Run(1);
+                InGameActionProgressParticle particle = Object.FindObjectsOfType<InGameActionProgressParticle>()
+                    .Single(p => p.gameObject.activeInHierarchy && p.Category == Common.ActionCategory.Devastator);
+                Assert.InRange(Vector2.Distance(particle.transform.position, tree_on_screen), 0f, 10f);
+
                 // Four near misses at once: one feedback (a repeat is dropped while it is queued or cooling down), but all
                 // their progress: 4 x 3 passes level 1's 10, so the gauge reads level 2 and the level-up pays a star.
                 for (int i = 0; i < 4; ++i)

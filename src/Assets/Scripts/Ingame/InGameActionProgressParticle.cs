@@ -149,8 +149,8 @@ public class InGameActionProgressParticle : ObjectPoolEntry
 
         if (_rttr != null)
         {
-            _rttr.localPosition = CalculateInitialPosition();
             _rttrParent = _rttr.parent as RectTransform;
+            _rttr.localPosition = CalculateInitialPosition();
         }
 
         if (_animator != null)
