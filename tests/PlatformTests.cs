@@ -117,7 +117,12 @@ namespace Tests
                 Program.Deliver(kWindow + ": ActivateCurrentPlatform");
                 run.Run(2);
                 Assert.Equal("plf_zoofreeca_tv", CoreManager.Instance.CurrentPlatformKey);
-                Assert.Equal("Lobby/plf_info_max_viewer: 6,000", Text(GameObject.Find(kPanel).transform, "Panel/Basic Information/Max Viewer"));
+                Transform panel = GameObject.Find(kPanel).transform;
+                Assert.Equal("Lobby/plf_info_max_viewer: 6,000", Text(panel, "Panel/Basic Information/Max Viewer"));
+                // Zoofreeca TV favours the devastator by one step, and no other category.
+                Assert.True(Active(panel, "Panel/Action Feedback/Devastator/Condition/Good/1"));
+                Assert.False(Active(panel, "Panel/Action Feedback/Devastator/Condition/Good/2"));
+                Assert.False(Active(panel, "Panel/Action Feedback/Attention/Condition/Good/1"));
 
                 // Arcade's conditions are not met: asking for it changes nothing.
                 arcade.Find("Progress Panel/Activation Button").GetComponent<Button>().onClick.Invoke();

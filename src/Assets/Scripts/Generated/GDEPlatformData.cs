@@ -21,7 +21,7 @@ namespace GameDataEditor
         public GDEPlatformData ShallowClone()
         {
             string keyVal = System.Guid.NewGuid().ToString();
-            GDEPlatformData tmp = new GDEPlatformData(keyVal) {name = name, lb_name = lb_name, icon_index = icon_index, max_viewer = max_viewer, viewer_increment = viewer_increment, commission = commission, area_1 = area_1, area_2 = area_2, area_3 = area_3, star_chat_limit = star_chat_limit, star_chat1_min = star_chat1_min, star_chat1_max = star_chat1_max, star_chat2_min = star_chat2_min, star_chat2_max = star_chat2_max, star_chat3_min = star_chat3_min, star_chat3_max = star_chat3_max, reward_1_category = reward_1_category, reward_1_threshold = reward_1_threshold, reward_1_int = reward_1_int, reward_1_string = reward_1_string, reward_2_category = reward_2_category, reward_2_threshold = reward_2_threshold, reward_2_int = reward_2_int, reward_2_string = reward_2_string, reward_3_category = reward_3_category, reward_3_threshold = reward_3_threshold, reward_3_int = reward_3_int, reward_3_string = reward_3_string, reward_4_category = reward_4_category, reward_4_threshold = reward_4_threshold, reward_4_int = reward_4_int, reward_4_string = reward_4_string, reward_5_category = reward_5_category, reward_5_threshold = reward_5_threshold, reward_5_int = reward_5_int, reward_5_string = reward_5_string, reward_6_category = reward_6_category, reward_6_threshold = reward_6_threshold, reward_6_int = reward_6_int, reward_6_string = reward_6_string};
+            GDEPlatformData tmp = new GDEPlatformData(keyVal) {name = name, lb_name = lb_name, icon_index = icon_index, max_viewer = max_viewer, viewer_increment = viewer_increment, commission = commission, area_1 = area_1, area_2 = area_2, area_3 = area_3, condition_attention = condition_attention, condition_devastator = condition_devastator, condition_criminal = condition_criminal, star_chat_limit = star_chat_limit, star_chat1_min = star_chat1_min, star_chat1_max = star_chat1_max, star_chat2_min = star_chat2_min, star_chat2_max = star_chat2_max, star_chat3_min = star_chat3_min, star_chat3_max = star_chat3_max, reward_1_category = reward_1_category, reward_1_threshold = reward_1_threshold, reward_1_int = reward_1_int, reward_1_string = reward_1_string, reward_2_category = reward_2_category, reward_2_threshold = reward_2_threshold, reward_2_int = reward_2_int, reward_2_string = reward_2_string, reward_3_category = reward_3_category, reward_3_threshold = reward_3_threshold, reward_3_int = reward_3_int, reward_3_string = reward_3_string, reward_4_category = reward_4_category, reward_4_threshold = reward_4_threshold, reward_4_int = reward_4_int, reward_4_string = reward_4_string, reward_5_category = reward_5_category, reward_5_threshold = reward_5_threshold, reward_5_int = reward_5_int, reward_5_string = reward_5_string, reward_6_category = reward_6_category, reward_6_threshold = reward_6_threshold, reward_6_int = reward_6_int, reward_6_string = reward_6_string};
             return tmp;
         }
 
@@ -39,6 +39,9 @@ namespace GameDataEditor
             data.Merge(true, area_1.ToGDEDict(area_1Key));
             data.Merge(true, area_2.ToGDEDict(area_2Key));
             data.Merge(true, area_3.ToGDEDict(area_3Key));
+            data.Merge(true, condition_attention.ToGDEDict(condition_attentionKey));
+            data.Merge(true, condition_devastator.ToGDEDict(condition_devastatorKey));
+            data.Merge(true, condition_criminal.ToGDEDict(condition_criminalKey));
             data.Merge(true, star_chat_limit.ToGDEDict(star_chat_limitKey));
             data.Merge(true, star_chat1_min.ToGDEDict(star_chat1_minKey));
             data.Merge(true, star_chat1_max.ToGDEDict(star_chat1_maxKey));
@@ -96,6 +99,9 @@ namespace GameDataEditor
                 dict.TryGetInt(area_1Key, out _area_1);
                 dict.TryGetInt(area_2Key, out _area_2);
                 dict.TryGetInt(area_3Key, out _area_3);
+                dict.TryGetInt(condition_attentionKey, out _condition_attention);
+                dict.TryGetInt(condition_devastatorKey, out _condition_devastator);
+                dict.TryGetInt(condition_criminalKey, out _condition_criminal);
                 dict.TryGetInt(star_chat_limitKey, out _star_chat_limit);
                 dict.TryGetInt(star_chat1_minKey, out _star_chat1_min);
                 dict.TryGetInt(star_chat1_maxKey, out _star_chat1_max);
@@ -143,6 +149,9 @@ namespace GameDataEditor
             _area_1 = GDEDataManager.GetInt(_key, area_1Key, _area_1);
             _area_2 = GDEDataManager.GetInt(_key, area_2Key, _area_2);
             _area_3 = GDEDataManager.GetInt(_key, area_3Key, _area_3);
+            _condition_attention = GDEDataManager.GetInt(_key, condition_attentionKey, _condition_attention);
+            _condition_devastator = GDEDataManager.GetInt(_key, condition_devastatorKey, _condition_devastator);
+            _condition_criminal = GDEDataManager.GetInt(_key, condition_criminalKey, _condition_criminal);
             _star_chat_limit = GDEDataManager.GetInt(_key, star_chat_limitKey, _star_chat_limit);
             _star_chat1_min = GDEDataManager.GetInt(_key, star_chat1_minKey, _star_chat1_min);
             _star_chat1_max = GDEDataManager.GetInt(_key, star_chat1_maxKey, _star_chat1_max);
@@ -325,6 +334,57 @@ namespace GameDataEditor
                 {
                     _area_3 = value;
                     GDEDataManager.SetInt(_key, area_3Key, _area_3);
+                }
+            }
+        }
+        private static string condition_attentionKey   = "condition_attention";
+        private int _condition_attention;
+        public  int condition_attention
+        {
+            get
+            {
+                return _condition_attention;
+            }
+            set
+            {
+                if( _condition_attention != value )
+                {
+                    _condition_attention = value;
+                    GDEDataManager.SetInt(_key, condition_attentionKey, _condition_attention);
+                }
+            }
+        }
+        private static string condition_devastatorKey   = "condition_devastator";
+        private int _condition_devastator;
+        public  int condition_devastator
+        {
+            get
+            {
+                return _condition_devastator;
+            }
+            set
+            {
+                if( _condition_devastator != value )
+                {
+                    _condition_devastator = value;
+                    GDEDataManager.SetInt(_key, condition_devastatorKey, _condition_devastator);
+                }
+            }
+        }
+        private static string condition_criminalKey   = "condition_criminal";
+        private int _condition_criminal;
+        public  int condition_criminal
+        {
+            get
+            {
+                return _condition_criminal;
+            }
+            set
+            {
+                if( _condition_criminal != value )
+                {
+                    _condition_criminal = value;
+                    GDEDataManager.SetInt(_key, condition_criminalKey, _condition_criminal);
                 }
             }
         }
@@ -920,6 +980,27 @@ namespace GameDataEditor
             GDEDataManager.Get( _key, out dict );
             dict.TryGetInt(area_3Key, out _area_3);
         }
+        public void Reset_condition_attention()
+        {
+            GDEDataManager.ResetToDefault(_key, condition_attentionKey);
+            Dictionary <string,object> dict;
+            GDEDataManager.Get( _key, out dict );
+            dict.TryGetInt(condition_attentionKey, out _condition_attention);
+        }
+        public void Reset_condition_devastator()
+        {
+            GDEDataManager.ResetToDefault(_key, condition_devastatorKey);
+            Dictionary <string,object> dict;
+            GDEDataManager.Get( _key, out dict );
+            dict.TryGetInt(condition_devastatorKey, out _condition_devastator);
+        }
+        public void Reset_condition_criminal()
+        {
+            GDEDataManager.ResetToDefault(_key, condition_criminalKey);
+            Dictionary <string,object> dict;
+            GDEDataManager.Get( _key, out dict );
+            dict.TryGetInt(condition_criminalKey, out _condition_criminal);
+        }
         public void Reset_star_chat_limit()
         {
             GDEDataManager.ResetToDefault(_key, star_chat_limitKey);
@@ -1148,6 +1229,9 @@ namespace GameDataEditor
             GDEDataManager.ResetToDefault(_key, area_1Key);
             GDEDataManager.ResetToDefault(_key, area_2Key);
             GDEDataManager.ResetToDefault(_key, area_3Key);
+            GDEDataManager.ResetToDefault(_key, condition_attentionKey);
+            GDEDataManager.ResetToDefault(_key, condition_devastatorKey);
+            GDEDataManager.ResetToDefault(_key, condition_criminalKey);
             GDEDataManager.ResetToDefault(_key, star_chat_limitKey);
             GDEDataManager.ResetToDefault(_key, star_chat1_minKey);
             GDEDataManager.ResetToDefault(_key, star_chat1_maxKey);

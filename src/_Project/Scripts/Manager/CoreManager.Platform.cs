@@ -70,10 +70,27 @@ public partial class CoreManager
         return increment + GetUserStatus(Common.UserStatusType.Viewer_Base_Increment);
     }
 
-    // 액션 카테고리의 우대 조건 단계(0~3): 유저의 AP_Condition_Increment 능력치만큼 오른다.
+    // 액션 카테고리의 우대 조건 단계(0~3): 방송국이 카테고리마다 정한 단계에서 유저의 AP_Condition_Increment 능력치만큼 오른다.
     public int GetActionCategoryCondition(string platform_key, Common.ActionCategory category)
     {
-        return Mathf.Clamp(Mathf.RoundToInt(GetUserStatus(Common.UserStatusType.AP_Condition_Increment)), 0, 3);
+        GDEPlatformData data = GetPlatformData(platform_key);
+        int condition = 0;
+        if (data != null)
+        {
+            switch (category)
+            {
+                case Common.ActionCategory.Attention:
+                    condition = data.condition_attention;
+                    break;
+                case Common.ActionCategory.Devastator:
+                    condition = data.condition_devastator;
+                    break;
+                case Common.ActionCategory.Criminal:
+                    condition = data.condition_criminal;
+                    break;
+            }
+        }
+        return Mathf.Clamp(condition + Mathf.RoundToInt(GetUserStatus(Common.UserStatusType.AP_Condition_Increment)), 0, 3);
     }
 
     public string CurrentPlatformKey
